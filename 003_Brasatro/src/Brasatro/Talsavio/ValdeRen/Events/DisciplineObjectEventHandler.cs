@@ -1,0 +1,7 @@
+namespace Brasatro.Talsavio.ValdeRen.Events
+{
+    /// <summary>
+    /// Handler for events that carry a DisciplineObjectEventArgs payload.
+    /// </summary>
+    public delegate void DisciplineObjectEventHandler(object sender, DisciplineObjectEventArgs e);
+}

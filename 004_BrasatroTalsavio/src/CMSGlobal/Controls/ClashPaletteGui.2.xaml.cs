@@ -1,0 +1,126 @@
+using System.Windows;
+using System.Windows.Controls;
+using Brasatro.Talsavio.CMSGlobal.Helpers;
+using JALVEVIK.Brasatro.Extensions.WPF_Controls;
+using Brasatro.Talsavio.CMSGlobal.Interface.Autocad;
+using Brasatro.Talsavio.CMSGlobal.Constants;
+using Brasatro.Talsavio.CMSGlobal.Classes;
+using Brasatro.Talsavio.CMSGlobal.Events;
+using System.ComponentModel;
+using JALVEVIK.Brasatro.Events;
+
+namespace Brasatro.Talsavio.CMSGlobal.Controls
+{
+    /// <summary>
+    /// Lógica de interacción para ClashPaletteGui.xaml
+    /// </summary>
+    public partial class ClashPaletteGui : UserControl, INotifyPropertyChanged, IPaletteSet
+    {
+        #region ~~~~~~~~~~~~~			EVENTHANDLERS			~~~~~~~~~~~~~
+
+        /// <summary>
+        /// --==  EventHandlers  ==--
+        /// </summary>
+        /// 
+        public event ClashPropertiesEventhandler OnControlUnLoaded
+        {
+            // Custom accessors take no lock around += and -=, so concurrent subscribe and
+            // unsubscribe calls from different threads can lose a handler. Removing a handler that
+            // was never added leaves the delegate unchanged.
+            add { controlUnLoadedHandler += value; }
+            remove { controlUnLoadedHandler -= value; }
+        }
+        /// <summary>
+        /// Subscribers to OnViewToggleChanged are stored in onClashPropertyFocusedHandler, so
+        /// raising view toggles must invoke that field; renaming either side separately silently
+        /// drops listeners.
+        /// </summary>
+        public event ClashPropertyEventhandler OnViewToggleChanged
+        {
+            add { onClashPropertyFocusedHandler += value; }
+            remove { onClashPropertyFocusedHandler -= value; }
+        }
+        public event ClashPropertyEventhandler OnIsolateClashChanged
+        {
+            add { isolateClashChangedHandler += value; }
+            remove { isolateClashChangedHandler -= value; }
+        }
+        public event ClashPropertyEventhandler OnToggleGlyphsChanged
+        {
+            add { toggleGlyphsChangedHandler += value; }
+            remove { toggleGlyphsChangedHandler -= value; }
+        }
+        public event ClashPropertyEventhandler OnPurgeClashesClicked
+        {
+            add { clashPurgeRequested += value; }
+            remove { clashPurgeRequested -= value; }
+        }
+        public event ClashPropertyEventhandler OnResolveClashesClicked
+        {
+            // Resolve requests are stored in onClashPropertyCheckedHandler, not a field named
+            // after resolving; code raising this event must invoke that delegate.
+            add { onClashPropertyCheckedHandler += value; }
+            remove { onClashPropertyCheckedHandler -= value; }
+        }
+        public event ClashPropertyEventhandler OnSelectConfigurationClicked
+        {
+            // Configuration-selection subscribers go into onClashPropertyUncheckedHandler;
+            // invoking any other field will not reach them.
+            add { onClashPropertyUncheckedHandler += value; }
+            remove { onClashPropertyUncheckedHandler -= value; }
+        }
+
+        public event ClashPropertyEventhandler OnStatusChanged
+        {
+            // Status-change subscribers share onClashPropertyRefreshedHandler, so a refresh raised
+            // through that field reaches OnStatusChanged listeners.
+            add { onClashPropertyRefreshedHandler += value; }
+            remove { onClashPropertyRefreshedHandler -= value; }
+        }
+        /// <summary>
+        /// This event uses ClashMemberEventhandler and the comment events use
+        /// ClashCommentsEventhandler, so subscribers need matching signatures rather than
+        /// ClashPropertyEventhandler.
+        /// </summary>
+        public event ClashMemberEventhandler OnCustomColorChanged
+        {
+            add { customColorChangedHandler += value; }
+            remove { customColorChangedHandler -= value; }
+        }
+        public event ClashCommentsEventhandler OnClashCommentAdded
+        {
+            add { clashCommentAddedHandler += value; }
+            remove { clashCommentAddedHandler -= value; }
+        }
+        public event ClashCommentsEventhandler OnClashCommentDeleted
+        {
+            add { clashCommentDeletedHandler += value; }
+            remove { clashCommentDeletedHandler -= value; }
+        }
+        public event ClashCommentsEventhandler OnClashCommentEdited
+        {
+            add { clashCommentEditedHandler += value; }
+            remove { clashCommentEditedHandler -= value; }
+        }
+        public event ClashPropertyEventhandler OnOperationChanged
+        {
+            // Operation-change subscribers are kept in onClashPropertyClearedHandler; keep this
+            // mapping in step with wherever that delegate is invoked.
+            add { onClashPropertyClearedHandler += value; }
+            remove { onClashPropertyClearedHandler -= value; }
+        }
+        public event ClashPropertyEventhandler OnClashMemberSelected
+        {
+            add { clashMemberSelectedHandler += value; }
+            remove { clashMemberSelectedHandler -= value; }
+        }
+        public event ClashPropertyEventhandler OnClashMemberUnselected
+        {
+            add { clashMemberUnselectedHandler += value; }
+            remove { clashMemberUnselectedHandler -= value; }
+        }
+
+
+        #endregion
+    }
+}

@@ -1,0 +1,301 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Windows.Forms;
+using Brasatro.Talsavio.CMSGlobal.FileUtilities;
+using Brasatro.Talsavio.CMSGlobal.Library.Defaults;
+
+namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
+{
+    public class ConfigurationDefaultsViewModel : System.ComponentModel.INotifyPropertyChanged
+    {
+        private ObservableCollection<string> m_configurationFiles;
+
+        private string[] configurationSettings;
+
+        private ConfigurationDefaultViewModel m_selectedConfiguration;
+
+        private bool _IsAddingClashSettings;
+
+        private string m_configurationName = @"\{0}.fm.xml";
+
+        public ConfigurationDefaultsViewModel()
+        {
+            try
+            {
+                if (string.IsNullOrEmpty(Settings.ConfigurationLocation))
+                {
+                    SelectConfigurationFolder();
+                }
+                // This is captured once. Later changes to ConfigurationLocation do not alter it.
+                // If the user cancelled the prompt and the location is still null, concatenation
+                // yields "\{0}.fm.xml".
+                m_configurationName = Settings.ConfigurationLocation + @"\{0}.fm.xml";
+                OnPropertyChanged("SelectedConfiguration");
+            }
+            catch (System.Exception ex)
+            {
+                DialogResult dialogResult = System.Windows.Forms.MessageBox.Show(ex.ToString());
+            }
+        }
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        public bool IsAddingClashSettings
+        {
+            get
+            {
+                return this._IsAddingClashSettings;
+            }
+            set
+            {
+                if (value)
+                {
+                    // The name is cleared while the old flag is still in force, so the setter
+                    // picks its notification branch from the previous mode.
+                    this.SelectedConfigurationName = string.Empty;
+                }
+                this._IsAddingClashSettings = value;
+                this.OnPropertyChanged("ShowSelectConfiguration");
+                this.OnPropertyChanged("IsAddClashSettingsEnabled");
+            }
+        }
+
+        public bool ShowAddNewConfiguration
+        {
+            get
+            {
+                // The null test must come first so Count is never read on an unloaded list. A list
+                // that is not loaded counts as empty.
+                return this.m_configurationFiles == null || this._IsAddingClashSettings || this.m_configurationFiles.Count == 0;
+            }
+        }
+
+        public bool ShowSelectConfiguration
+        {
+            get
+            {
+                return !this.ShowAddNewConfiguration;
+            }
+        }
+
+        public bool IsAddClashSettingsEnabled
+        {
+            get
+            {
+                return !string.IsNullOrEmpty(this.SelectedConfigurationName);
+            }
+        }
+
+        public ObservableCollection<string> ConfigurationDefaults
+        {
+            get
+            {
+                // The folder is read only on first access, and after that only by Add. GetFiles
+                // throws if the location is empty or missing.
+                if (this.m_configurationFiles == null)
+                {
+                    this.m_configurationFiles = new ObservableCollection<string>();
+                    this.configurationSettings = Directory.GetFiles(Settings.ConfigurationLocation, "*.fm.xml");
+                    string[] array = this.configurationSettings;
+                    for (int i = 0; i < array.Length; i++)
+                    {
+                        string path = array[i];
+                        // GetFileNameWithoutExtension removes only the last extension, so
+                        // "Pipe.fm.xml" is listed as "Pipe.fm".
+                        this.m_configurationFiles.Add(System.IO.Path.GetFileNameWithoutExtension(path));
+                    }
+                }
+                // These notifications are raised on every read, not only when the list is loaded.
+                this.OnPropertyChanged("Configurations");
+                this.OnPropertyChanged("ShowSelectConfiguration");
+                this.OnPropertyChanged("IsAddClashSettingsEnabled");
+                return this.m_configurationFiles;
+            }
+        }
+
+        public ConfigurationDefaultViewModel SelectedConfiguration
+        {
+            get
+            {
+                // Each read builds a new instance from the current file name. A value assigned
+                // through the setter is not returned by later reads, and each Save handler below
+                // acts on its own fresh instance.
+                this.m_selectedConfiguration = new ConfigurationDefaultViewModel(this.SelectedConfigurationFileName);
+                return this.m_selectedConfiguration;
+            }
+            set
+            {
+                this.m_selectedConfiguration = value;
+                this.OnPropertyChanged("SelectedConfiguration");
+                this.OnPropertyChanged("Configurations");
+            }
+        }
+
+        public string SelectedConfigurationName
+        {
+            get
+            {
+                string result;
+                try
+                {
+                    // A name whose stem is empty, such as ".xml", counts as no selection. The
+                    // catch maps path errors from GetFileNameWithoutExtension to an empty name.
+                    if (!string.IsNullOrEmpty(Settings.SelectedConfigurationName) && !string.IsNullOrEmpty(System.IO.Path.GetFileNameWithoutExtension(Settings.SelectedConfigurationName)))
+                    {
+                        result = Settings.SelectedConfigurationName;
+                    }
+                    else
+                    {
+                        result = string.Empty;
+                    }
+                }
+                catch
+                {
+                    result = string.Empty;
+                }
+                return result;
+            }
+            set
+            {
+                Settings.SelectedConfigurationName = value;
+                if (ShowSelectConfiguration)
+                {
+                    // An empty property name tells WPF that every property may have changed.
+                    OnPropertyChanged(string.Empty);
+                    OnPropertyChanged("IsAddClashSettingsEnabled");
+                    OnPropertyChanged("SelectedConfiguration");
+                    OnPropertyChanged("Configurations");
+                }
+                else
+                {
+                    OnPropertyChanged("CanUpdateClashSettings");
+                }
+            }
+        }
+
+        public string SelectedConfigurationFileName
+        {
+            get
+            {
+                string result;
+                if (string.IsNullOrEmpty(SelectedConfigurationName))
+                {
+                    result = string.Empty;
+                }
+                else
+                {
+                    result = string.Format(this.m_configurationName, SelectedConfigurationName);
+                }
+                return result;
+            }
+        }
+
+        protected virtual void OnPropertyChanged(string propertyName)
+        {
+            if (this.PropertyChanged != null)
+            {
+                this.PropertyChanged.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+
+        private void OnConfigurationCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            SelectedConfiguration.Save();
+        }
+
+        private void OnFieldListPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            SelectedConfiguration.Save();
+        }
+
+        private void OnDisciplineCodesPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            SelectedConfiguration.Save();
+        }
+
+        public string ConfigurationFolder
+        {
+            get
+            {
+                // Reading this property can open a modal folder dialog.
+                if (string.IsNullOrEmpty(Settings.ConfigurationLocation))
+                {
+                    this.SelectConfigurationFolder();
+                }
+                return Settings.ConfigurationLocation;
+            }
+            set
+            {
+                // Writes and notifications happen only on a real change.
+                if (Settings.ConfigurationLocation != value)
+                {
+                    Settings.ConfigurationLocation = value;
+                    this.OnPropertyChanged("ConfigurationFolder");
+                }
+            }
+        }
+
+        public void SetConfigurationFolder()
+        {
+            try
+            {
+                if (this.configurationSettings == null)
+                {
+                    // This runs only while no file list has been read. It takes every file, with
+                    // no "*.fm.xml" filter, and any exception is ignored.
+                    if (!string.IsNullOrEmpty(Settings.ConfigurationLocation))
+                    {
+                        this.configurationSettings = Directory.GetFiles(Settings.ConfigurationLocation);
+                    }
+                    this.OnPropertyChanged(string.Empty);
+                }
+            }
+            catch (System.Exception)
+            {
+            }
+        }
+
+        public string SelectConfigurationFolder()
+        {
+            Brasatro.Talsavio.CMSGlobal.FileUtilities.FolderBrowserDialog folderBrowserDialog = new Brasatro.Talsavio.CMSGlobal.FileUtilities.FolderBrowserDialog();
+            folderBrowserDialog.Description = "Configurations Folder";
+            folderBrowserDialog.ShowBothFilesAndFolders = true;
+            folderBrowserDialog.ShowEditBox = true;
+            folderBrowserDialog.ShowFullPathInEditBox = true;
+            folderBrowserDialog.ShowNewFolderButton = true;
+            // If the dialog is cancelled, the stored location is kept, and it may still be null.
+            if (((System.Windows.Forms.CommonDialog)folderBrowserDialog).ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            {
+                Settings.ConfigurationLocation = folderBrowserDialog.SelectedPath;
+            }
+            return Settings.ConfigurationLocation;
+        }
+
+        public void Add()
+        {
+            this.SelectedConfiguration = new ConfigurationDefaultViewModel(SelectedConfigurationFileName);
+            // A new collection replaces the old one, so bound views see it only through the
+            // notifications raised in Refresh.
+            this.m_configurationFiles = new ObservableCollection<string>();
+            this.configurationSettings = Directory.GetFiles(Settings.ConfigurationLocation, "*.fm.xml");
+            string[] array = this.configurationSettings;
+            for (int i = 0; i < array.Length; i++)
+            {
+                string path = array[i];
+                this.m_configurationFiles.Add(System.IO.Path.GetFileNameWithoutExtension(path));
+            }
+            this.Refresh();
+        }
+
+        public void Refresh()
+        {
+            this.OnPropertyChanged("IsAddClashSettingsEnabled");
+            this.OnPropertyChanged("SelectedConfiguration");
+            this.OnPropertyChanged("Configurations");
+            // Refresh never raises "ConfigurationDefaults" by name. This empty name is what makes
+            // bindings read it again.
+            this.OnPropertyChanged(string.Empty);
+        }
+    }
+}
