@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using Brasatro.Talsavio.Licensing.CMSClashlicensing;
 using Brasatro.Talsavio.Licensing.Licensevalidation;
 using Brasatro.Talsavio.Licensing.Licensevalidation.Windows;
 
@@ -35,8 +36,8 @@ namespace AppShell
             {
                 try
                 {
-                    LicenseCheck.Run();
-                    if (!LicenseState.IsValid())
+                    InitializeLicense.Load();
+                    if (!InitializeLicense.IsLicenseValid)
                     {
                         Registration registration = new Registration();
                         Application.Current.MainWindow = registration;
@@ -87,7 +88,7 @@ namespace AppShell
             Window window = null;
             try
             {
-                LicenseCheck.Run();
+                InitializeLicense.Load();
                 if (args.Length == 1 && args[0] == EmbeddedResourceLoader.GetString(8))
                 {
                     window = new Registration();
@@ -114,7 +115,7 @@ namespace AppShell
         {
             try
             {
-                if (!LicenseState.IsValid())
+                if (!InitializeLicense.IsLicenseValid)
                 {
                     _exitCode = 31;
                 }

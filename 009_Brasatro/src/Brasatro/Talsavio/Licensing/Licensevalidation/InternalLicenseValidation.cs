@@ -55,6 +55,7 @@ namespace Brasatro.Talsavio.Licensing.Licensevalidation
         /// </summary>
         public InternalLicenseValidation(Assembly _assy, string sStoragePath, string sSettingsPath)
         {
+            _cmsCryptoLicense = new cmsCryptoLicense();
             HostAssembly = _assy;
             bool bIsLoaded = Load(sStoragePath, sSettingsPath);
             _cmsCryptoLicense.InternalLicenseValidation = this;
@@ -667,7 +668,7 @@ namespace Brasatro.Talsavio.Licensing.Licensevalidation
             }
             set
             {
-                _cmsCryptoLicense.LicenseServer = value.Replace("://", string.Empty);
+                _cmsCryptoLicense.LicenseServer = value;
             }
         }
 
@@ -1064,10 +1065,10 @@ namespace Brasatro.Talsavio.Licensing.Licensevalidation
                     // %USERPROFILE%\AppData\<LicenseFileID>.
                     var sFileName = Environment.GetEnvironmentVariable("USERPROFILE") + @"\" + "AppData" + @"\" + _LicenseDataTable[0].LicenseFileID;
                     var sLicenseServiceSettingsPath = _LicenseDataTable[0].LicenseServiceSettingsPath;
-                    this.FileStoragePath = sFileName;
-                    this.LicenseServiceSettingsFilePath = sLicenseServiceSettingsPath;
                     _cmsCryptoLicense = new cmsCryptoLicense(sValidationKey);
                     _cmsCryptoLicense._AssemblyToValidate = _Assembly;
+                    this.FileStoragePath = sFileName;
+                    this.LicenseServiceSettingsFilePath = sLicenseServiceSettingsPath;
                     // The file path and settings path are passed to Load(string, string), which
                     // stores the first as the registry storage path and so switches the mode to
                     // registry.

@@ -125,6 +125,15 @@ namespace Brasatro.Talsavio.Licensing.Licensevalidation.Storage
             }
         }
         /// <summary>
+        /// True when a record with the same validation key and host assembly (the host's file name without
+        /// extension) is already in the collection.
+        /// </summary>
+        public bool DoesLicenseExist(string sValidationKey, Assembly _asHostAssembly, LicenseObject _oLicenseObject)
+        {
+            var Results = ReadLicenseData(sValidationKey, _asHostAssembly);
+            return Results != null && Results.Count > 0;
+        }
+        /// <summary>
         /// Method to add a license object to the collection
         /// </summary>
         /// <param name="_NewObject"></param> the object to add

@@ -119,6 +119,7 @@ namespace Brasatro.Talsavio.Licensing.Licensevalidation.Storage
 				DefaultCompany = _x.DefaultCompany;
 				DefaultCompanyContactName = _x.DefaultCompanyContactName;
 				DefaultCompanyContactEmail = _x.DefaultCompanyContactEmail;
+				DefaultLicenseServer = _x.DefaultLicenseServer;
 
 				LicenseObjectCollection = _x.LicenseObjectCollection;
 

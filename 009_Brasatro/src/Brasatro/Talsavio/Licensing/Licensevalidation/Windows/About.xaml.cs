@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Brasatro.Talsavio.Licensing.Licensevalidation.Extend;
 using System.ComponentModel;
 using Brasatro.Talsavio.Licensing.Licensevalidation.Events;
 using Brasatro.Talsavio.Licensing.Licensevalidation.Properties;

@@ -14,3 +14,8 @@ namespace Brasatro.Talsavio.Licensing.Licensevalidation.Storage.Events
         }
 	}
 }
+
+namespace Brasatro.Talsavio.Licensing.Licensevalidation.Storage.Events
+{
+    public delegate void LicenseObjectEventHandler(object sender, LicenseObjectEventArgs e);
+}

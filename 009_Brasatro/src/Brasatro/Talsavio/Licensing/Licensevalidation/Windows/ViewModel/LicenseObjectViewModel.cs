@@ -689,7 +689,7 @@ namespace Brasatro.Talsavio.Licensing.Licensevalidation.Windows.ViewModel
                 string sUsageLabel = Properties.Resource.LICENSE_INFORMATION + _sLicenseUsageLabel + Properties.Resource.LICENSE_INFORMATION_PROMPT;
 
                 // The protection feature replaces the usage prompt with its own text.
-                if (_oInternalLicenseValidation.ActiveFeature == Feature.Protection)
+                if (_oInternalLicenseValidation.ActiveFeature == ApplicationFeatures.Protection)
                 {
                    sUsageLabel = Properties.Resource.LICENSE_INFORMATION_PROTECTION;
                 }
@@ -1297,7 +1297,7 @@ namespace Brasatro.Talsavio.Licensing.Licensevalidation.Windows.ViewModel
                 {
                     try
                     {
-                        string sSettingsDirectory = _oInternalLicenseValidation.LicenseServiceSettingsFilePath.Substring(10, _oInternalLicenseValidation.LicenseServiceSettingsFilePath.LastIndexOf(@"\") + 1);
+                        string sSettingsDirectory = _oInternalLicenseValidation.LicenseServiceSettingsFilePath.Substring(10, _oInternalLicenseValidation.LicenseServiceSettingsFilePath.LastIndexOf(@"\") + 1 - 10);
                         data = _oInternalLicenseValidation.QueryWebService(@"ServiceHostAssemblies.svc", new string[] { "assembly" }, new string[] { sSettingsDirectory + @"requestURI.xml" });
                     }
                     catch (System.Exception)
