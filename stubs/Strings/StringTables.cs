@@ -10,3 +10,24 @@ public static class EmbeddedResourceLoader
         return "#" + id;
     }
 }
+
+/// <summary>String table read by the shared library's exceptions (003).</summary>
+public static class StringResolver
+{
+    public static string GetString(int id)
+    {
+        return EmbeddedResourceLoader.GetString(id);
+    }
+}
+
+namespace AppSupport
+{
+    /// <summary>String table read by the shared library's review model and comments (004).</summary>
+    public static class StringTable
+    {
+        public static string GetText(int id)
+        {
+            return EmbeddedResourceLoader.GetString(id);
+        }
+    }
+}
