@@ -137,7 +137,7 @@ namespace ClashEditor
                         // For example, "<DisciplineAbreviation>_<Area>_.*" with abbreviation "ST"
                         // and area "A1" becomes "ST_A1_.*". Substituted values go in as pattern
                         // text, not as escaped literals.
-                        Regex re = new Regex(glSettings.ModelNameFormat.Replace("<Discipline>", glSettings.Discipline(Path.GetFileName(MyCommands.ActiveDocument.Name), DisciplineReturnType.Description)).Replace("<DisciplineAbreviation>", glSettings.Discipline(Path.GetFileName(MyCommands.ActiveDocument.Name), DisciplineReturnType.Abreviation)).Replace("<Area>", glSettings.GetArea(Path.GetFileName(MyCommands.ActiveDocument.Name))));
+                        Regex re = new Regex(glSettings.ModelNameFormat.Replace("<Discipline>", glSettings.Discipline(Path.GetFileName(MyCommands.ActiveDocument.Name), DisciplineReturnType.Name)).Replace("<DisciplineAbreviation>", glSettings.Discipline(Path.GetFileName(MyCommands.ActiveDocument.Name), DisciplineReturnType.Code)).Replace("<Area>", glSettings.GetArea(Path.GetFileName(MyCommands.ActiveDocument.Name))));
                         eligible = re.IsMatch(Path.GetFileName(MyCommands.ActiveDocument.Name));
                     }
                     catch
@@ -220,7 +220,7 @@ namespace ClashEditor
                     try
                     {
                         s = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Name;
-                        r = solteFen_plugin.ClashPalette.Configuration.Discipline(s, DisciplineReturnType.Description);
+                        r = solteFen_plugin.ClashPalette.Configuration.Discipline(s, DisciplineReturnType.Name);
                     }
                     catch
                     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace App
+namespace AppSupport
 {
     internal class OperationEventArgs : EventArgs
     {

@@ -2,7 +2,7 @@ using Brasatro.Talsavio.CMSGlobal.ClashReports;
 using System;
 using System.ComponentModel;
 
-namespace App
+namespace AppSupport
 {
     /// <summary>
     /// Holds a review's comments and status and notifies bound views before and after the status

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 
-namespace App
+namespace AppSupport
 {
     internal class TypeNameFormatter
     {

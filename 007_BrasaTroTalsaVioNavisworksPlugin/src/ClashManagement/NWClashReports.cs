@@ -198,7 +198,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                             {   
                                 // Any status other than these five leaves the result's status
                                 // unchanged.
-                                if (_clashData.ResultStatus == Status.NEW)
+                                if (_clashData.ResultStatus == Status.New)
                                 {
                                     _InwOclTestResult.status = nwETestResultStatus.nwETestResultNew;
                                 }

@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Xml.Serialization;
 using Brasatro.Talsavio.CMSGlobal.ClashReports.Converters;
 using Brasatro.Talsavio.CMSGlobal.Controls.Converters;
-using Brasatro.Talsavio.CMSGlobal.Enumerations;
 using Brasatro.Talsavio.CMSGlobal.Events;
 using Xceed.Wpf.Toolkit.PropertyGrid.Attributes;
 
@@ -400,6 +399,10 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
                 // The first entry of ClashObjects, which must not be empty.
                 ClashObject Member = this.ClashObjects[0];
 
+                // Detached first, as the Comments indexer does, so each read leaves one handler of each kind.
+                Member.OnCustomHighlightColorEnabled -= Member01_OnCustomHighlightColorEnabled;
+                Member.OnCustomHighlightColorDisabled -= Member01_OnCustomHighlightColorDisabled;
+                Member.OnCustomHighlightColorChanged -= Member01_OnCustomHighlightColorChanged;
                 Member.OnCustomHighlightColorEnabled += new ClashMemberEventhandler(Member01_OnCustomHighlightColorEnabled);
                 Member.OnCustomHighlightColorDisabled += new ClashMemberEventhandler(Member01_OnCustomHighlightColorDisabled);
                 Member.OnCustomHighlightColorChanged += new ClashMemberEventhandler(Member01_OnCustomHighlightColorChanged);
@@ -409,7 +412,7 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
 
             set
             {
-                Member01 = value;
+                this.ClashObjects[0] = value;
             }
         }
 
@@ -425,6 +428,10 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
                 // The second entry, so ClashObjects needs at least two objects.
                 ClashObject Member = this.ClashObjects[1];
 
+                // Detached first, as the Comments indexer does, so each read leaves one handler of each kind.
+                Member.OnCustomHighlightColorEnabled -= Member02_OnCustomHighlightColorEnabled;
+                Member.OnCustomHighlightColorDisabled -= Member02_OnCustomHighlightColorDisabled;
+                Member.OnCustomHighlightColorChanged -= Member02_OnCustomHighlightColorChanged;
                 Member.OnCustomHighlightColorEnabled += new ClashMemberEventhandler(Member02_OnCustomHighlightColorEnabled);
                 Member.OnCustomHighlightColorDisabled += new ClashMemberEventhandler(Member02_OnCustomHighlightColorDisabled);
                 Member.OnCustomHighlightColorChanged += new ClashMemberEventhandler(Member02_OnCustomHighlightColorChanged);
@@ -434,7 +441,7 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
 
             set
             {
-                Member02 = value;
+                this.ClashObjects[1] = value;
             }
         }
 
@@ -509,8 +516,8 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
                         // the state of the clash result.
                         switch (ResultStatus)
                         {
-                            case Status.APPROVED:
-                            case Status.DISABLED:
+                            case Status.Approved:
+                            case Status.Disabled:
                                 Editable = false;
                                 break;
                             default:
@@ -587,7 +594,7 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
 
                 // This recursion is killing me.  Simply check on disabled
                 // status.
-                if (value != Status.DISABLED)
+                if (value != Status.Disabled)
                 {
                     _Status = value;
 

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using Brasatro.Talsavio.CMSGlobal.Configuration;
 
 namespace Brasatro.Talsavio.CMSGlobal.ClashReports
 {
@@ -19,6 +20,23 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
         private ClashResults clashRes = new ClashResults();
         private string projectFolder = string.Empty;
         private FileSystemWatcher file = new FileSystemWatcher();
+
+        /// <summary>
+        /// A clash test whose report is the given file. The project folder comes from the configuration (the
+        /// report's own folder when it names none), and the report is watched for changes made outside.
+        /// </summary>
+        public ClashTestObject(string sClashTestName, string sClashTestFileName, DateTime dateRun, ConfigurationSettings configuration)
+        {
+            strClashTestName = sClashTestName;
+            clashTestFileName = sClashTestFileName;
+            this.dateRun = dateRun;
+            projectFolder = string.IsNullOrEmpty(configuration?.ProjectFolder) ? Path.GetDirectoryName(sClashTestFileName) : configuration.ProjectFolder;
+            clashRes.PropertyChanged += OnPropertyChanged;
+            file.Path = Path.GetDirectoryName(sClashTestFileName);
+            file.Filter = Path.GetFileName(sClashTestFileName);
+            file.Changed += File_Changed;
+            file.EnableRaisingEvents = true;
+        }
 
         /// <summary>
         /// Gets/Sets whether the file watcher raises events
@@ -153,6 +171,7 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
             set
             {
                 clashRes = value;
+                clashRes.PropertyChanged += OnPropertyChanged;
             }
         }
 

@@ -168,10 +168,10 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
                     {
                         // Comments are matched by their ID attribute, not by position. Body,
                         // status and created date must all agree.
-                        XmlNode xndNode = xnObj.SelectSingleNode("//comment[@ID=\"" + xndChild.Attributes["ID"].Value + "\"]");
+                        XmlNode xndNode = xnObj.SelectSingleNode("//comment[@id=\"" + xndChild.Attributes["id"].Value + "\"]");
                         bReturn = xndChild["body"].InnerText == xndNode["body"].InnerText &&
-                            xndChild["status"].InnerText == xndNode["status"].InnerText &&
-                            xndChild["createdDate"].InnerXml == xndNode["createdDate"].InnerXml;
+                            xndChild.Attributes["status"].Value == xndNode.Attributes["status"].Value &&
+                            xndChild["createddate"].InnerXml == xndNode["createddate"].InnerXml;
                         if (!bReturn)
                             break;
                     }
@@ -215,7 +215,7 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
             }
             catch
             {
-                sReturn = App.StringTable.GetText(7102);
+                sReturn = AppSupport.StringTable.GetText(7102);
             }
             return sReturn;
         }
@@ -322,12 +322,8 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
                 nc.ID = iNextID;
                 nc.User = Environment.UserName;
                 nc.OnClashCommentEdited += this.ClashComment_OnClashCommentEdited;
+                // List.Add raises OnClashCommentAdded through OnInsertComplete.
                 int iIndex = this.List.Add(nc);
-                
-                if (OnClashCommentAdded != null)
-                {
-                    OnClashCommentAdded(this, new ClashCommentsEventArgs());
-                }
         }
 
         public Comments GetNewComments()

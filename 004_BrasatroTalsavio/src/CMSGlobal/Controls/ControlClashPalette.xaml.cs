@@ -7,7 +7,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
     using System.Windows.Data;
     using System.Windows.Input;
 
-    using App;
+    using AppSupport;
 
     using Brasatro.Talsavio.CMSGlobal.Interface.Autocad;
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Media;
 
-using Brasatro.Talsavio.CMSGlobal.ClashReports;
 
 namespace Brasatro.Talsavio.CMSGlobal.Events
 {

@@ -1,8 +1,7 @@
-using Brasatro.Talsavio.CMSGlobal.Clash.Classes;
-using Brasatro.Talsavio.CMSGlobal.Clash.ReportManagement;
 using Brasatro.Talsavio.CMSGlobal.ClashReports;
-using Brasatro.Talsavio.CMSGlobal.Common;
+#if CONTROLS_IN_BUILD
 using Brasatro.Talsavio.CMSGlobal.Controls.ViewModels;
+#endif
 
 
 
@@ -25,7 +24,9 @@ namespace Brasatro.Talsavio.CMSGlobal.Events
     /// <summary>
     /// The sender is typed as the view model, so handlers need no cast.
     /// </summary>
+#if CONTROLS_IN_BUILD
     public delegate void ClashResultsViewModelEventhandler(ClashResultsViewModel sender, ClashResultsViewModelEventArgs e);
+#endif
     public delegate void ClashPropertyEventhandler(object sender, ClashPropertyEventArgs e);
     public delegate void ClashCommentsEventhandler(Comments sender, ClashCommentsEventArgs e);
     public delegate void ModelCollectionEventHandler(ModelCollection sender, ModelCollectionEventArgs e);

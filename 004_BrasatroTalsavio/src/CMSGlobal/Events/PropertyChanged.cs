@@ -1,16 +1,5 @@
-using System.Windows;
-using Autodesk.AutoCAD.Interop;
 
-using Autodesk.AutoCAD.DatabaseServices;
-using Brasatro.Talsavio.CMSGlobal.ClashReports;
-using Brasatro.Talsavio.CMSGlobal.Common;
-using Brasatro.Talsavio.CMSGlobal.Clash.Classes;
-using Brasatro.Talsavio.CMSGlobal.Clash.ReportManagement;
-using Brasatro.Talsavio.CMSGlobal.Controls.ViewModels;
-using Brasatro.Talsavio.CMSGlobal.Controls.Models;
 
-using global::cmsgContextHelp.Util;
-using global::cmsgClashLibrary.CommandFunctions;
 namespace Brasatro.Talsavio.CMSGlobal.Events
 {
     /// <summary>

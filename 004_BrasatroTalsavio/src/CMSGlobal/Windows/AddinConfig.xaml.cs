@@ -147,6 +147,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Windows
         /// <param name="e"></param>
         private void cmdHelp_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
+            e.CanExecute = true;
         }
 
         private void cmdHelp_Executed(object sender, ExecutedRoutedEventArgs e)

@@ -1,17 +1,13 @@
 using System;
 using System.Windows.Forms;
 using System.Reflection;
-using Xceed.Wpf.Toolkit;
 using System.Windows;
 
 using AutoUpdaterDotNET;
 using Brasatro.Talsavio.Licensing.CMSClashlicensing;
 using Brasatro.Talsavio.Licensing.Licensevalidation;
 using Brasatro.Talsavio.CMSGlobal.Events;
-using Brasatro.Talsavio.CMSGlobal.LicenseValidation;
 
-using global::cmsgContextHelp.Util;
-using Brasatro.Talsavio.CMSGlobal.Clash.Classes;
 namespace Brasatro.Talsavio.CMSGlobal.Clash.UpdateManagement
 {
     /// <summary>
@@ -106,18 +102,18 @@ namespace Brasatro.Talsavio.CMSGlobal.Clash.UpdateManagement
                 // in.
                 InstalledAssembly = _InstalledAssembly;
 
-                // Each call adds another subscription, so a handler added here runs once per
-                // earlier call to this method.
+                // Detached first, so the handler stays subscribed once however often this runs.
+                AutoUpdater.CheckForUpdateEvent -= new AutoUpdater.CheckForUpdateEventHandler(AutoUpdater_CheckForUpdateEvent);
                 AutoUpdater.CheckForUpdateEvent += new AutoUpdater.CheckForUpdateEventHandler(AutoUpdater_CheckForUpdateEvent);
                 // Users licensed for Auto_update read the full feed. Everyone else reads the free
-                // feed.
+                // feed. The feed addresses are settings of this library.
                 if (InitializeLicense.CheckIfFeatureIsValid(ApplicationFeatures.Auto_update, true))
                 {
-                    AutoUpdater.Start("https://www.updates.example/clash-management/updates/ClashManagement_update.xml");
+                    AutoUpdater.Start(Properties.Settings.Default.UpdateFeedUrl);
                 }
                 else
                 {
-                    AutoUpdater.Start("https://www.updates.example/clash-management/updates/ClashManagement_free_update.xml");
+                    AutoUpdater.Start(Properties.Settings.Default.FreeUpdateFeedUrl);
                 }
             }
 

@@ -1,4 +1,4 @@
-using App;
+using AppSupport;
 using Brasatro.Talsavio.CMSGlobal.ClashReports;
 using Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.ViewModels;
 using System;

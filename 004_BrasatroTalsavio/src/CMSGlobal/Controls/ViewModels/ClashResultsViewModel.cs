@@ -78,7 +78,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels {
       get {
         // Until ClashesInModel has been read, this reports All, even if ClashResultsList already
         // holds another filter.
-        if (clashesInModel == null) { return FilterStatus.All; }
+        if (clashesInModel == null) { return FilterStatus.None; }
         return ClashResultsList.FilterStatus;
       }
       set {
@@ -98,7 +98,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels {
           // The cached list only gates the count. The number itself is read live from
           // ClashResultsList for the whole drawing. It is 0 while loading, and 0 when any
           // exception occurs.
-          if (clashesInModel == null || clashesInModel.IsBusy) { count = 0; } else { count = ClashResultsList.ClashesByDrawingStatusCount(ActiveModelFile, FilterStatus.All); }
+          if (clashesInModel == null || clashesInModel.IsBusy) { count = 0; } else { count = ClashResultsList.ClashesByDrawingStatusCount(ActiveModelFile, FilterStatus.None); }
         } catch { count = 0; }
         return count;
       }
@@ -107,7 +107,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels {
         get {
           int count = 0;
           try {
-            if (clashesInModel == null || clashesInModel.IsBusy) { count = 0; } else { count = ClashResultsList.ClashesByDrawingStatusCount(ActiveModelFile, FilterStatus.NEW); }
+            if (clashesInModel == null || clashesInModel.IsBusy) { count = 0; } else { count = ClashResultsList.ClashesByDrawingStatusCount(ActiveModelFile, FilterStatus.New); }
           } catch { count = 0; }
           return count;
         }
@@ -116,7 +116,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels {
         get {
           int count = 0;
           try {
-            if (clashesInModel == null || clashesInModel.IsBusy) { count = 0; } else { count = ClashResultsList.ClashesByDrawingStatusCount(ActiveModelFile, FilterStatus.ACTIVE); }
+            if (clashesInModel == null || clashesInModel.IsBusy) { count = 0; } else { count = ClashResultsList.ClashesByDrawingStatusCount(ActiveModelFile, FilterStatus.Active); }
           } catch { count = 0; }
           return count;
         }
@@ -126,7 +126,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels {
         get {
           int count = 0;
           try {
-            if (clashesInModel == null || clashesInModel.IsBusy) { count = 0; } else { count = ClashResultsList.ClashesByDrawingStatusCount(ActiveModelFile, FilterStatus.REVIEWED); }
+            if (clashesInModel == null || clashesInModel.IsBusy) { count = 0; } else { count = ClashResultsList.ClashesByDrawingStatusCount(ActiveModelFile, FilterStatus.Reviewed); }
           } catch { count = 0; }
           return count;
         }
@@ -136,7 +136,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels {
         get {
           int count = 0;
           try {
-            if (clashesInModel == null || clashesInModel.IsBusy) { count = 0; } else { count = ClashResultsList.ClashesByDrawingStatusCount(ActiveModelFile, FilterStatus.APPROVED); }
+            if (clashesInModel == null || clashesInModel.IsBusy) { count = 0; } else { count = ClashResultsList.ClashesByDrawingStatusCount(ActiveModelFile, FilterStatus.Approved); }
           } catch { count = 0; }
           return count;
         }
@@ -146,7 +146,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels {
         get {
           int count = 0;
           try {
-            if (clashesInModel == null || clashesInModel.IsBusy) { count = 0; } else { count = ClashResultsList.ClashesByDrawingStatusCount(ActiveModelFile, FilterStatus.RESOLVED); }
+            if (clashesInModel == null || clashesInModel.IsBusy) { count = 0; } else { count = ClashResultsList.ClashesByDrawingStatusCount(ActiveModelFile, FilterStatus.Resolved); }
           } catch { count = 0; }
           return count;
         }

@@ -306,9 +306,9 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
             // The assignment inside the condition leaves replace set to the token that was tested
             // last, so after a failed "_D_" test it holds "_C_" even when neither is present.
             if(this.ModelNameFormat.Contains(replace = "_D_"))
-                sdisc = this._configSettings.Discipline(this._sNewModelName,DisciplineReturnType.DescriptionValue );
+                sdisc = this._configSettings.Discipline(this._sNewModelName,DisciplineReturnType.Name );
             else if(this.ModelNameFormat.Contains(replace = "_C_"))
-                sdisc = this._configSettings.Discipline(this._sNewModelName,DisciplineReturnType.AbbriviatedValue );
+                sdisc = this._configSettings.Discipline(this._sNewModelName,DisciplineReturnType.Code );
             
          
         

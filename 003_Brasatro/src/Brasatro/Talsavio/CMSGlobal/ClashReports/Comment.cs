@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using System.Xml.Serialization;
-using Brasatro.Talsavio.CMSA.TLCL.Clash;
 using System.ComponentModel;
 using Brasatro.Talsavio.CMSGlobal.Events;
 

@@ -34,6 +34,18 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
         [ReadOnly(true)]
         [XmlEnum(Name = "resolved")]
         Resolved,
+        [XmlEnum(Name = "disabled")]
+        Disabled,
+        [XmlEnum(Name = "falsepositive")]
+        FalsePositive,
+        [XmlEnum(Name = "unmanaged")]
+        Unmanaged,
+        [XmlEnum(Name = "soft")]
+        Soft,
+        [XmlEnum(Name = "hard")]
+        Hard,
+        [XmlEnum(Name = "editfail")]
+        EditFail,
     }
 
     /// <summary>

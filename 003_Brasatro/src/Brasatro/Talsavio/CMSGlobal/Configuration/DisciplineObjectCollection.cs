@@ -29,8 +29,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Configuration
             try
             {
                 var selection = (from scmd in this.AsEnumerable()
-                                 where scmd.DisciplineCode == sDisciplineCode
-                                 orderby scmd.FieldName
+                                 where scmd.Code == sDisciplineCode
+                                 orderby scmd.Name
                                  select scmd);
                 // The query is deferred, so Count runs it once here and the foreach below runs it
                 // again.

@@ -1,4 +1,4 @@
-namespace Brasatro.Talsavio.ValdeRen.Events
+namespace Brasatro.Talsavio.CMSGlobal.Events
 {
     /// <summary>
     /// Handler for events that carry a DisciplineObjectEventArgs payload.

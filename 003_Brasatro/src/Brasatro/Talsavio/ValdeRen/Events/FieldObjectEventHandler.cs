@@ -1,4 +1,4 @@
-namespace Brasatro.Talsavio.ValdeRen.Events
+namespace Brasatro.Talsavio.CMSGlobal.Events
 {
     /// <summary>
     /// Collection and single-object handlers for FieldObject events, each bound to its own args

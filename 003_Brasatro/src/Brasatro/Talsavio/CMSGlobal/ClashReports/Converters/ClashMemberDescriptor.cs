@@ -2,7 +2,6 @@ using Brasatro.Talsavio.CMSGlobal.ClashReports;
 using System;
 using System.ComponentModel;
 using System.Linq;
-using System.Windows.Controls;
 
 namespace Brasatro.Talsavio.CMSGlobal.ClashReports.Converters
 {

@@ -1,7 +1,6 @@
 using Brasatro.Talsavio.CMSGlobal.ClashReports;
 using System;
 using System.ComponentModel;
-using System.Windows.Controls;
 
 namespace Brasatro.Talsavio.CMSGlobal.ClashReports.Converters
 {

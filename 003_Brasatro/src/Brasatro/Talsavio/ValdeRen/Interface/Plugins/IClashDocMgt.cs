@@ -1,11 +1,8 @@
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Forms;
-using Brasatro.Talsavio.ValdeRen.Interface.Plugins.Events;
-using Brasatro.Talsavio.ValdeRen.Configuration;
+using Brasatro.Talsavio.CMSGlobal.Interface.Plugins.Events;
+using Brasatro.Talsavio.CMSGlobal.Configuration;
 
 
-namespace Brasatro.Talsavio.ValdeRen.Interface.Plugins
+namespace Brasatro.Talsavio.CMSGlobal.Interface.Plugins
 {
     /// <summary>
     /// Explicit values keep stored or compared numbers stable; append new members rather than

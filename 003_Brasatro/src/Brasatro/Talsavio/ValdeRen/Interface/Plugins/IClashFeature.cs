@@ -1,10 +1,7 @@
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Forms;
-using Brasatro.Talsavio.ValdeRen.Interface.Plugins.Events;
-using Brasatro.Talsavio.ValdeRen.Configuration;
+using Brasatro.Talsavio.CMSGlobal.Interface.Plugins.Events;
+using Brasatro.Talsavio.CMSGlobal.Configuration;
 
-namespace Brasatro.Talsavio.ValdeRen.Interface.Plugins
+namespace Brasatro.Talsavio.CMSGlobal.Interface.Plugins
 {
     /// <summary>
     /// Design plug-in interface

@@ -1,4 +1,4 @@
-namespace Brasatro.Talsavio.ValdeRen.Interface.Plugins
+namespace Brasatro.Talsavio.CMSGlobal.Interface.Plugins
 {
     /// <summary>
     /// Categories of actions plugin could execute    

@@ -1,4 +1,4 @@
-namespace Brasatro.Talsavio.ValdeRen.Interface.Plugins.Events
+namespace Brasatro.Talsavio.CMSGlobal.Interface.Plugins.Events
 {
     /// <summary>
     /// Plug-in events share one signature with PluginEventArgs; control events use their own args.

@@ -371,7 +371,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                     // is turned back into 0.
                     SelectedClashTestIndex = -1;
                     SelectedClashResultIndex = -1;
-                    SelectedFilterStatus = FilterStatus.AllFound;
+                    SelectedFilterStatus = FilterStatus.None;
                 }
                 try
                 {

@@ -190,7 +190,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                                     finally { }
                                 }
                                 break;
-                            case PluginLoadType.Startup:
+                            case PluginLoadType.EnableEnvironment:
                                 {
                                     if (!Directory.Exists(sFolder))
                                     {
@@ -214,11 +214,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                                     {
                                         // Only enabled plugins for the AutoCAD host are loaded or
                                         // shown.
-                                        if (plObject.HostApplication == HostApplication.Autocad)
+                                        if (plObject.HostApplication == HostApplication.AutoCAD)
                                         {
                                             if (plObject.IsEnabled)
                                             {
-                                                if (plObject.ClashPluginType == ClashPluginType.ClashFeature)
+                                                if (plObject.ClashPluginType == ClashPluginType.Feature)
                                                 {
                                                     // A plugin is loaded and initialised on first use
                                                     // from a path built from the plugin folder, two
@@ -248,7 +248,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                                                         }
                                                     }
                                                 }
-                                                else if (plObject.ClashPluginType == ClashPluginType.DocManagement)
+                                                else if (plObject.ClashPluginType == ClashPluginType.DocumentManagement)
                                                 {
                                                     if (plObject.ClashDocMgtPlugin == null)
                                                     {
@@ -276,7 +276,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                                     }
                                 }
                                 break;
-                            case PluginLoadType.Closepalette:
+                            case PluginLoadType.DisableEnvironment:
                                 {
                                     // Removing a freshly built delegate works because delegate
                                     // equality compares target and method. Each Startup call adds
@@ -285,11 +285,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
 
                                     foreach (ClashPluginObject plObject in InstalledPlugins)
                                     {
-                                        if (plObject.HostApplication == HostApplication.Autocad)
+                                        if (plObject.HostApplication == HostApplication.AutoCAD)
                                         {
                                             if (plObject.IsEnabled)
                                             {
-                                                if (plObject.ClashPluginType == ClashPluginType.ClashFeature)
+                                                if (plObject.ClashPluginType == ClashPluginType.Feature)
                                                 {
                                                     // Detaches only the ribbon enable and disable
                                                     // handlers added during Startup. The reports and
@@ -300,7 +300,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
 
                                                     plObject.ClashFeaturePlugin.IsRibbonTabVisible = false;
                                                 }
-                                                else if (plObject.ClashPluginType == ClashPluginType.DocManagement)
+                                                else if (plObject.ClashPluginType == ClashPluginType.DocumentManagement)
                                                 {
                                                     plObject.ClashDocMgtPlugin.OnRibbonEnabled -= new PluginEventHandler(OnPluginLoaded);
                                                     plObject.ClashDocMgtPlugin.OnRibbonDisabled -= new PluginEventHandler(OnPluginUnloaded);
@@ -315,17 +315,17 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                             // Selectplugin loads and shows plugins like Startup, but it does not
                             // attach the idle handler or the ribbon handlers, and it skips
                             // everything when no plugin list exists yet.
-                            case PluginLoadType.Selectplugin:
+                            case PluginLoadType.SelectedTestChanged:
                                 {
                                     if (InstalledPlugins != null)
                                     {
                                         foreach (ClashPluginObject plObject in InstalledPlugins)
                                         {
-                                            if (plObject.HostApplication == HostApplication.Autocad)
+                                            if (plObject.HostApplication == HostApplication.AutoCAD)
                                             {
                                                 if (plObject.IsEnabled)
                                                 {
-                                                    if (plObject.ClashPluginType == ClashPluginType.ClashFeature)
+                                                    if (plObject.ClashPluginType == ClashPluginType.Feature)
                                                     {
                                                         if (plObject.ClashFeaturePlugin == null)
                                                         {
@@ -349,7 +349,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                                                             }
                                                         }
                                                     }
-                                                    else if (plObject.ClashPluginType == ClashPluginType.DocManagement)
+                                                    else if (plObject.ClashPluginType == ClashPluginType.DocumentManagement)
                                                     {
                                                         if (plObject.ClashDocMgtPlugin == null)
                                                         {
@@ -395,7 +395,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             {
                 // Check if the feature is licensed for the session
                 if (InitializeLicense.CheckIfFeatureIsValid(ApplicationFeatures.ManagementFeature, true))
-                    LoadcmsPlugins(PluginLoadType.Selectplugin);
+                    LoadcmsPlugins(PluginLoadType.SelectedTestChanged);
             }
             catch { }
             finally { }

@@ -293,7 +293,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
          {
             if (InitializeLicense.CheckIfFeatureIsValid(ApplicationFeatures.RibbonTabControl, true))
             {
-               LoadPluginsByType(PluginLoadType.MainFeature);
+               LoadPluginsByType(PluginLoadType.EnableEnvironment);
             }
 
             try
@@ -364,7 +364,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
          {
             if (InitializeLicense.CheckIfFeatureIsValid(ApplicationFeatures.RibbonTabControl, true))
             {
-               LoadPluginsByType(PluginLoadType.MainFeatureDisabled);
+               LoadPluginsByType(PluginLoadType.DisableEnvironment);
             }
 
             if (Directory.Exists(solteFen_plugin.BundleFolder + "\\Startup Plugins"))
@@ -433,8 +433,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
 
             foreach (ClashPluginObject Plugin in InstalledPlugins)
             {
-               // Only enabled plugins for HostApplication.R2000 are affected.
-               if (Plugin.HostApplication != HostApplication.R2000)
+               // Only enabled plugins for HostApplication.AutoCAD are affected.
+               if (Plugin.HostApplication != HostApplication.AutoCAD)
                {
                   continue;
                }
@@ -444,7 +444,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                   continue;
                }
 
-               if (Plugin.ClashPluginType == ClashPluginType.Reports)
+               if (Plugin.ClashPluginType == ClashPluginType.Feature)
                {
                   // Compared before assigning so the ribbon is touched only when visibility
                   // actually changes.
@@ -453,7 +453,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                      Plugin.ClashFeaturePlugin.IsRibbonTabVisible = Visible;
                   }
                }
-               else if (Plugin.ClashPluginType == ClashPluginType.DocManagement)
+               else if (Plugin.ClashPluginType == ClashPluginType.DocumentManagement)
                {
                   if (Plugin.ClashDocMgtPlugin.IsRibbonTabVisible != Visible)
                   {
