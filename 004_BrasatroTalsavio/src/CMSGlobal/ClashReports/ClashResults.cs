@@ -61,13 +61,14 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
         /// </summary>
         public void Open(string sFileName)
         {
+            var report = new XmlDocument();
+            report.Load(sFileName);
             IsBusy = true;
             cancelOpen = false;
             Clear();
             FileName = sFileName;
             OnOpenStarted?.Invoke(this, new ClashPropertiesEventArgs());
-            document = new XmlDocument();
-            document.Load(sFileName);
+            document = report;
             fileTime = File.GetLastWriteTime(sFileName);
             XmlClashDocument = document;
             string testPath = "//clashtest[@name='" + ClashName + "']";
