@@ -20,6 +20,29 @@ public static class StringResolver
     }
 }
 
+/// <summary>String table read by the AutoCAD plug-in (001) under two names.</summary>
+public static class ResourceStrings
+{
+    public static string GetString(int id)
+    {
+        return EmbeddedResourceLoader.GetString(id);
+    }
+
+    public static string RESX_GetString(int id)
+    {
+        return EmbeddedResourceLoader.GetString(id);
+    }
+}
+
+/// <summary>String table read by the AutoCAD plug-in's R220 clash labels (002).</summary>
+public static class SettingKeys
+{
+    public static string GetString(int id)
+    {
+        return EmbeddedResourceLoader.GetString(id);
+    }
+}
+
 namespace AppSupport
 {
     /// <summary>String table read by the shared library's review model and comments (004).</summary>
