@@ -11,10 +11,8 @@ using AcWin = Autodesk.AutoCAD.Windows;
 using System.Windows.Media.Animation;
 using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI;
 using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes;
-using Brasatro.Talsavio.Autocad.R200.Clashmanagement.Helpers;
 using System.Windows;
 using System.Windows.Documents;
-using Brasatro.Common.Autocad.R15Base;
 using System.IO;
 
 
@@ -197,7 +195,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
         /// </summary>
         public void EnableOverrule(Boolean bIsEnabled , System.Windows.Media.Color _FirstHighlightColor, System.Windows.Media.Color _SecondtHighlightColor )
         {
-            _DedColor = Colors.Color.FromColor(_FirstHighlightColor);
+            _DedColor = Colors.Color.FromRgb(_FirstHighlightColor.R, _FirstHighlightColor.G, _FirstHighlightColor.B);
             HighlightColor01 =_FirstHighlightColor;
             HighlightColor02 =_SecondtHighlightColor;
 
@@ -283,11 +281,15 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
             if (ent is BlockReference)
             {
                 Database db = ent.Database;
-                if (Xrefs.XrefHasObject(ent.Id, _memberIds[0]))
+                if (_memberIds.Count == 0)
+                {
+                    // No members yet: nothing nested to colour, as in WorldDraw.
+                }
+                else if (Xrefs.XrefHasObject(((BlockReference)ent).BlockTableRecord, _memberIds[0]))
                 {
                     bool bColorizeNestedResult = ColorizeNested(ent, Matrix3d.Identity, vd);
                 }
-                else if (Xrefs.XrefHasObject(ent.Id, _memberIds[1]))
+                else if (Xrefs.XrefHasObject(((BlockReference)ent).BlockTableRecord, _memberIds[1]))
                 {
                     bool bColorizeNestedResult = ColorizeNested(ent, Matrix3d.Identity, vd);
                 }
@@ -298,11 +300,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                 {
                     if (_memberIds.IndexOf(ent.Id) == 0)
                     {
-                        _DedColor = Colors.Color.FromColor(HighlightColor01);
+                        _DedColor = Colors.Color.FromRgb(HighlightColor01.R, HighlightColor01.G, HighlightColor01.B);
                     }
                     else
                     {
-                        _DedColor = Colors.Color.FromColor(HighlightColor02);
+                        _DedColor = Colors.Color.FromRgb(HighlightColor02.R, HighlightColor02.G, HighlightColor02.B);
                     }
                     // Both TrueColor and ColorIndex are set, so the highlight shows whichever
                     // colour mode the display uses.
@@ -327,11 +329,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                 Database db = ent.Database;
                 if (_memberIds.Count > 0)
                 {
-                    if (Xrefs.XrefHasObject(ent.Id, _memberIds[0]))
+                    if (Xrefs.XrefHasObject(((BlockReference)ent).BlockTableRecord, _memberIds[0]))
                     {
                         bool bColorizeNestedResult = ColorizeNested(ent, Matrix3d.Identity, wd);
                     }
-                    else if (Xrefs.XrefHasObject(ent.Id, _memberIds[1]))
+                    else if (Xrefs.XrefHasObject(((BlockReference)ent).BlockTableRecord, _memberIds[1]))
                     {
                         bool bColorizeNestedResult = ColorizeNested(ent, Matrix3d.Identity, wd);
                     }
@@ -349,11 +351,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                 {
                     if (_memberIds.IndexOf(ent.Id) == 0)
                     {
-                        _DedColor = Colors.Color.FromColor(HighlightColor01);
+                        _DedColor = Colors.Color.FromRgb(HighlightColor01.R, HighlightColor01.G, HighlightColor01.B);
                     }
                     else
                     {
-                        _DedColor = Colors.Color.FromColor(HighlightColor02);
+                        _DedColor = Colors.Color.FromRgb(HighlightColor02.R, HighlightColor02.G, HighlightColor02.B);
                     }                     
                     wd.SubEntityTraits.FillType = FillType.FillAlways;
                     wd.SubEntityTraits.Color = (Int16) _DedColor.ColorIndex;
@@ -411,11 +413,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                                     TmpEntity01.TransformBy(transform);
                                     if (_memberIds.IndexOf(innerEnt.Id) == 0)
                                     {
-                                         _DedColor = Colors.Color.FromColor(HighlightColor01);
+                                         _DedColor = Colors.Color.FromRgb(HighlightColor01.R, HighlightColor01.G, HighlightColor01.B);
                                     }
                                     else
                                     {
-                                        _DedColor = Colors.Color.FromColor(HighlightColor02);
+                                        _DedColor = Colors.Color.FromRgb(HighlightColor02.R, HighlightColor02.G, HighlightColor02.B);
                                     }
                                     
                                     wd.SubEntityTraits.FillType = FillType.FillAlways;
@@ -477,11 +479,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                                     TmpEntity01.TransformBy(transform);
                                     if (_memberIds.IndexOf(innerEnt.Id) == 0)
                                     {
-                                        _DedColor = Colors.Color.FromColor(HighlightColor01);
+                                        _DedColor = Colors.Color.FromRgb(HighlightColor01.R, HighlightColor01.G, HighlightColor01.B);
                                     }
                                     else
                                     {
-                                        _DedColor = Colors.Color.FromColor(HighlightColor02);
+                                        _DedColor = Colors.Color.FromRgb(HighlightColor02.R, HighlightColor02.G, HighlightColor02.B);
                                     }
 
                                     vd.SubEntityTraits.FillType = FillType.FillAlways;

@@ -15,7 +15,6 @@ using Color = Autodesk.AutoCAD.Colors.Color;
 using Entity = Autodesk.AutoCAD.DatabaseServices.Entity;
 using Exception = Autodesk.AutoCAD.Runtime.Exception;
 
-using Brasatro.camCAPL;
 using Brasatro.Talsavio.CMSGlobal.ClashReports;
 
 namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface

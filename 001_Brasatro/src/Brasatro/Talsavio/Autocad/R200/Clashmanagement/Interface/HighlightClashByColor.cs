@@ -131,7 +131,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                 if (bExists)
                 {
 
-                    bExists = Is3dPointInObjectExtends(_Point, functionReturnValue01);
+                    bExists = Entities.EntExists(_Point, functionReturnValue01);
                 }
 
                 // Return the value of the function

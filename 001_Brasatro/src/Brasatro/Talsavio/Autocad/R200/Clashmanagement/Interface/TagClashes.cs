@@ -422,7 +422,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 
                     // Only the latest marker is captured. ClearMarkers disposes it first and
                     // returns early when none is captured.
-                    Autodesk.AutoCAD.EditorInput.Transient.CapturedDrawable = CurrentMarker;
+                    Autodesk.AutoCAD.GraphicsInterface.Transient.CapturedDrawable = CurrentMarker;
                     // DirectTopmost draws the marker over the drawing's own geometry.
                     Autodesk.AutoCAD.GraphicsInterface.TransientManager.CurrentTransientManager.AddTransient(CurrentMarker, Autodesk.AutoCAD.GraphicsInterface.TransientDrawingMode.DirectTopmost, 128, new Autodesk.AutoCAD.Geometry.IntegerCollection());
                 }
@@ -459,10 +459,10 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                     }
                     // When no drawable is captured, the method returns here, so nothing is erased
                     // and MarkerList is left unchanged.
-                    if (Autodesk.AutoCAD.EditorInput.Transient.CapturedDrawable != null)
+                    if (Autodesk.AutoCAD.GraphicsInterface.Transient.CapturedDrawable != null)
                     {
                         // Dispose of the unmanaged/managed object
-                        Autodesk.AutoCAD.EditorInput.Transient.CapturedDrawable.Dispose();
+                        Autodesk.AutoCAD.GraphicsInterface.Transient.CapturedDrawable.Dispose();
                     }
                     else
                     {
@@ -721,7 +721,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                 // Get the current document height (we need to adjust for zoom later)...
                 dDis = Convert.ToDouble(Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("viewsize"));
                 Point3d basePoint = (Point3d)Application.GetSystemVariable("viewctr");
-                Point3d targetPoint = (Point3d)Application.GetSystemVariable("targetpoint");
+                Point3d targetPoint = (Point3d)Application.GetSystemVariable("TARGET");
 
                 WorldToEyeMatrix = dHapi.Context.DrawContext.Viewport.WorldToEyeTransform;
                 // Markers are rebuilt only when the view size, centre or target changes.
@@ -741,7 +741,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 
                 try
                 {
-                    short iSize = (short)Application.GetSystemVariable("viewsize");
+                    double iSize = Convert.ToDouble(Application.GetSystemVariable("viewsize"));
 
                     // what we need is the scale from the viewport (view);
                     dPt2d = dHapi.Context.DrawContext.Viewport.GetNumPixelsInUnitSquare(dHapi.Context.ComputedPoint);
@@ -769,7 +769,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                     psrAll = ActiveDocument.Editor.SelectCrossingWindow(dHapi.Context.ComputedPoint - dVector, dHapi.Context.ComputedPoint + dVector);
 
                     All = null;
-                    Xrefs = null;
+                    Xrefs = new ObjectId[0];
                     xrefedFiles = new System.Collections.Specialized.StringCollection();
                     psr = ActiveDocument.Editor.SelectCrossingWindow(dHapi.Context.ComputedPoint - dVector, dHapi.Context.ComputedPoint + dVector, new SelectionFilter(filAll));
                     if (psr.Status == PromptStatus.OK)
@@ -1069,6 +1069,15 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
             {
                 throw;
             }
+        }
+
+        /// <summary>
+        /// Zooms to the clash point, south-east isometric, as the palette's zoom-to-clash does.
+        /// </summary>
+        internal void ZoomToClashResult(ClashResult cClashResult)
+        {
+            var p = cClashResult.Location.ClashPointLocation;
+            View.ZoomToLocation(cClashResult.Member01.EntityHandle, new Point3d(p.X, p.Y, p.Z), ViewDirection.SeIso);
         }
 
         /// <summary>

@@ -263,7 +263,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
         public void EnableOverrule(bool bIsEnabled, Color _FirstHighlightColor, Color _SecondtHighlightColor)
         {
             // Seeded with the first colour. Each draw call picks the colour again by member index.
-            currentColor = Autodesk.AutoCAD.Colors.Color.FromColor(_FirstHighlightColor);
+            currentColor = Autodesk.AutoCAD.Colors.Color.FromRgb(_FirstHighlightColor.R, _FirstHighlightColor.G, _FirstHighlightColor.B);
             HighlightColor01 = _FirstHighlightColor;
             HighlightColor02 = _SecondtHighlightColor;
 
@@ -330,8 +330,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
         }
 
         /// <summary>
-        /// Expects at least two entries in _memberIds whenever a block reference is drawn, because
-        /// indexes 0 and 1 are read without a count check.
+        /// Per-viewport pass, with the same member checks as WorldDraw.
         /// </summary>
         public override void ViewportDraw(Drawable drawable, ViewportDraw vd)
         {
@@ -343,11 +342,15 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
             {
                 // Each member is checked in turn. If the reference holds one, ColorizeNested draws
                 // the block's contents one by one with member colouring.
-                if (Xrefs.XrefHasObject(_entity.Id, _memberIds[0]))
+                if (_memberIds.Count == 0)
+                {
+                    vd.SubEntityTraits.Transparency = new Transparency(transparencyLevel);
+                }
+                else if (Xrefs.XrefHasObject(((BlockReference)_entity).BlockTableRecord, _memberIds[0]))
                 {
                     ColorizeNested(_entity, Matrix3d.Identity, vd);
                 }
-                else if (Xrefs.XrefHasObject(_entity.Id, _memberIds[1]))
+                else if (Xrefs.XrefHasObject(((BlockReference)_entity).BlockTableRecord, _memberIds[1]))
                 {
                     ColorizeNested(_entity, Matrix3d.Identity, vd);
                 }
@@ -363,11 +366,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                 // other index the second.
                 if (_memberIds.IndexOf(_entity.Id) == 0)
                 {
-                    currentColor = Autodesk.AutoCAD.Colors.Color.FromColor(HighlightColor01);
+                    currentColor = Autodesk.AutoCAD.Colors.Color.FromRgb(HighlightColor01.R, HighlightColor01.G, HighlightColor01.B);
                 }
                 else
                 {
-                    currentColor = Autodesk.AutoCAD.Colors.Color.FromColor(HighlightColor02);
+                    currentColor = Autodesk.AutoCAD.Colors.Color.FromRgb(HighlightColor02.R, HighlightColor02.G, HighlightColor02.B);
                 }
 
                 vd.SubEntityTraits.FillType = FillType.FillAlways;
@@ -400,11 +403,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                 {
                     wd.SubEntityTraits.Transparency = new Transparency(transparencyLevel);
                 }
-                else if (Xrefs.XrefHasObject(_entity.Id, _memberIds[0]))
+                else if (Xrefs.XrefHasObject(((BlockReference)_entity).BlockTableRecord, _memberIds[0]))
                 {
                     ColorizeNested(_entity, Matrix3d.Identity, wd);
                 }
-                else if (Xrefs.XrefHasObject(_entity.Id, _memberIds[1]))
+                else if (Xrefs.XrefHasObject(((BlockReference)_entity).BlockTableRecord, _memberIds[1]))
                 {
                     ColorizeNested(_entity, Matrix3d.Identity, wd);
                 }
@@ -422,11 +425,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
             {
                 if (_memberIds.IndexOf(_entity.Id) == 0)
                 {
-                    currentColor = Autodesk.AutoCAD.Colors.Color.FromColor(HighlightColor01);
+                    currentColor = Autodesk.AutoCAD.Colors.Color.FromRgb(HighlightColor01.R, HighlightColor01.G, HighlightColor01.B);
                 }
                 else
                 {
-                    currentColor = Autodesk.AutoCAD.Colors.Color.FromColor(HighlightColor02);
+                    currentColor = Autodesk.AutoCAD.Colors.Color.FromRgb(HighlightColor02.R, HighlightColor02.G, HighlightColor02.B);
                 }
 
                 wd.SubEntityTraits.FillType = FillType.FillAlways;
@@ -503,11 +506,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 
                                         if (_memberIds.IndexOf(_entity.Id) == 0)
                                         {
-                                            currentColor = Autodesk.AutoCAD.Colors.Color.FromColor(HighlightColor01);
+                                            currentColor = Autodesk.AutoCAD.Colors.Color.FromRgb(HighlightColor01.R, HighlightColor01.G, HighlightColor01.B);
                                         }
                                         else
                                         {
-                                            currentColor = Autodesk.AutoCAD.Colors.Color.FromColor(HighlightColor02);
+                                            currentColor = Autodesk.AutoCAD.Colors.Color.FromRgb(HighlightColor02.R, HighlightColor02.G, HighlightColor02.B);
                                         }
 
                                         wd.SubEntityTraits.FillType = FillType.FillAlways;
@@ -590,11 +593,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 
                                         if (_memberIds.IndexOf(_entity.Id) == 0)
                                         {
-                                            currentColor = Autodesk.AutoCAD.Colors.Color.FromColor(HighlightColor01);
+                                            currentColor = Autodesk.AutoCAD.Colors.Color.FromRgb(HighlightColor01.R, HighlightColor01.G, HighlightColor01.B);
                                         }
                                         else
                                         {
-                                            currentColor = Autodesk.AutoCAD.Colors.Color.FromColor(HighlightColor02);
+                                            currentColor = Autodesk.AutoCAD.Colors.Color.FromRgb(HighlightColor02.R, HighlightColor02.G, HighlightColor02.B);
                                         }
 
                                         vd.SubEntityTraits.FillType = FillType.FillAlways;

@@ -8,7 +8,6 @@ using Autodesk.AutoCAD.GraphicsInterface;
 using a = Autodesk.AutoCAD.ApplicationServices.Application;
 
 
-using callback = Autodesk.AutoCAD.Runtime.Callback;
 
 namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 {
@@ -139,19 +138,6 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 							}
 						}
 
-						// set Active viewport
-						if (!vpTable.Has("*Active"))
-						{
-							ViewportTableRecord vpr = new ViewportTableRecord();
-							ObjectId oVPAdd = vpTable.Add(vpr);
-							vpr.Name = "*Active";
-							vpr.LowerLeftCorner = new Point2d(0.0, 0.0);
-							vpr.UpperRightCorner = new Point2d(1.0, 1.0);
-							DBDictionary dict = (DBDictionary)trans.GetObject(
-								db.VisualStyleDictionaryId, OpenMode.ForRead);
-							vpr.VisualStyleId = dict.GetAt("Realistic");
-							Document.Editor.CurrentUserCoordinateSystem = Matrix3d.Identity;
-						}
 						// Parking "*Active" here is what lets the restore path find the user's
 						// configuration again.
 						foreach (ObjectId oVPTRecord3 in vpTable)
@@ -162,6 +148,20 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 							{
 								recVPTRecord3.Name = "ActiveX00000";
 							}
+						}
+						// set Active viewport
+						if (!vpTable.Has("*Active"))
+						{
+							ViewportTableRecord vpr = new ViewportTableRecord();
+							ObjectId oVPAdd = vpTable.Add(vpr);
+							trans.AddNewlyCreatedDBObject(vpr, true);
+							vpr.Name = "*Active";
+							vpr.LowerLeftCorner = new Point2d(0.0, 0.0);
+							vpr.UpperRightCorner = new Point2d(1.0, 1.0);
+							DBDictionary dict = (DBDictionary)trans.GetObject(
+								db.VisualStyleDictionaryId, OpenMode.ForRead);
+							vpr.VisualStyleId = dict.GetAt("Realistic");
+							Document.Editor.CurrentUserCoordinateSystem = Matrix3d.Identity;
 						}
 
 						Document.Editor.UpdateTiledViewportsFromDatabase();

@@ -11,7 +11,6 @@ using Autodesk.AutoCAD.GraphicsInterface;
 using ClashEditor;
 using a = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
-using callback = Autodesk.AutoCAD.Runtime.Callback;
 
 namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 {
@@ -165,10 +164,10 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 				 a.SetSystemVariable("FILEDIA", 0);
 			if (!bFirstView)
 				Document.SendStringToExecute
-					("_.ZOOM C " + pt3ZoomCtr.X + "," + pt3ZoomCtr.Y + "," + pt3ZoomCtr.Z + "," + " 1 ",
+					("_.ZOOM C " + pt3ZoomCtr.X + "," + pt3ZoomCtr.Y + "," + pt3ZoomCtr.Z + " 1 ",
 						false, false, false);
 			else  Document.SendStringToExecute
-					("_.ZOOM C " + pt3ZoomCtr.X + "," + pt3ZoomCtr.Y + "," + pt3ZoomCtr.Z + "," + " 1 0",
+					("_.ZOOM C " + pt3ZoomCtr.X + "," + pt3ZoomCtr.Y + "," + pt3ZoomCtr.Z + " 1 0",
 						false, false, false);
 			try
 			{
@@ -191,7 +190,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 			try
 			{
 				Document.SendStringToExecute
-						("_.ZOOM C " + pt3ZoomCtr.X + "," + pt3ZoomCtr.Y + "," + pt3ZoomCtr.Z + "," + " 1.5 ", 
+						("_.ZOOM C " + pt3ZoomCtr.X + "," + pt3ZoomCtr.Y + "," + pt3ZoomCtr.Z + " 1.5 ", 
 							false, false, false);				
 			}
 			catch (System.Exception ex)

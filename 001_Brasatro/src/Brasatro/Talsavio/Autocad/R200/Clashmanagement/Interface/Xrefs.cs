@@ -10,7 +10,6 @@ using Autodesk.AutoCAD.Geometry;
 using System.IO;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 
-using Brasatro.Talsavio.Autocad.R200.Clashmanagement.Brasatro;
 using Xrefs = Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface.Xrefs;
 
 using System.ComponentModel;
@@ -394,10 +393,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                             bwXrefGetter.RunWorkerAsync(fi.Directory.Parent.FullName + "\\Server" + "|" + _XrefName);
 
                             // Spins on this thread until DoWork has stored a folder in
-                            // _PWXrefFolder that holds the file. _PWXrefFolder changes only in
+                            // _PWXrefFolder that holds the file, or the worker has ended without
+                            // one. _PWXrefFolder changes only in
                             // DoWork, and only after File.Exists succeeds there, so the overlay
                             // below targets a file that was present when the loop exited.
-                            while (File.Exists(_PWXrefFolder + @"\" + _XrefName) == false)
+                            while (File.Exists(_PWXrefFolder + @"\" + _XrefName) == false && bwXrefGetter.IsBusy)
                             {
                                 bXrezfTemp = true;
                             }
@@ -407,7 +407,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                                 // Overlaid, not attached, so the reference does not nest into
                                 // drawings that reference this one. The id is recorded as
                                 // temporary so DetachTemporaryXrefs can remove it.
-                                tempXref = db.OverlayXref(_PWXrefFolder + @"\" + _XrefName, _XrefName);
+                                tempXref = db.OverlayXref(_PWXrefFolder + @"\" + _XrefName, Path.GetFileNameWithoutExtension(_XrefName));
 
                                 if (ClashPluginHelper.AttachedXrefs[Xrefs.Document.Name] == null)
                                 {
@@ -441,7 +441,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                         }
                         else
                         {
-                            xIdTemp = db.OverlayXref(_XrefPath + @"\" + _XrefName, _XrefName);
+                            // Named as CheckXrefExists looks xrefs up: the file name without its extension.
+                            xIdTemp = db.OverlayXref(_XrefPath + @"\" + _XrefName, Path.GetFileNameWithoutExtension(_XrefName));
 
                             if (ClashPluginHelper.AttachedXrefs[Xrefs.Document.Name] == null)
                             {
@@ -543,9 +544,9 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                             bwXrefGetter.RunWorkerCompleted += bwXrefGetter_RunWorkerCompleted;
                             bwXrefGetter.RunWorkerAsync(fi.Directory.Parent.FullName + "\\Server" + "|" + sXrefFile);
 
-                            // Same wait as in the full-path overload: it continues only once
-                            // DoWork has published a folder that holds the file.
-                            while (File.Exists(_PWXrefFolder + @"\" + sXrefFile) == false)
+                            // Same wait as in the full-path overload: it continues once DoWork has
+                            // published a folder that holds the file, or the worker has ended.
+                            while (File.Exists(_PWXrefFolder + @"\" + sXrefFile) == false && bwXrefGetter.IsBusy)
                             {
                                 bXrezfTemp = true;
                             }
