@@ -4,7 +4,7 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
 using Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface;
-using Brasatro.Talsavio.TALDARENGlobal.ClashReports;
+using Brasatro.Talsavio.CMSGlobal.ClashReports;
 
 namespace ClashEditor
 {

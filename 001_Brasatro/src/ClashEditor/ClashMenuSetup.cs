@@ -402,7 +402,7 @@ namespace ClashEditor
                             MacroType.Any,
                             menuIconFolder + "SOLROLIA_TLCL_16_SHOW.bmp",
                             menuIconFolder + "SOLROLIA_TLCL_16_SHOW.bmp",
-                        "CmsaShowEditor_v2015 ");
+                        "CMSA_TLCL_SHOW ");
                     }
                     catch (Autodesk.AutoCAD.Customization.DuplicateContainerException exc1) { }
                     // Each macro is created in its own try block so that a
@@ -419,7 +419,7 @@ namespace ClashEditor
                             MacroType.Any,
                             menuIconFolder + "SOLROLIA_TLCL_16_RESETVIEW.bmp",
                             menuIconFolder + "SOLROLIA_TLCL_16_RESETVIEW.bmp",
-                            "CmsaRestoreModelView_v2015 ");
+                            "CMSA_TLCL_RESTOREVIEW ");
                     }
                     catch (Autodesk.AutoCAD.Customization.DuplicateContainerException exc1) { }
 
@@ -433,7 +433,7 @@ namespace ClashEditor
                             MacroType.Any,
                             menuIconFolder + "SOLROLIA_TLCL_16_ISOLATECLASH.bmp",
                             menuIconFolder + "SOLROLIA_TLCL_32_ISOLATECLASH.bmp",
-                            "CmsaIsolateClash_v2015 ");
+                            "CMSA_TLCL_ISOLATION  ");
                     }
                     catch (Autodesk.AutoCAD.Customization.DuplicateContainerException exc1) { }
 
@@ -447,7 +447,7 @@ namespace ClashEditor
                             MacroType.Any,
                             menuIconFolder + "SOLROLIA_TLCL_16_SINGLEVIEWPORT.bmp",
                             menuIconFolder + "SOLROLIA_TLCL_32_SINGLEVIEWPORT.bmp",
-                            "CmsaSingleViewportMorpho_v2015 ");
+                            "CMSA_TLCL_SINGLEVIEWPORT ");
                     }
                     catch (Autodesk.AutoCAD.Customization.DuplicateContainerException exc1) { }
 
@@ -461,7 +461,7 @@ namespace ClashEditor
                             MacroType.Any,
                             menuIconFolder + "SOLROLIA_TLCL_16_PURGE.bmp",
                             menuIconFolder + "SOLROLIA_TLCL_32_PURGE.bmp",
-                            "CmsaPurgeLastClash_v2015 ");
+                            "CMSA_TLCL_PURGE ");
                     }
                     catch (Autodesk.AutoCAD.Customization.DuplicateContainerException exc1) { }
                     try
@@ -474,7 +474,7 @@ namespace ClashEditor
                             MacroType.Any,
                             menuIconFolder + "SOLROLIA_TLCL_16_LOADCONFIG.bmp",
                             menuIconFolder + "SOLROLIA_TLCL_32_LOADCONFIG.bmp",
-                            "CmsaLoadTimelineConfig_v2015 ");
+                            "CMSA_TLCL_LOADCONFIG ");
                     }
                     catch (Autodesk.AutoCAD.Customization.DuplicateContainerException exc1) { }
 
@@ -491,7 +491,7 @@ namespace ClashEditor
                                 MacroType.Any,
                                 menuIconFolder + "SOLROLIA_TL_16_ADDIN_CONFIG.bmp",
                                 menuIconFolder + "SOLROLIA_TL_32_ADDIN_CONFIG.bmp",
-                                "CmsaAddinConfig ");
+                                "CMSA_TLCL_SETTINGS ");
                         }
                         catch (Autodesk.AutoCAD.Customization.DuplicateContainerException exc1) { }
                     }
@@ -512,7 +512,7 @@ namespace ClashEditor
                             MacroType.Any,
                             menuIconFolder + "SOLROLIA_TLCL_16_NEWCONFIG.bmp",
                             menuIconFolder + "SOLROLIA_TLCL_32_NEWCONFIG.bmp",
-                            "CmsaNewTimelineConfig_v2015 ");
+                            "CMSA_TLCL_NEWCONFIG ");
                     }
                     catch (Autodesk.AutoCAD.Customization.DuplicateContainerException exc1) { }
                     try
@@ -525,7 +525,7 @@ namespace ClashEditor
                             MacroType.Any,
                             menuIconFolder + "SOLROLIA_TLCL_16_EXPORTCONFIG.bmp",
                             menuIconFolder + "SOLROLIA_TLCL_32_EXPORTCONFIG.bmp",
-                            "CmsaExportTimelineConfig_v2015 ");
+                            "CMSA_TLCL_EXPORTCONFIG ");
                     }
                     catch (Autodesk.AutoCAD.Customization.DuplicateContainerException exc1) { }
                     try
@@ -538,7 +538,7 @@ namespace ClashEditor
                             MacroType.Any,
                             menuIconFolder + "SOLROLIA_TLCL_16_GLYPH.bmp",
                             menuIconFolder + "SOLROLIA_TLCL_16_GLYPH.bmp",
-                            "CmsaShowSymbols_v2015 ");
+                            "CMSA_TLCL_SHOWGLYPHS ");
                     }
                     catch (Autodesk.AutoCAD.Customization.DuplicateContainerException exc1) { }
 
@@ -552,7 +552,7 @@ namespace ClashEditor
                             MacroType.Any,
                             menuIconFolder + "SOLROLIA_TLCL_16_HELP.bmp",
                             menuIconFolder + "SOLROLIA_TLCL_32_HELP.bmp",
-                            "CmsaTimelineHelp_v2015 ");
+                            "CMSA_TLCL_HELP ");
                     }
                     catch (Autodesk.AutoCAD.Customization.DuplicateContainerException exc1) { }
 
@@ -566,7 +566,7 @@ namespace ClashEditor
                             MacroType.Any,
                             menuIconFolder + "SOLROLIA_16_ABOUT.bmp",
                             menuIconFolder + "SOLROLIA_32_ABOUT.bmp",
-                            "CmsaTimelineHelp_v2015 ");
+                            "CMSA_TLCL_ABOUT ");
                     }
                     catch (Autodesk.AutoCAD.Customization.DuplicateContainerException exc1) { }
 
@@ -580,7 +580,7 @@ namespace ClashEditor
                             MacroType.Any,
                             menuIconFolder + "SOLROLIA_16_REG.bmp",
                             menuIconFolder + "SOLROLIA_32_REG.bmp",
-                            "CmsaManageRegistration_v2015 ");
+                            "CMSA_TLCL_REG ");
                     }
                     catch (Autodesk.AutoCAD.Customization.DuplicateContainerException exc1) { }
 
@@ -594,7 +594,7 @@ namespace ClashEditor
                             MacroType.Any,
                             menuIconFolder + "SOLROLIA_TLCL_16_CKUPD.bmp",
                             menuIconFolder + "SOLROLIA_TLCL_32_CKUPD.bmp",
-                            "CmsaCheckUpdates ");
+                            "CMSA_TLCL_CHECKUPDATE ");
                     }
                     catch (Autodesk.AutoCAD.Customization.DuplicateContainerException exc1) { }
 
@@ -608,7 +608,7 @@ namespace ClashEditor
                             MacroType.Any,
                             menuIconFolder + "SOLROLIA_TLCL_16_CKUPD.bmp",
                             menuIconFolder + "SOLROLIA_TLCL_32_CKUPD.bmp",
-                            "CmsaCheckUpdates ");
+                            "CMSA_TLCL_CHECKUPDATE ");
                     }
                     catch (Autodesk.AutoCAD.Customization.DuplicateContainerException exc1) { }
                 }

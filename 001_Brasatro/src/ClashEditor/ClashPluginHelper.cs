@@ -615,19 +615,19 @@ namespace ClashEditor
                 Doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
                 Db = Doc.Database;
                 Ed = Doc.Editor;
-                MyCommands.ClashCommandHandler.Overrule2.MemberIDs.Clear();
-                MyCommands.ClashCommandHandler.Overrule2.Member01ParentIDs.Clear();
-                MyCommands.ClashCommandHandler.Overrule2.Member02ParentIDs.Clear();
+                MyCommands.ClashTagger.DimmingOverrule.MemberIDs.Clear();
+                MyCommands.ClashTagger.DimmingOverrule.Member01ParentIDs.Clear();
+                MyCommands.ClashTagger.DimmingOverrule.Member02ParentIDs.Clear();
                 // The overrule keeps the caller's list itself, so later changes to MemberIds by
                 // the caller show up in the overrule too.
-                MyCommands.ClashCommandHandler.Overrule2.MemberIDs = MemberIds;
+                MyCommands.ClashTagger.DimmingOverrule.MemberIDs = MemberIds;
                 if (Member01ParentIds.Count > 0)
                 {
                     Member01ParentIds.Reverse();
                     foreach (var objectId in Member01ParentIds)
                     {
                         ObjectId valueInstance = objectId;
-                        MyCommands.ClashCommandHandler.Overrule2.Member01ParentIDs.Add(valueInstance);
+                        MyCommands.ClashTagger.DimmingOverrule.Member01ParentIDs.Add(valueInstance);
                     }
                 }
 
@@ -637,12 +637,12 @@ namespace ClashEditor
                     foreach (var objectId in Member02ParentIds)
                     {
                         ObjectId valueInstance = objectId;
-                        MyCommands.ClashCommandHandler.Overrule2._Member02ParentIds.Add(valueInstance);
+                        MyCommands.ClashTagger.DimmingOverrule._Member02ParentIds.Add(valueInstance);
                     }
                 }
 
-                MyCommands.ClashCommandHandler.Overrule2.Member01ParentIDs = Member01ParentIds;
-                MyCommands.ClashCommandHandler.Overrule2.Member02ParentIDs = Member02ParentIds;
+                MyCommands.ClashTagger.DimmingOverrule.Member01ParentIDs = Member01ParentIds;
+                MyCommands.ClashTagger.DimmingOverrule.Member02ParentIDs = Member02ParentIds;
             }
             catch (Exception ex)
             {
@@ -851,6 +851,8 @@ namespace ClashEditor
                     {
                         P = e.Point;
                         targetLocation = new Point3d((double)P.X, (double)P.Y, (double)P.Z);
+                        // The selection's centre, which View.ZoomToLocation() zooms to.
+                        NamedObjectStorage.SetRecord("vSelCentroid", string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2}", targetLocation.X, targetLocation.Y, targetLocation.Z), 1);
                         try
                         {
                             // The view of the clash being left is stored before moving, so
@@ -1196,7 +1198,7 @@ namespace ClashEditor
         {
             try
             {
-                MyCommands.ClashCommandHandler.Overrule2.Highlight(ClashManagementPaletteSet.isCrossDocumentEnabled);
+                MyCommands.ClashTagger.DimmingOverrule.Highlight(ClashManagementPaletteSet.isCrossDocumentEnabled);
             }
             catch (Exception ex)
             {
@@ -1205,7 +1207,7 @@ namespace ClashEditor
             }
         }
 
-        private static void HomeController_ViewpointWidthChanged(object sender, ClashViewerEventArgs e)
+        internal static void HomeController_ViewpointWidthChanged(object sender, ClashViewerEventArgs e)
         {
             try
             {
@@ -1223,7 +1225,7 @@ namespace ClashEditor
             }
         }
 
-        private static void HomeController_ViewpointHeightChanged(object sender, ClashViewerEventArgs e)
+        internal static void HomeController_ViewpointHeightChanged(object sender, ClashViewerEventArgs e)
         {
             try
             {

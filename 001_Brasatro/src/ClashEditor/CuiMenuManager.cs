@@ -364,6 +364,12 @@ namespace ClashEditor
 						ClashViewWSToolbar = new WorkspaceToolbar(CurWorkSpace, ClashEditorToolbars.taldarenClashEditorToolbar);
 						CurWorkSpace.WorkspaceToolbars.Add(ClashViewWSToolbar);
 					}
+					ClashConfigWSToolbar = CurWorkSpace.WorkspaceToolbars.FindWorkspaceToolbar(ClashEditorToolbars.taldarenClashEditorAddinToolbar.ElementID, clashSection.MenuGroup.Name);
+					if (ClashConfigWSToolbar == null)
+					{
+						ClashConfigWSToolbar = new WorkspaceToolbar(CurWorkSpace, ClashEditorToolbars.taldarenClashEditorAddinToolbar);
+						CurWorkSpace.WorkspaceToolbars.Add(ClashConfigWSToolbar);
+					}
 					bool unloaded = Application.UnloadPartialMenu(clashSection.CUIFileName);
 					ActiveDocument.Editor.WriteMessage(ResourceStrings.GetString(5612)
 					+ Environment.NewLine);

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using cmsgContextHelp;
 using Microsoft.Win32;
 using System.Diagnostics;
 using System.Windows.Input;
