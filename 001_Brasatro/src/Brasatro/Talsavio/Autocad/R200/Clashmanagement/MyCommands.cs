@@ -7,13 +7,11 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
 using Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface;
-using Brasatro.Talsavio.CMSGlobal.Clash.Utilities.DIalogs;
-using Brasatro.Talsavio.CMSGlobal.Clash.UpdateManagement.AddinUpdate;
+using static Brasatro.Talsavio.CMSGlobal.Clash.UpdateManagement.AddinUpdate;
 using Brasatro.Talsavio.CMSGlobal.DirectoryUtilities;
 using Brasatro.Talsavio.CMSGlobal.Events;
 using Brasatro.Talsavio.CMSGlobal.Help;
 using Brasatro.Talsavio.CMSGlobal.Interface;
-using Brasatro.Talsavio.CMSGlobal.Clash.UpdateManagement.VersionCheck;
 using System.Runtime.ExceptionServices;
 using Brasatro.Talsavio.CMSGlobal.Clash.Utilities.Messages;
 using Brasatro.Talsavio.CMSGlobal.Interface.Plugins;
@@ -22,6 +20,7 @@ using Autodesk.AutoCAD.Windows;
 using System;
 using ClashEditor;
 using C = Brasatro.Talsavio.Autocad.R200.Clashmanagement.Properties.Settings;
+using UiResources = Brasatro.Talsavio.CMSGlobal.Properties.Resources;
 
 namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement
 {
@@ -134,6 +133,25 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement
             // A missing USERR1 record counts as glyphs shown, so the first run on a drawing turns
             // them off. The stored flag is inverted before it is passed on.
             solteFen_plugin.ClashPalette.ApplyIsolationSetting(!GlyphsOn, false);
+        }
+
+        // The menu's single-viewport, new-configuration and export-configuration items.
+        [CommandMethod("CMSA_TOOLS", "CMSA_TLCL_SINGLEVIEWPORT", "CMSA_TLCL_SINGLEVIEWPORT", CommandFlags.Modal, null, "cmsACClashManagement.chm", "Menus")]
+        public void command_SingleViewport()
+        {
+            ClashPluginHelper.SetViewportMode(!Convert.ToBoolean(NamedObjectStorage.GetRecord("SingleViewport") ?? 0), false);
+        }
+
+        [CommandMethod("CMSA_TOOLS", "CMSA_TLCL_NEWCONFIG", "CMSA_TLCL_NEWCONFIG", CommandFlags.Modal, null, "cmsACClashManagement.chm", "Menus")]
+        public void command_NewConfiguration()
+        {
+            new CMSGlobal.Controls.ViewModels.ConfigurationDefaultViewModel().OpenSaveConfiguration(false);
+        }
+
+        [CommandMethod("CMSA_TOOLS", "CMSA_TLCL_EXPORTCONFIG", "CMSA_TLCL_EXPORTCONFIG", CommandFlags.Modal, null, "cmsACClashManagement.chm", "Menus")]
+        public void command_ExportConfiguration()
+        {
+            ClashPluginHelper.ExportConfigurationFile();
         }
 
         [CommandMethod("CMSA_TOOLS", "CMSA_TLCL_CHECKUPDATE", "CMSA_TLCL_CHECKUPDATE", CommandFlags.Modal, null, "cmsACClashManagement.chm", "CHECK_FOR_UPDATE")]
@@ -320,10 +338,10 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement
                             Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes.ClashManagementPaletteSet._ShowAddinConfigWindow();
                         }
                         else
-                            solteFen_plugin.ShowLicenseBalloon(Strings.ClashSettings, Strings.MsgNoPluginAvailable, new Uri(string.Empty));
+                            solteFen_plugin.ShowLicenseBalloon(Strings.ClashSettings, Strings.MsgNoPluginAvailable, null);
                     }
                     else
-                        solteFen_plugin.ShowLicenseBalloon(Strings.ClashSettings, Strings.MsgNoPluginAvailable, new Uri(string.Empty));
+                        solteFen_plugin.ShowLicenseBalloon(Strings.ClashSettings, Strings.MsgNoPluginAvailable, null);
                 }
                 else
                     solteFen_plugin.ShowLicenseBalloon(Strings.ClashSettings, Strings.MsgNoFeaturePluginSettings, new Uri("https://www.zensatix.com/blog/the-several-zensatix-clash-management-licensing-models-for-cad-projects-and-building-information-modeling-bim-projects/"));

@@ -11,12 +11,11 @@ using Autodesk.AutoCAD.AcInfoCenterConn;
 using Autodesk.Internal.InfoCenter;
 using Brasatro.Talsavio.Licensing.CMSClashlicensing;
 using Brasatro.Talsavio.Licensing.Licensevalidation;
-using Brasatro.Talsavio.CMSGlobal.Clash.UpdateManagement.AddinUpdate;
+using static Brasatro.Talsavio.CMSGlobal.Clash.UpdateManagement.AddinUpdate;
 using Brasatro.Talsavio.CMSGlobal.Exceptions;
 using Brasatro.Talsavio.CMSGlobal.Configuration;
-using Brasatro.Talsavio.CMSGlobal.AutoCAD;
-using Brasatro.Talsavio.CMSGlobal.Options;
 using Brasatro.Talsavio.CMSGlobal.Help;
+using HelpProvider = Brasatro.Talsavio.CMSGlobal.Help.HelpProvider;
 using Brasatro.Talsavio.CMSGlobal.Events;
 using Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface;
 using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Events;
@@ -890,10 +889,10 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement
                         // replaced, and only then is the tagger disposed and cleared. If any step
                         // throws, including when ClashTagger is already null, the remaining steps
                         // up to the regen are skipped and the error is ignored.
-                        MyCommands.ClashTagger.Overrule2.EnableOverrule(false, false);
+                        MyCommands.ClashTagger.DimmingOverrule.EnableOverrule(false, false);
 
                         // Reset the transparency for the single Model
-                        MyCommands.ClashTagger.Overrule2 = new TransparencyOverrule();
+                        MyCommands.ClashTagger.DimmingOverrule = new TransparencyOverrule();
                         MyCommands.ClashTagger.Dispose();
                         MyCommands.ClashTagger = null;
                         ClashPluginHelper.SetViewportMode(false, true);
@@ -1156,10 +1155,10 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement
                         // tagger is gone, so ActiveModel passes through the placeholder on every
                         // reset.
                         ClashPalette.ActiveModel = StringConstants.PlaceHolderClashModel;
-                        MyCommands.ClashTagger.Overrule2.EnableOverrule(false, false);
+                        MyCommands.ClashTagger.DimmingOverrule.EnableOverrule(false, false);
 
                         // Reset the transparency for the single Model
-                        MyCommands.ClashTagger.Overrule2 = new TransparencyOverrule();
+                        MyCommands.ClashTagger.DimmingOverrule = new TransparencyOverrule();
                         MyCommands.ClashTagger.Dispose();
                         MyCommands.ClashTagger = null;
                         ClashPalette.ActiveModel = Path.GetFileName(MyCommands.ActiveDocument.Name);

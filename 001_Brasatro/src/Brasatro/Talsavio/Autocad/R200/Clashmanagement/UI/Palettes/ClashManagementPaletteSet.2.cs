@@ -1,6 +1,5 @@
 using Autodesk.AutoCAD.Windows;
 using Brasatro.Talsavio.CMSGlobal.Events;
-using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Control;
 using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Events;
 using System;
 

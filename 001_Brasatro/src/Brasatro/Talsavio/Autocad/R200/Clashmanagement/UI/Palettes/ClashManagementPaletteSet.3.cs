@@ -20,9 +20,7 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using Brasatro.Talsavio.CMSGlobal.Events;
 using ClashEditor;
-using ClashImpl = Brasatro.Talsavio.Autocad.R200.Clashmanagement.Implementation;
 using BIMLicense = Brasatro.Talsavio.Licensing.CMSClashlicensing.InitializeLicense;
-using ReportConfiguration = Brasatro.Talsavio.CMSGlobal.ReportConfiguration;
 using AcWindows = Autodesk.AutoCAD.Windows;
 
 namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
@@ -222,7 +220,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                 Brasatro.Talsavio.Autocad.R200.Clashmanagement.Properties.Settings.Default.Save();
                 NamedObjectStorage.SetRecord(cmsResources.USERCONFIG_SYSVAR, value, 1);
 
-                if (this.ClashViewer.Configuration != this.ClashViewer.Configuration)
+                if (this.ClashViewer.Configuration?.FileName != value)
                 {
                     this.ClashViewer.Configuration = new ConfigurationSettings(value);
                 }
@@ -233,8 +231,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                     // the path itself, and failures are ignored.
                     if (ConfigEditor.FileName != value)
                     {
-                        Clashgui.ViewModels.ConfigurationViewModel viewModel =
-                        new Clashgui.ViewModels.ConfigurationViewModel(ClashViewer.Configuration);
+                        Clashgui.ViewModels.ConfigurationDefaultViewModel viewModel =
+                        new Clashgui.ViewModels.ConfigurationDefaultViewModel(ClashViewer.Configuration);
                         ConfigEditor.DataContext = viewModel;
                     }
                 }

@@ -2,24 +2,12 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.Windows;
 using Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface;
-using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.CanvasVM;
-using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.ClashResults;
 using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Events;
-using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Ribbon;
-using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Toolset;
-using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Views;
-using Brasatro.Talsavio.Autocad.R200.ClashRules.ClashActions;
-using Brasatro.Talsavio.Autocad.R200.ClashRules.ClashObjects;
-using Brasatro.Talsavio.Autocad.R200.ClashRules.ClashTests;
-using Brasatro.Talsavio.Autocad.R200.ClashRules.ClashViewPoints;
-using Brasatro.Talsavio.Autocad.R200.ClashService;
 using Brasatro.Talsavio.CMSGlobal;
 using Brasatro.Talsavio.CMSGlobal.ClashReports;
 using Brasatro.Talsavio.CMSGlobal.Controls;
-using Brasatro.Talsavio.CMSGlobal.DAL;
 using Brasatro.Talsavio.CMSGlobal.Events;
 using Brasatro.Talsavio.CMSGlobal.Exceptions;
-using Brasatro.Talsavio.CMSGlobal.Fileutilities;
 using Brasatro.Talsavio.CMSGlobal.Interface;
 using Brasatro.Talsavio.CMSGlobal.Interface.Autocad;
 using Brasatro.Talsavio.Licensing.CMSClashlicensing;
@@ -448,8 +436,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                     // IsolationEnabled is the inverse of the stored EnableClickAndDrag record, and
                     // IsolationSnapshot keeps a copy of it. Both are read from storage on every
                     // call, so earlier in-memory values are overwritten.
-                    MyCommands.ClashTagger.IsolationEnabled = !Convert.ToBoolean(NamedObjectStorage.GetRecord(SettingsKeys.EnableClickAndDrag));
-                    MyCommands.ClashTagger.IsolationSnapshot = MyCommands.ClashTagger.IsolationEnabled;
+                    MyCommands.ClashTagger.ClashViewerEnabled = !Convert.ToBoolean(NamedObjectStorage.GetRecord(SettingsKeys.EnableClickAndDrag));
+                    MyCommands.ClashTagger.PointMonitorEnabled = MyCommands.ClashTagger.ClashViewerEnabled;
                     // HighlightOnly only refreshes the in-memory flags and never writes storage.
                     // Otherwise the record is rewritten only when it differs from ForceChange, and
                     // the written value then equals ForceChange. For example, stored true and
@@ -458,7 +446,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                     if (HighlightOnly == false)
                         if (Convert.ToBoolean(NamedObjectStorage.GetRecord(SettingsKeys.EnableClickAndDrag)) != ForceChange)
                         {
-                            NamedObjectStorage.SetRecord(SettingsKeys.EnableClickAndDrag, MyCommands.ClashTagger.IsolationEnabled,
+                            NamedObjectStorage.SetRecord(SettingsKeys.EnableClickAndDrag, MyCommands.ClashTagger.ClashViewerEnabled,
                                                    290);
                         }
                 }
@@ -603,10 +591,10 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                         // must name the same handler that was used when subscribing, or the
                         // removal does nothing. If any removal throws, the removals after it are
                         // skipped and the exception is swallowed.
-                        clashViewerControl.DataContextChanged -= new System.Windows.DependencyPropertyChangedEventHandler(controlClash_DataContextChanged);
+                        clashViewerControl.DataContextChanged -= new System.Windows.DependencyPropertyChangedEventHandler(OnClashViewerDataContextChanged);
 
                         // Unhook event handlers
-                        clashViewerControl.OnVisibilityChanged -= new Brasatro.Talsavio.CMSGlobal.Events.ControlEventHandler(Control_DataContextChanged);
+                        clashViewerControl.OnVisibilityChanged -= new Brasatro.Talsavio.CMSGlobal.Events.ControlEventHandler(CvisibilityChangedHandler);
                         // Unhook event handlers
                         clashViewerControl.OnControlLoaded -= new ClashPropertiesEventhandler(OnClashesUnused);
                         // Unhook event handlers
@@ -635,38 +623,38 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                         // Unhook event handlers
                         clashViewerControl.OnStatusChanged -= new ClashPropertyEventhandler(OnClashResultsChanged);
                         // Unhook event handlers
-                        clashViewerControl.OnClashCommentDeleted -= new ClashCommentsEventhandler(controlClash_ClashCommentDeleted);
+                        clashViewerControl.OnClashCommentDeleted -= new ClashCommentsEventhandler(CdeleteCommentsHandler);
                         // Unhook event handlers
-                        clashViewerControl.OnClashCommentEdited -= new ClashCommentsEventhandler(controlClash_ClashCommentEdited);
+                        clashViewerControl.OnClashCommentEdited -= new ClashCommentsEventhandler(CupdateCommentsHandler);
                         // Unhook event handlers
-                        clashViewerControl.OnClashMemberSelected -= new ClashPropertyEventhandler(controlClash_OnClashMemberPicked);
+                        clashViewerControl.OnClashMemberSelected -= new ClashPropertyEventhandler(CnewCoordinateHandler);
                         // Unhook event handlers
-                        clashViewerControl.OnClashMemberUnselected -= new ClashPropertyEventhandler(controlClash_OnClashMemberUnpicked);
+                        clashViewerControl.OnClashMemberUnselected -= new ClashPropertyEventhandler(CcurrentCoordinateHandler);
                         // Unhook event handlers
                         clashViewerControl.OnClashReportFolderChanged -=
-                            new ClashPropertiesEventhandler(controlClash_OnClashReportFolderChanged);
+                            new ClashPropertiesEventhandler(CclashPropertyEventsHandler);
                         // Unhook event handlers
                         clashViewerControl.OnMouseOverClashTest -= new ClashPropertyEventhandler(OnClashResultSelected);
                         // Unhook event handlers
                         clashViewerControl.OnMouseLeaveClashTest -= new ClashPropertyEventhandler(OnClashResultActivated);
                         // Unhook event handlers
-                        clashViewerControl.OnClashConfigurationChanged -= new ClashConfigEventHandler(ClashConfigurationChanged);
+                        clashViewerControl.OnClashConfigurationChanged -= new ClashConfigEventHandler(CupdateDataHandler);
                         // Unhook event handlers
-                        clashViewerControl.OnAreaChanged -= new ClashPropertiesEventhandler(controlClash_OnAreaChanged);
+                        clashViewerControl.OnAreaChanged -= new ClashPropertiesEventhandler(CclashViewEventsHandler);
                         // Unhook event handlers
                         clashViewerControl.OnSelectedClashTestChanged -=
-                            new ClashPropertyEventhandler(controlClash_OnSelectedClashTestChanged);
+                            new ClashPropertyEventhandler(CclashEventsHandler);
                         // Unhook event handlers
-                        configurationEditor.OnClashConfigurationChanged -= new ClashConfigEventHandler(ClashConfigurationChanged);
+                        configurationEditor.OnClashConfigurationChanged -= new ClashConfigEventHandler(CupdateDataHandler);
                         // Unhook event handlers
-                        configurationEditor.OnVisibilityChanged -= new Brasatro.Talsavio.CMSGlobal.Events.ControlEventHandler(Control_DataContextChanged);
+                        configurationEditor.OnVisibilityChanged -= new Brasatro.Talsavio.CMSGlobal.Events.ControlEventHandler(CvisibilityChangedHandler);
                     }
                     catch
                     {
                     }
                     ;
 
-                    for (I = 0; I <= paletteSets.Count; I++)
+                    for (I = 0; I < paletteSets.Count; I++)
                     {
                         try
                         {
@@ -700,6 +688,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         {
             try
             {
+                // The active configuration is saved to a file the user picks.
+                Configuration.Save(true);
             }
             catch (Exception ex)
             {
@@ -757,8 +747,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             try
             {
                 MyCommands.ActiveDocument.Editor.WriteMessage("\nSetting isolation back to ");
-                MyCommands.ClashTagger.Overrule2.EnableOverrule(false, false);
-                MyCommands.ClashTagger.Overrule2 = new Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface.TransparencyOverrule();
+                MyCommands.ClashTagger.DimmingOverrule.EnableOverrule(false, false);
+                MyCommands.ClashTagger.DimmingOverrule = new Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface.TransparencyOverrule();
                 MyCommands.ClashTagger.Dispose();
                 MyCommands.ClashTagger = null;
 

@@ -270,9 +270,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         {
             try
             {
-                // ModelSpaceActive is true only when the Constants.CMDDIA system variable equals
-                // 1.
-                ModelSpaceActive = Convert.ToInt32(Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable(Constants.CMDDIA)) == 1;
+                // ModelSpaceActive is true only when TILEMODE equals 1 (model space).
+                ModelSpaceActive = Convert.ToInt32(Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable(StringConstants.TilemodeVariable)) == 1;
                 // An unnamed drawing passes true to RefreshClashes.
                 RefreshClashes(!MyCommands.ActiveDocument.IsNamedDrawing);
             }

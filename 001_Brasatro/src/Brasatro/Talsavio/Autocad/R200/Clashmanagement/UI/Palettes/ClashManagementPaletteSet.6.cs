@@ -102,7 +102,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                         }
                         clashViewerControl.InitializeData();
                         clashViewerControl.DataContextChanged += OnClashViewerDataContextChanged;
-                        clashViewerControl.OnVisibilityChanged += OnControlVisibilityChanged;
+                        clashViewerControl.OnVisibilityChanged += CvisibilityChangedHandler;
                         clashViewerControl.OnControlLoaded += OnClashesUnused;
                         clashViewerControl.OnControlUnLoaded += RaiseClashViewerRequest;
                         clashViewerControl.OnClashOpenComplete += OnClashDataLoaded;
@@ -116,18 +116,21 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                         clashViewerControl.OnSelectConfigurationClicked += OnPaletteShown;
                         clashViewerControl.OnViewResetClicked += OnZoomToClash;
                         clashViewerControl.OnStatusChanged += OnClashResultsChanged;
-                        clashViewerControl.OnClashCommentDeleted += OnCommentDeleted;
-                        clashViewerControl.OnClashCommentEdited += OnCommentEdited;
-                        clashViewerControl.OnClashMemberSelected += OnMemberSelected;
-                        clashViewerControl.OnClashMemberUnselected += OnMemberUnselected;
-                        clashViewerControl.OnClashReportFolderChanged += OnReportFolderChanged;
+                        clashViewerControl.OnClashCommentDeleted += CdeleteCommentsHandler;
+                        clashViewerControl.OnClashCommentEdited += CupdateCommentsHandler;
+                        clashViewerControl.OnClashMemberSelected += CnewCoordinateHandler;
+                        clashViewerControl.OnClashMemberUnselected += CcurrentCoordinateHandler;
+                        clashViewerControl.OnClashReportFolderChanged += CclashPropertyEventsHandler;
                         clashViewerControl.OnMouseOverClashTest += OnClashResultSelected;
                         clashViewerControl.OnMouseLeaveClashTest += OnClashResultActivated;
-                        clashViewerControl.OnClashConfigurationChanged += OnConfigurationChanged;
-                        clashViewerControl.OnAreaChanged += OnClashAreaChanged;
-                        clashViewerControl.OnSelectedClashTestChanged += OnClashTestSelected;
+                        clashViewerControl.OnClashConfigurationChanged += CupdateDataHandler;
+                        clashViewerControl.OnAreaChanged += CclashViewEventsHandler;
+                        clashViewerControl.OnSelectedClashTestChanged += CclashEventsHandler;
                         clashViewerControl.OnXrefLoadChanged += OnXrefLoadChanged;
                         clashViewerControl.OnXrefRequestLoadStatus += OnXrefRequestLoadStatus;
+                        // The viewport sizes set in the viewer are kept in the drawing and the user settings.
+                        clashViewerControl.OnViewportWidthChanged += (s, args) => ClashPluginHelper.HomeController_ViewpointWidthChanged(s, new UI.Events.ClashViewerEventArgs { Value = args.Value });
+                        clashViewerControl.OnViewportHeightChanged += (s, args) => ClashPluginHelper.HomeController_ViewpointHeightChanged(s, new UI.Events.ClashViewerEventArgs { Value = args.Value });
                         _ClashViewerHost.Child = clashViewerControl;
                     }
                     else if (activeViewerState is ConfigurationEditor)
@@ -135,8 +138,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                         configurationEditor = (ConfigurationEditor)activeViewerState;
                         configurationEditor.VerticalAlignment = VerticalAlignment.Stretch;
                         configurationEditor.HorizontalAlignment = HorizontalAlignment.Stretch;
-                        configurationEditor.OnClashConfigurationChanged += OnConfigurationChanged;
-                        configurationEditor.OnVisibilityChanged += OnControlVisibilityChanged;
+                        configurationEditor.OnClashConfigurationChanged += CupdateDataHandler;
+                        configurationEditor.OnVisibilityChanged += CvisibilityChangedHandler;
                         _ClashViewerHost.Child = configurationEditor;
                     }
                     // If Add throws, the error goes only to the console, but the control is still
@@ -161,7 +164,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             {
                 // Runs whether or not the palette was added, including for a duplicate name; any
                 // failure here is ignored.
-                ClashTests.PropertyChanged += OnViewPropertyChanged;
+                clashViewerControl.PropertyChanged += OnViewPropertyChanged;
             }
             catch{ }
         }
@@ -315,11 +318,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                         }
                         // Defaults when a record is missing: glyphs on, isolation off, single
                         // viewport off.
-                        ToggleGlyphs = NamedObjectStorage.GetRecord("ToggleGlyphs") != null
-                                ? Convert.ToBoolean(NamedObjectStorage.GetRecord("ToggleGlyphs"))
+                        ToggleGlyphs = NamedObjectStorage.GetRecord(SettingsKeys.EnableClickAndDrag) != null
+                                ? Convert.ToBoolean(NamedObjectStorage.GetRecord(SettingsKeys.EnableClickAndDrag))
                                 : true;
-                        EnableClashIsolation = NamedObjectStorage.GetRecord("EnableClashIsolation") != null
-                                ? Convert.ToBoolean(NamedObjectStorage.GetRecord("EnableClashIsolation"))
+                        EnableClashIsolation = NamedObjectStorage.GetRecord("DIMASSOC") != null
+                                ? Convert.ToBoolean(NamedObjectStorage.GetRecord("DIMASSOC"))
                                 : false;
                         // Temporary isolation is restored only while isolation itself is enabled;
                         // otherwise it is forced off.

@@ -1,5 +1,4 @@
 using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Events;
-using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.ViewModel;
 using Brasatro.Talsavio.CMSGlobal;
 using Brasatro.Talsavio.CMSGlobal.ClashReports;
 using Brasatro.Talsavio.CMSGlobal.Events;

@@ -3,12 +3,9 @@ using System.IO;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Windows;
-using Autodesk.Windows;
 using Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface;
 using Brasatro.Talsavio.Autocad.R200.Clashmanagement.Properties;
-using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Drawers;
 using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Events;
-using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Ribbons;
 using Brasatro.Talsavio.CMSGlobal.Configuration;
 using Brasatro.Talsavio.CMSGlobal.Controls;
 using Brasatro.Talsavio.CMSGlobal.Controls.ViewModels;
@@ -191,7 +188,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             {
             }
          }
-         else if (e.Activated.Name == "gui")
+         else if (e.Activated.Name == clashViewerControl.PaletteName)
          {
             try
             {
@@ -200,7 +197,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                if (Configuration.FileName != configurationEditor.FileName)
                {
                   configurationEditor.DataContext =
-                     new ConfigurationViewModel(Configuration, Path.GetFileName(MyCommands.ActiveDocument.Name));
+                     new ConfigurationDefaultViewModel(Configuration, Path.GetFileName(MyCommands.ActiveDocument.Name));
                }
 
                configurationEditor.ActiveModelName = Path.GetFileName(MyCommands.ActiveDocument.Name);
@@ -293,7 +290,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
          {
             if (InitializeLicense.CheckIfFeatureIsValid(ApplicationFeatures.RibbonTabControl, true))
             {
-               LoadPluginsByType(PluginLoadType.EnableEnvironment);
+               LoadcmsPlugins(PluginLoadType.EnableEnvironment);
             }
 
             try
@@ -364,7 +361,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
          {
             if (InitializeLicense.CheckIfFeatureIsValid(ApplicationFeatures.RibbonTabControl, true))
             {
-               LoadPluginsByType(PluginLoadType.DisableEnvironment);
+               LoadcmsPlugins(PluginLoadType.DisableEnvironment);
             }
 
             if (Directory.Exists(solteFen_plugin.BundleFolder + "\\Startup Plugins"))
@@ -377,7 +374,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                }
             }
 
-            clashViewerControl.PropertyChanged -= ClashManagementGui_PropertyChanged;
+            clashViewerControl.PropertyChanged -= OnViewPropertyChanged;
             if ((MyCommands.ActiveDocument != null))
             {
                if (MyCommands.ActiveDocument.IsNamedDrawing)

@@ -15,6 +15,7 @@ using Brasatro.Talsavio.CMSGlobal.Events;
 using Brasatro.Talsavio.CMSGlobal.Interface.Autocad;
 using Brasatro.Talsavio.CMSGlobal.Interface.Plugins;
 using ClashEditor;
+using UiResources = Brasatro.Talsavio.CMSGlobal.Properties.Resources;
 
 namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
 {
@@ -209,7 +210,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             // Only the auto-hide button, the close button and the properties menu are enabled. Any
             // style flag not listed here is off.
             this.Style = (PaletteSetStyles.ShowAutoHideButton | PaletteSetStyles.ShowCloseButton | PaletteSetStyles.ShowPropertiesMenu);
-            this.Icon = UiResources.AppIcon;
+            this.Icon = UiResources.app;
             // The minimum size comes from the stored user settings, so changing it there changes
             // every new palette set.
             this.MinimumSize = Settings.Default.MinimumSize;

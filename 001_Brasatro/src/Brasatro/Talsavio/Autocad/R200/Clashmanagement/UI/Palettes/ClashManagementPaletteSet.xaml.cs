@@ -316,8 +316,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                             MyCommands.ActiveDocument.Database.BeginSave -= new Autodesk.AutoCAD.DatabaseServices.DatabaseIOEventHandler(OnDatabaseBeginSave);
                             MyCommands.ActiveDocument.Database.BeginSave += new Autodesk.AutoCAD.DatabaseServices.DatabaseIOEventHandler(OnDatabaseBeginSave);
                         }
-                        MyCommands.ClashTagger.IsolationEnabled = false;
-                        MyCommands.ClashTagger.IsolationSnapshot = MyCommands.ClashTagger.IsolationEnabled;
+                        MyCommands.ClashTagger.ClashViewerEnabled = false;
+                        MyCommands.ClashTagger.PointMonitorEnabled = MyCommands.ClashTagger.ClashViewerEnabled;
 
                         Interface.View.SetVports(true, false);
                     }
@@ -333,9 +333,9 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                 {
                     // A missing record means isolation is off. The snapshot copies the value that
                     // was just loaded.
-                    MyCommands.ClashTagger.IsolationEnabled = NamedObjectStorage.GetRecord(ResourceStrings.GetString(10977)) != null ? Convert.ToBoolean(NamedObjectStorage.GetRecord(ResourceStrings.GetString(10977))) : false;
+                    MyCommands.ClashTagger.ClashViewerEnabled = NamedObjectStorage.GetRecord(ResourceStrings.GetString(10977)) != null ? Convert.ToBoolean(NamedObjectStorage.GetRecord(ResourceStrings.GetString(10977))) : false;
 
-                    MyCommands.ClashTagger.IsolationSnapshot = MyCommands.ClashTagger.IsolationEnabled;
+                    MyCommands.ClashTagger.PointMonitorEnabled = MyCommands.ClashTagger.ClashViewerEnabled;
                 }
                 catch (Exception isolationex)
                 {
@@ -368,7 +368,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                 try
                 {
 					// Each load that has data adds one more subscription with +=.
-					clashViewerControl.OnFilterChanged += new DataObjectCollectionEventhandler(ClashResultsIndex_OnFilterChanged);
+					clashViewerControl.OnFilterChanged += new DataObjectCollectionEventhandler(CvisibilityChangedHandler);
 
 					if (SelectedClashTestIndex >= -1)
 					{
@@ -438,7 +438,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
 
                 oSelectedClashResult = (ClashResult)sender;
 
-                MyCommands.ClashTagger.UpdateReportsUsingClashResult(oSelectedClashResult);
+                MyCommands.ClashTagger.UnhighlightClash(oSelectedClashResult);
             }
             catch (Exception ex)
             {
@@ -462,7 +462,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
 				oSelectedClashResult = (ClashResult)sender;
 
                 // Highlights the result before zooming to it.
-                MyCommands.ClashTagger.HighlightClashResult(oSelectedClashResult);
+                MyCommands.ClashTagger.HighlightClash(oSelectedClashResult);
                 MyCommands.ClashTagger.ZoomToClashResult(oSelectedClashResult);
             }
             catch (Exception ex)
@@ -583,7 +583,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                 {
                     // Removing before adding keeps a single DataContextChanged subscription. If
                     // removal throws, a reload is flagged instead.
-                    clashViewerControl.DataContextChanged -= new DependencyPropertyChangedEventHandler(ConfigControl_ClashFilterTestWindowSelected);
+                    clashViewerControl.DataContextChanged -= new DependencyPropertyChangedEventHandler(OnClashViewerDataContextChanged);
                 }
                 catch
                 {
@@ -594,7 +594,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                 {
                     ModelSpaceActive = Convert.ToInt32(Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable(ResourceStrings.GetString(12577))) == 1 ? true : false;
 
-                    clashViewerControl.DataContextChanged += new DependencyPropertyChangedEventHandler(ConfigControl_ClashFilterTestWindowSelected);
+                    clashViewerControl.DataContextChanged += new DependencyPropertyChangedEventHandler(OnClashViewerDataContextChanged);
 
                     // The model name is assigned only when the active document's file name differs
                     // from it.
