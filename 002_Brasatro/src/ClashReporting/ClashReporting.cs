@@ -3,7 +3,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
-using Brasatro.Talsavio.ValdeRen.ClashReports;
+using Brasatro.Talsavio.CMSGlobal.ClashReports;
 using System;
 using System.Collections;
 using System.Collections.Generic;

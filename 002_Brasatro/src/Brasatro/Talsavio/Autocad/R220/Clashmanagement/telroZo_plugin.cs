@@ -7,18 +7,19 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Windows;
 using Autodesk.Internal.InfoCenter;
-using Brasatro.Talsavio.Autocad.R220.Clashmanagement.Properties;
-using Brasatro.Talsavio.Autocad.R220.Clashmanagement.UI.Palettes;
-using Brasatro.Talsavio.Autocad.R220.Clashmanagement.UI.Events;
-using Brasatro.Talsavio.Autocad.R220.Clashmanagement.Interface;
+using Brasatro.Talsavio.Autocad.R200.Clashmanagement.Properties;
+using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes;
+using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Events;
+using Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface;
 using Brasatro.Talsavio.CMSGlobal;
 using Brasatro.Talsavio.CMSGlobal.Events;
 using Brasatro.Talsavio.CMSGlobal.Help;
 using Brasatro.Talsavio.CMSGlobal.Exceptions;
 using Brasatro.Talsavio.CMSGlobal.Clash.StatusManagement;
-using Brasatro.Talsavio.CMSGlobal.Clash.UpdateManagement.AddinUpdate;
+using static Brasatro.Talsavio.CMSGlobal.Clash.UpdateManagement.AddinUpdate;
 using Brasatro.Talsavio.Licensing.Licensevalidation;
-using ClashReporting;
+using Brasatro.Talsavio.Autocad.R200.Clashmanagement;
+using ClashEditor;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Exception = System.Exception;
 
@@ -37,6 +38,11 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
         /// Terminate. It stays null if palette creation fails on the first call.
         /// </summary>
         internal static ClashManagementPaletteSet PaletteSet;
+
+        /// <summary>
+        /// An evaluation licence that has run out: the menu and the ribbon are not loaded for it.
+        /// </summary>
+        private static bool IsOldExpiredEvaluationLicense => Licensing.CMSClashlicensing.InitializeLicense.IsEvaluationLicense && Licensing.CMSClashlicensing.InitializeLicense.EvaluationExpired;
         
         /// <summary>
         /// Holds the last visibility the palette reported. Application_IdleResetIsolation acts only
@@ -204,9 +210,9 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                         // Old expired evaluation licences never get the menu and never register
                         // the idle retry. When LoadMenu cannot load the menu yet, Application_Idle
                         // keeps retrying until it succeeds.
-                        if (!LicenseGate.IsOldExpiredEvaluationLicense)
+                        if (!IsOldExpiredEvaluationLicense)
                         {
-                            if (!LicenseGate.LoadMenu(true))
+                            if (!ClashRibbonManager.RefreshPanel(true))
                                 Application.Idle += Application_Idle;
                         }
                     }
@@ -246,9 +252,9 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
         {
             try
             {
-                if (!LicenseGate.IsOldExpiredEvaluationLicense)
+                if (!IsOldExpiredEvaluationLicense)
                 {
-                    if (LicenseGate.LoadMenu(true))
+                    if (ClashRibbonManager.RefreshPanel(true))
                         Application.Idle -= Application_Idle;
                 }
             }
@@ -375,9 +381,9 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                     // the menu is tried here once per session. The removal is inside the try, so a
                     // throw from the licence check or LoadMenu leaves the handler attached. It
                     // then runs again when the next document becomes current.
-                    if (!LicenseGate.IsOldExpiredEvaluationLicense)
+                    if (!IsOldExpiredEvaluationLicense)
                     {
-                        bool validLicense = LicenseGate.LoadMenu(true);
+                        bool validLicense = ClashRibbonManager.RefreshPanel(true);
                     }
                     //Close the document events--we already have gone through the loading process
                     Application.DocumentManager.DocumentBecameCurrent -= DocumentManager_DocumentBecameCurrent;
@@ -419,12 +425,12 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                 {
                     if (Convert.ToInt32(Application.GetSystemVariable(CMSConstants.PlatformDetect)) == 1)
                     {
-                        bool validLicense = LicenseGate.LoadMenu(true);
+                        bool validLicense = ClashRibbonManager.RefreshPanel(true);
                     }
                 }
                 else if (e.Name.ToUpper() == "FILEDIA")
                 {
-                    bool validLicense = LicenseGate.LoadMenu(true);
+                    bool validLicense = ClashRibbonManager.RefreshPanel(true);
 
                 }
                 if (e.Name.ToUpper() == "TILEMODE")
@@ -438,12 +444,12 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                             // The StartClashManagerMenu feature is asked for only while MenuLoader
                             // does not yet allow the menu file. Once it is allowed, later switches
                             // back to TILEMODE 1 skip the check.
-                            if (!MenuLoader.AllowLoadMafile)
+                            if (!CuiMenuManager.IsClashMenuReady)
                             {
-                                bool allowLoad = MenuLoader.SetAllowLoadMafile(Licensing.CMSClashlicensing.InitializeLicense.CheckIfFeatureIsValid(ApplicationFeatures.StartClashManagerMenu, true));
+                                bool allowLoad = CuiMenuManager.InstallClashMenu(Licensing.CMSClashlicensing.InitializeLicense.CheckIfFeatureIsValid(ApplicationFeatures.StartClashManagerMenu, true));
                             }
 
-                            Autodesk.AutoCAD.ApplicationServices.Application.LoadPartialMenu(MenuLoader.MenuFileDirectory + @"\" + MenuLoader.MenuFile);
+                            Autodesk.AutoCAD.ApplicationServices.Application.LoadPartialMenu(CuiMenuManager.MenuFileDirectory + @"\" + CuiMenuManager.MenuFile);
                         }
                         else
                         {
@@ -451,13 +457,13 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                             // failure is ignored, so LicenseGate.LoadMenu still runs.
                             try
                             {
-                                bool unloaded = Autodesk.AutoCAD.ApplicationServices.Application.UnloadPartialMenu(MenuLoader.MenuFile);
+                                bool unloaded = Autodesk.AutoCAD.ApplicationServices.Application.UnloadPartialMenu(CuiMenuManager.MenuFile);
                             }
                             catch
                             {
                                 
                             }
-                            bool validLicense = LicenseGate.LoadMenu(true);
+                            bool validLicense = ClashRibbonManager.RefreshPanel(true);
                             
                         }
                     }
@@ -579,7 +585,7 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
             }
         }
 
-        public Brasatro.Talsavio.Autocad.R220.Clashmanagement.UI.Palettes.ClashManagementPaletteSet CreateClashViewerPalette()
+        public Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes.ClashManagementPaletteSet CreateClashViewerPalette()
         {
                     
             try
@@ -675,7 +681,7 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                     }
                     catch (System.Exception) { }
                     //Listen to the command ended event.
-                    MyCommands.mdiActiveDoc.CommandEnded += mdiActiveDoc_CommandEnded;
+                    MyCommands.ActiveDocument.CommandEnded += mdiActiveDoc_CommandEnded;
                     // These five handlers stay attached until a later visibility change reports
                     // the viewer hidden.
                     DocumentActivationEvents.DocumentToBeDeactivated += DocumentActivationEvents_DocumentToBeDeactivated;
@@ -686,20 +692,20 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                     // The file name is set first, so the palette names a model even if the
                     // named-drawing check below throws. ClashTestException is ignored silently;
                     // other failures there go only to the console.
-                    PaletteSet.ActiveModel = Path.GetFileName(MyCommands.mdiActiveDoc.Name);
+                    PaletteSet.ActiveModel = Path.GetFileName(MyCommands.ActiveDocument.Name);
                     try
                     {
-                        if (MyCommands.mdiActiveDoc.IsNamedDrawing)
+                        if (MyCommands.ActiveDocument.IsNamedDrawing)
                         {
 
-                            PaletteSet.ActiveModelIsNamedDrawing = (Convert.ToInt32(Application.GetSystemVariable(CMSConstants.VIEWTWIST)) == 1);
-                            if (((Autodesk.AutoCAD.Windows.Window)PaletteSet).Visible && PaletteSet.ActiveModelIsNamedDrawing)
+                            PaletteSet.ModelSpaceActive = (Convert.ToInt32(Application.GetSystemVariable(CMSConstants.VIEWTWIST)) == 1);
+                            if (((Autodesk.AutoCAD.Windows.Window)PaletteSet).Visible && PaletteSet.ModelSpaceActive)
                             {
-                                PaletteSet.ActiveModel = Path.GetFileName(MyCommands.mdiActiveDoc.Name);
+                                PaletteSet.ActiveModel = Path.GetFileName(MyCommands.ActiveDocument.Name);
                             }
                         }
                         else
-                            PaletteSet.ActiveModel = Path.GetFileName(MyCommands.mdiActiveDoc.Name);
+                            PaletteSet.ActiveModel = Path.GetFileName(MyCommands.ActiveDocument.Name);
                     }
                     catch (ClashTestException)
                     {
@@ -721,17 +727,17 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                         // Clearing to NONE first makes the next assignment a change of value even
                         // when the same drawing is still active.
                         PaletteSet.ActiveModel = CMSConstants.NONE;
-                        PaletteSet.ActiveModel = Path.GetFileName(MyCommands.mdiActiveDoc.Name);
+                        PaletteSet.ActiveModel = Path.GetFileName(MyCommands.ActiveDocument.Name);
                         // The overrule is switched off before its wrapper is disposed and cleared.
                         // If _overrule is already null, for example after DocumentToBeDeactivated
                         // cleared it, the exception is swallowed below. That skips the refresh and
                         // regen, but the handlers are still removed.
-                        MyCommands._overrule.Overrule.EnableOverrule(false, false);
-                        MyCommands._overrule.Overrule = new TransparencyOverrule();
-                        MyCommands._overrule.Dispose();
-                        MyCommands._overrule = null;
+                        MyCommands.ClashTagger.DimmingOverrule.EnableOverrule(false, false);
+                        MyCommands.ClashTagger.DimmingOverrule = new TransparencyOverrule();
+                        MyCommands.ClashTagger.Dispose();
+                        MyCommands.ClashTagger = null;
 
-                        ViewRefresher.Refresh(false, true);
+                        ClashPluginHelper.SetViewportMode(false, true);
 
                         try
                         {
@@ -787,12 +793,12 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
             {
                 try
                 {
-                    if (MyCommands.mdiActiveDoc != null)
+                    if (MyCommands.ActiveDocument != null)
                     {
                         // The overrule is disposed here, but the field is not cleared.
-                        if (MyCommands._overrule != null)
+                        if (MyCommands.ClashTagger != null)
                         {
-                            MyCommands._overrule.Dispose();
+                            MyCommands.ClashTagger.Dispose();
                         }
                         bool isvisible = ((Autodesk.AutoCAD.Windows.Window)PaletteSet).Visible;
                     }
@@ -824,16 +830,16 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                     // ActiveModelIsNamedDrawing holds. RefreshActiveModel is set before the name
                     // is assigned. Any other new drawing clears the model. Errors other than
                     // ClashTestException appear in a message box.
-                    if (MyCommands.mdiActiveDoc.IsNamedDrawing)
+                    if (MyCommands.ActiveDocument.IsNamedDrawing)
                     {
-                        PaletteSet.ActiveModelIsNamedDrawing = (Convert.ToInt32(Application.GetSystemVariable(CMSConstants.VIEWTWIST)) == 1);
+                        PaletteSet.ModelSpaceActive = (Convert.ToInt32(Application.GetSystemVariable(CMSConstants.VIEWTWIST)) == 1);
                         if (((Autodesk.AutoCAD.Windows.Window)PaletteSet).Visible)
                         {
-                            if (PaletteSet.ActiveModelIsNamedDrawing)
+                            if (PaletteSet.ModelSpaceActive)
                             {
 
-                                PaletteSet.RefreshActiveModel = true;
-                                PaletteSet.ActiveModel = Path.GetFileName(MyCommands.mdiActiveDoc.Name);
+                                PaletteSet.awaitingNamedDrawing = true;
+                                PaletteSet.ActiveModel = Path.GetFileName(MyCommands.ActiveDocument.Name);
                             }
                         }
                     }
@@ -865,14 +871,14 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
         {
             try
             {
-                if (MyCommands.mdiActiveDoc != null)
+                if (MyCommands.ActiveDocument != null)
                 {
                     // Clearing the field after disposal lets the null checks elsewhere skip an
                     // overrule that is already disposed.
-                    if (MyCommands._overrule != null)
+                    if (MyCommands.ClashTagger != null)
                     {
-                        MyCommands._overrule.Dispose();
-                        MyCommands._overrule = null;
+                        MyCommands.ClashTagger.Dispose();
+                        MyCommands.ClashTagger = null;
                     }
                 }
             }
@@ -897,12 +903,12 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
             {
                 try
                 {
-                    if (MyCommands.mdiActiveDoc != null)
+                    if (MyCommands.ActiveDocument != null)
                     {
-                        if (MyCommands._overrule != null)
+                        if (MyCommands.ClashTagger != null)
                         {
-                            MyCommands._overrule.Dispose();
-                            MyCommands._overrule = null;
+                            MyCommands.ClashTagger.Dispose();
+                            MyCommands.ClashTagger = null;
                         }
                     }
                     // Runs even when no document is active, so the palette is left with no active
@@ -944,12 +950,12 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                     try
                     {
                         PaletteSet.ActiveModel = CMSConstants.NONE;
-                        MyCommands._overrule.Overrule.EnableOverrule(false, false);
-                        MyCommands._overrule.Overrule = new TransparencyOverrule();
-                        MyCommands._overrule.Dispose();
-                        MyCommands._overrule = null;
-                        PaletteSet.ActiveModel = Path.GetFileName(MyCommands.mdiActiveDoc.Name);
-                        ViewRefresher.Refresh(false, true);
+                        MyCommands.ClashTagger.DimmingOverrule.EnableOverrule(false, false);
+                        MyCommands.ClashTagger.DimmingOverrule = new TransparencyOverrule();
+                        MyCommands.ClashTagger.Dispose();
+                        MyCommands.ClashTagger = null;
+                        PaletteSet.ActiveModel = Path.GetFileName(MyCommands.ActiveDocument.Name);
+                        ClashPluginHelper.SetViewportMode(false, true);
                         try
                         {
                             View.Regen();
@@ -966,12 +972,12 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                     catch (Autodesk.AutoCAD.Runtime.Exception msg)
                     {
                         acadError = msg;
-                        MyCommands.mdiActiveDoc.Editor.WriteMessage(acadError.Message);
+                        MyCommands.ActiveDocument.Editor.WriteMessage(acadError.Message);
                     }
                     catch (System.Exception msg)
                     {
                         error = msg;
-                        MyCommands.mdiActiveDoc.Editor.WriteMessage(error.Message);
+                        MyCommands.ActiveDocument.Editor.WriteMessage(error.Message);
                     }
                 }
             }
@@ -1003,16 +1009,16 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                     // A named drawing changes the model only while the palette is visible and
                     // CMSConstants.VIEWTWIST equals 1; any other drawing always sets it.
                     // ClashTestException is ignored; other failures go to the console.
-                    if (MyCommands.mdiActiveDoc.IsNamedDrawing)
+                    if (MyCommands.ActiveDocument.IsNamedDrawing)
                     {
-                        PaletteSet.ActiveModelIsNamedDrawing = (Convert.ToInt32(Application.GetSystemVariable(CMSConstants.VIEWTWIST)) == 1);
-                        if (((Autodesk.AutoCAD.Windows.Window)PaletteSet).Visible && PaletteSet.ActiveModelIsNamedDrawing)
+                        PaletteSet.ModelSpaceActive = (Convert.ToInt32(Application.GetSystemVariable(CMSConstants.VIEWTWIST)) == 1);
+                        if (((Autodesk.AutoCAD.Windows.Window)PaletteSet).Visible && PaletteSet.ModelSpaceActive)
                         {
-                            PaletteSet.ActiveModel = Path.GetFileName(MyCommands.mdiActiveDoc.Name);
+                            PaletteSet.ActiveModel = Path.GetFileName(MyCommands.ActiveDocument.Name);
                         }
                     }
                     else
-                        PaletteSet.ActiveModel = Path.GetFileName(MyCommands.mdiActiveDoc.Name);
+                        PaletteSet.ActiveModel = Path.GetFileName(MyCommands.ActiveDocument.Name);
                 }
                 catch (ClashTestException)
                 {
@@ -1106,7 +1112,7 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
             {
                 // Relies on CreateClashViewerPalette having set PaletteSet. Any failure is
                 // reported and rethrown out of Terminate.
-                PaletteSet.Shutdown(false);
+                PaletteSet.ConfigureDocumentEvents(false);
             }
             catch (Exception q)
             {
