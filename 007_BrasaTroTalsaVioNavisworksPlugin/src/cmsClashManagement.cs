@@ -4,7 +4,7 @@ using System.Windows;
 using Autodesk.Navisworks.Api;
 using Autodesk.Navisworks.Api.Plugins;
 using Autodesk.Internal.InfoCenter;
-using Brasatro.Talsavio.CMSGlobal.Clash.UpdateManagement.AddinUpdate;
+using static Brasatro.Talsavio.CMSGlobal.Clash.UpdateManagement.AddinUpdate;
 using Brasatro.Talsavio.CMSGlobal.Events;
 using Brasatro.Talsavio.Licensing.CMSClashlicensing;
 using Brasatro.Talsavio.Licensing.Licensevalidation;
@@ -464,11 +464,11 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                             ReviewConfig.DataContext = null;
                             if (ClashConfiguration != null)
                             {
-                                ReviewConfig.DataContext = new CMSGlobal.Controls.ViewModels.ConfigurationViewModel(ClashConfiguration);
+                                ReviewConfig.DataContext = new CMSGlobal.Controls.ViewModels.ConfigurationDefaultViewModel(ClashConfiguration);
                             }
                             else
                             {
-                                ReviewConfig.DataContext = new CMSGlobal.Controls.ViewModels.ConfigurationViewModel();
+                                ReviewConfig.DataContext = new CMSGlobal.Controls.ViewModels.ConfigurationDefaultViewModel();
                             }
 
                         }
@@ -481,6 +481,11 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                                 ReviewClash = new ReviewClashUpdates();
                             }
 
+                            // Removed first, so each model load leaves one subscription of each.
+                            ReviewClash.OnReviewPaneVisibilityChanged -= new CMSGlobal.Events.ReportViewerEventhandler(ReviewClash_OnReviewPaneVisibilityChanged);
+                            ReviewClash.OnReviewPaneVisibilityOff -= new CMSGlobal.Events.ReportViewerEventhandler(ReviewClash_OnReviewPaneVisibilityOff);
+                            ReviewClash.OnReviewPaneVisibilityOn -= new CMSGlobal.Events.ReportViewerEventhandler(ReviewClash_OnReviewPaneVisibilityOn);
+                            ReviewClash.OnUpdateModelRequested -= new CMSGlobal.Events.ReportViewerEventhandler(ReviewClash_OnUpdateModelRequested);
                             ReviewClash.OnReviewPaneVisibilityChanged += new CMSGlobal.Events.ReportViewerEventhandler(ReviewClash_OnReviewPaneVisibilityChanged);
                             ReviewClash.OnReviewPaneVisibilityOff += new CMSGlobal.Events.ReportViewerEventhandler(ReviewClash_OnReviewPaneVisibilityOff);
                             ReviewClash.OnReviewPaneVisibilityOn += new CMSGlobal.Events.ReportViewerEventhandler(ReviewClash_OnReviewPaneVisibilityOn);
@@ -514,7 +519,8 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
         private void ReviewClash_OnReviewPaneVisibilityOn(object sender, CMSGlobal.Events.ReportViewerEventArgs e)
         {
             // Subscribed when the pane is shown and removed when it is hidden, so model update
-            // requests are handled only while the pane is visible.
+            // requests are handled only while the pane is visible. Removed first, so it is never subscribed twice.
+            ReviewClash.OnUpdateModelRequested -= new CMSGlobal.Events.ReportViewerEventhandler(ReviewClash_OnUpdateModelRequested);
             ReviewClash.OnUpdateModelRequested += new CMSGlobal.Events.ReportViewerEventhandler(ReviewClash_OnUpdateModelRequested);
 
         }
@@ -578,6 +584,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                 ReviewClash.DataContext = null;
                 if (!IsFreeEdition)
                     ReviewClash.DataContext = new CMSGlobal.Controls.ViewModels.ClashResultsUpdatedViewModel(TestsToUpdate);
+                Autodesk.Navisworks.Api.Application.ProgressEnded -= new EventHandler<ProgressEndedEventArgs>(updateClash_ProgressEnded);
                 Autodesk.Navisworks.Api.Application.ProgressUpdating -= new EventHandler<ProgressUpdatingEventArgs>(updateClash_ProgressUpdating);
                 Autodesk.Navisworks.Api.Application.ProgressSubOperationBegan -= new EventHandler<ProgressSubOperationBeganEventArgs>(updateClashResult_ProgressSubOperationBegan);
                 Autodesk.Navisworks.Api.Application.ProgressSubOperationEnded -= new EventHandler<ProgressSubOperationEndedEventArgs>(updateClashResult_ProgressSubOperationEnded);
@@ -646,7 +653,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                 // new list is loaded.
                 TestsToUpdate = null;
 
-                if (!CurrentFileName.ToLower().Contains("untitled") || !string.IsNullOrEmpty(CurrentFileName))
+                if (!CurrentFileName.ToLower().Contains("untitled") && !string.IsNullOrEmpty(CurrentFileName))
                 {
                     {
 

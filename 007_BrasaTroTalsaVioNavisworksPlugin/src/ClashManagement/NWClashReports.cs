@@ -46,7 +46,8 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                             if(InwOclTestResult.name == sClashName)
                             {
                                 InwCommentsColl comments = InwOclTestResult.Comments();
-                                for (int i = 0; i < comments.Count; i++)
+                                // COM collections are 1-based.
+                                for (int i = 1; i <= comments.Count; i++)
                                 {
                                     try
                                     {

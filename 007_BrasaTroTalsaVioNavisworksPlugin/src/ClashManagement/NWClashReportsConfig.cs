@@ -70,6 +70,11 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
         {
             try
             {
+                // A configuration cleared for an untitled model is created again in both cases.
+                if(cmsNWRibbon.ClashConfiguration == null)
+                {
+                    cmsNWRibbon.ClashConfiguration = new ConfigurationSettings();
+                }
                 // With no configuration file, values come from user settings. Null collections
                 // become empty ones so later code can enumerate them.
                 if(string.IsNullOrEmpty(cmsNWRibbon.ModelClashSettings.ConfigurationFile))
@@ -86,10 +91,6 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                 }
                 else
                 {
-                    if(cmsNWRibbon.ClashConfiguration == null)
-                    {
-                        cmsNWRibbon.ClashConfiguration = new ConfigurationSettings();
-                    }
                     // load configuration from file
                     ((ConfigurationSettingsBase)cmsNWRibbon.ClashConfiguration).Load(cmsNWRibbon.ModelClashSettings.ConfigurationFile, false);
                     // A loaded file is taken as complete. This early return skips test-name

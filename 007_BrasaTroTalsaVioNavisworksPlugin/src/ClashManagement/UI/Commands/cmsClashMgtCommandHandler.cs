@@ -223,11 +223,11 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.UI.Commands
             NWClashReportsConfig.ConfigureClashManagement();
             if (cmsNWRibbon.ClashConfiguration != null)
             {
-                cmsNWRibbon.ReviewConfig.DataContext = new ConfigurationViewModel(cmsNWRibbon.ClashConfiguration);
+                cmsNWRibbon.ReviewConfig.DataContext = new ConfigurationDefaultViewModel(cmsNWRibbon.ClashConfiguration);
             }
             else
             {
-                cmsNWRibbon.ReviewConfig.DataContext = new ConfigurationViewModel();
+                cmsNWRibbon.ReviewConfig.DataContext = new ConfigurationDefaultViewModel();
             }
 
             // Loads the plugin on demand so LoadedPlugin can be cast below.
@@ -306,7 +306,8 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.UI.Commands
 
             try
             {
-                if (InitializeLicense.CheckIfFeatureIsValid(Licensing.Licensevalidation.ApplicationFeatures.FEATURE_REVIEW_CHANGES, false))
+                // Without the review feature the pane can only be hidden; with it, the button toggles it.
+                if (!InitializeLicense.CheckIfFeatureIsValid(Licensing.Licensevalidation.ApplicationFeatures.FEATURE_REVIEW_CHANGES, false))
                 {
                     if (prReview != null && prReview is DockPanePluginRecord && prReview.IsEnabled)
                     {

@@ -1,7 +1,6 @@
 namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.UI.Ribbon
 {
     using Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.UI.Commands;
-    using Brasatro.Talsavio.CMSGlobal;
     using System;
     using System.Windows;
     using System.Windows.Controls;
@@ -10,14 +9,8 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.UI.Ribbon
     using Autodesk.Internal.Windows;
     using Autodesk.Windows;
     using Brasatro.Talsavio.CMSGlobal.Help;
-    using CMSColor = System.Windows.Media.Color;
     using ToolTip = Autodesk.Internal.Windows.ToolTip;
-    using UICommand = Autodesk.Windows.RibbonCommandItem;
-    using UIControl = Autodesk.Windows.RibbonControl;
-    using UIMenuItem = Autodesk.Windows.RibbonMenuItem;
     using UIRButton = Autodesk.Windows.RibbonButton;
-    using UIRMenu = Autodesk.Windows.RibbonMenu;
-    using UISplitButton = Autodesk.Windows.RibbonSplitButton;
 
     /// <summary>
     /// Builds the clash-management panel on the host's Add-ins ribbon tab. It also tracks which
@@ -423,7 +416,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.UI.Ribbon
         /// <summary>
         /// Clearing on leave means F1 pressed away from these buttons does not open the last topic.
         /// </summary>
-        private static void RibbonItem_MouseLeft(object sender, EventArgs e)
+        internal static void RibbonItem_MouseLeft(object sender, EventArgs e)
         {
             jalnolixClashRibbon.ButtonHelpTopic = string.Empty;
         }
@@ -432,7 +425,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.UI.Ribbon
         /// Only RibbonButton and RibbonToggleButton senders carry a topic. Any other sender leaves
         /// the stored topic unchanged.
         /// </summary>
-        private static void RibbonItem_MouseEntered(object sender, EventArgs e)
+        internal static void RibbonItem_MouseEntered(object sender, EventArgs e)
         {
             if (sender is RibbonButton)
             {

@@ -11,7 +11,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.UI.Controls {
     using Brasatro.Talsavio.CMSGlobal.ClashReports;
     using Brasatro.Talsavio.CMSGlobal.Controls.ViewModels;
     using Brasatro.Talsavio.CMSGlobal.Events;
-    using Brasatro.Talsavio.CMSGlobal.Properties;
+    using Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.Properties;
     
     
     /// <summary>
