@@ -39,6 +39,25 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
             get { return Count > 0; }
         }
 
+        /// <summary>
+        /// Whether any clash has an object in another model, and the files of those models, each once (the xrefs the
+        /// AutoCAD plug-in attaches).
+        /// </summary>
+        public bool HasXrefs
+        {
+            get { return this.Any(r => r.HasXrefs); }
+        }
+
+        public System.Collections.Specialized.StringCollection XrefList
+        {
+            get
+            {
+                var files = new System.Collections.Specialized.StringCollection();
+                files.AddRange(this.SelectMany(r => r.ClashObjects).Where(o => o.IsXref).Select(o => o.FullPath).Distinct().ToArray());
+                return files;
+            }
+        }
+
         public bool IsSaving
         {
             get { return isSaving; }
