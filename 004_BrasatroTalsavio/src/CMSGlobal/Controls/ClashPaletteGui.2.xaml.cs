@@ -1,13 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
-using Brasatro.Talsavio.CMSGlobal.Helpers;
-using JALVEVIK.Brasatro.Extensions.WPF_Controls;
 using Brasatro.Talsavio.CMSGlobal.Interface.Autocad;
-using Brasatro.Talsavio.CMSGlobal.Constants;
-using Brasatro.Talsavio.CMSGlobal.Classes;
 using Brasatro.Talsavio.CMSGlobal.Events;
 using System.ComponentModel;
-using JALVEVIK.Brasatro.Events;
 
 namespace Brasatro.Talsavio.CMSGlobal.Controls
 {

@@ -14,17 +14,11 @@ using Brasatro.Talsavio.CMSGlobal;
 using Brasatro.Talsavio.CMSGlobal.Configuration;
 using Brasatro.Talsavio.CMSGlobal.Controls.ViewModels;
 using Brasatro.Talsavio.CMSGlobal.ClashReports;
-using Brasatro.Talsavio.CMSGlobal.ClashReports.Rendering;
-using Brasatro.Talsavio.CMSGlobal.Utilities;
 using Brasatro.Talsavio.CMSGlobal.Exceptions;
 using Brasatro.Talsavio.CMSGlobal.Events;
 using Brasatro.Talsavio.CMSGlobal.Interface.Autocad;
 using System.Security.Permissions;
-using Xceed.Wpf.Toolkit.PropertyGrid.Converters;
-using Xceed.Wpf.Toolkit.PropertyGrid.Editors;
-using ViewItem = Brasatro.Talsavio.CMSGlobal.Controls.ViewModels.ViewItem;
 using UserControl = System.Windows.Controls.UserControl;
-using Xceed.Wpf.Toolkit.Primitives;
 
 namespace Brasatro.Talsavio.CMSGlobal.Controls
 {
@@ -265,6 +259,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             }
             else if (e.PropertyName == "SelectedClash")
             {
+                HookSelectedClash(DataContextViewModel.PreviousClash, false);
+                HookSelectedClash(DataContextViewModel.SelectedClash, true);
                 if (clashSelectionChangedHandler != null)
                 {
                     ClashPropertyEventArgs e2 = new ClashPropertyEventArgs();
@@ -535,7 +531,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             {
                 // Settings are recreated only when the name differs, so assigning the same file
                 // again keeps the current settings object.
-                if (configurationSettings.FileName != value)
+                if (configurationSettings == null || configurationSettings.FileName != value)
                 {
                     configurationSettings = new ConfigurationSettings(value);
                     this.SetValue(ConfigurationFileProperty, value);

@@ -10,12 +10,9 @@ using Brasatro.Talsavio.CMSGlobal.Configuration;
 using Brasatro.Talsavio.CMSGlobal.Interface.Autocad;
 
 using Brasatro.Talsavio.CMSGlobal.ClashReports;
-using Brasatro.Talsavio.CMSGlobal.Common.Xaml;
 using Brasatro.Talsavio.CMSGlobal.Events;
 using System.Windows.Threading;
-using Brasatro.Talsavio.CMSGlobal.Common.DataModel.Configuration;
 using Brasatro.Talsavio.CMSGlobal.Common.Static;
-using Brasatro.Talsavio.CMSGlobal.Tools.Trace;
 using Brasatro.Talsavio.Licensing;
 using Brasatro.Talsavio.Licensing.CMSClashlicensing;
 using Brasatro.Talsavio.Licensing.Licensevalidation;
@@ -105,9 +102,9 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             }
             set
             {
-                // Throws if no configuration has been read yet or value is null. A settings object
-                // for the same file name is ignored and the existing instance is kept.
-                if (this.configurationSettings.FileName != value.FileName)
+                // Throws if value is null. A settings object for the same file name is ignored and
+                // the existing instance is kept.
+                if (this.configurationSettings == null || this.configurationSettings.FileName != value.FileName)
                 {
                     this.configurationSettings = value;
                 }
@@ -288,9 +285,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             set
             {
                 toleranceValue = value;
-                // Notifies "CalculationState", not "ViewportHeight", so bindings to ViewportHeight
-                // are not refreshed by this setter.
-                this.RaisePropertyChanged(this, "CalculationState");
+                this.RaisePropertyChanged(this, "ViewportHeight");
             }
         }
 

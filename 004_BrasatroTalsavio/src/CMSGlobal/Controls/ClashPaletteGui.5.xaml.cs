@@ -5,15 +5,11 @@ using System.Windows;
 using System.Windows.Threading;
 using Brasatro.Talsavio.CMSGlobal.ClashReports;
 using Brasatro.Talsavio.CMSGlobal.Configuration;
-using Brasatro.Talsavio.CMSGlobal.Configuration.Configuration;
-using Brasatro.Talsavio.CMSGlobal.DataModel;
-using Brasatro.Talsavio.CMSGlobal.Dialogs;
 using Brasatro.Talsavio.CMSGlobal.Events;
 using Brasatro.Talsavio.CMSGlobal.Interface.Autocad;
 using Brasatro.Talsavio.Licensing;
 using Brasatro.Talsavio.Licensing.CMSClashlicensing;
 using Xceed.Wpf.Toolkit.PropertyGrid;
-using Xceed.Wpf.Toolkit.Primitives;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Brasatro.Talsavio.CMSGlobal.Controls;
@@ -31,7 +27,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         public void ClosePaletteSet()
         {
             if (paletteSetObject != null)
-                paletteSetObject.Tag = false;
+                ((dynamic)paletteSetObject).Tag = false;
         }
                       
         #endregion
@@ -325,7 +321,9 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         #region Events
         private void rbFilterClashes_Checked(object sender, RoutedEventArgs e)
         {
-            DataObjectEventArgs pChanged = null;
+            Events.DataObjectEventArgs pChanged = null;
+            // Each radio's Tag is the status it filters on.
+            SelectedFilterStatus = (FilterStatus)((RadioButton)sender).Tag;
             // The flag is set and then cleared around raising filterChanged, so it reads true only
             // while handlers run.
             isRefreshing = true;
@@ -333,7 +331,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             {
                 if (filterChanged != null)
                 {
-                    pChanged = new DataObjectEventArgs();
+                    pChanged = new Events.DataObjectEventArgs();
                     filterChanged(this, pChanged);
                 }
 
@@ -412,8 +410,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
                 catch
                 {
                 }
-                // A new, empty ClashPropertyEventArgs is passed, not the one filled in above.
-                onClashPropertySortedHandler(sender, new ClashPropertyEventArgs());
+                onClashPropertySortedHandler(sender, properties);
             }
         }
 

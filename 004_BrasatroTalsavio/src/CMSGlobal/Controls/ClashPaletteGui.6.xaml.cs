@@ -524,6 +524,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
 		/// </summary>
 		private void cmdHelp_CanExecute(object sender, CanExecuteRoutedEventArgs e)
 		{
+			e.CanExecute = true;
 		}
 
 		/// <summary>

@@ -1,14 +1,6 @@
-using Autodesk.AutoCAD.ApplicationServices;
-using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.Geometry;
-using Brasatro.Talsavio.CMSGlobal.BLL;
-using Brasatro.Talsavio.CMSGlobal.Class;
 using Brasatro.Talsavio.CMSGlobal.Controls;
-using Brasatro.Talsavio.CMSGlobal.Engines;
 using Brasatro.Talsavio.CMSGlobal.Events;
 using Brasatro.Talsavio.CMSGlobal.Interface.Autocad;
-using Execution.Brasatro.Talsavio.Licensing;
-using FileUtilities;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;

@@ -7,12 +7,11 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
     using Brasatro.Talsavio.CMSGlobal.ClashReports;
     using Brasatro.Talsavio.CMSGlobal.Configuration;
     using Brasatro.Talsavio.CMSGlobal.Controls.ViewModels;
-    using Brasatro.Talsavio.CMSGlobal.Enums;
     using Brasatro.Talsavio.CMSGlobal.Events;
-    using Brasatro.Talsavio.CMSGlobal.Filters;
     using Brasatro.Talsavio.CMSGlobal.Interface;
     using Brasatro.Talsavio.CMSGlobal.Interface.Autocad;
     using Brasatro.Talsavio.Licensing;
+    using CMSClashlicensing = Brasatro.Talsavio.Licensing.CMSClashlicensing;
     using System;
     using System.Windows;
     using System.ComponentModel;
@@ -21,10 +20,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
     using System.Windows.Controls.Primitives;
     using System.Collections.Specialized;
     using System.Windows.Controls;
-    using DBControl;
-    using ClashEditControl;
     using System.Windows.Controls.Primitives;
-    using Brasatro.Talsavio.CMSGlobal.Services;
 
     /// <summary>
     /// Interaction logic for ClashPaletteGui.xaml
@@ -69,13 +65,25 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         {
         }
 
-        public event PropertyChangedEventHandler PropertyChanged;
+        public event PropertyChangedEventHandler PropertyChanged
+        {
+            add { propertyChangedHandler += value; }
+            remove { propertyChangedHandler -= value; }
+        }
         /// <summary>
         /// This event has the same name as FrameworkElement.DataContextChanged and hides it. Code
         /// that subscribes through a ClashPaletteGui reference gets this event, not WPF's.
         /// </summary>
-        public event DependencyPropertyChangedEventHandler DataContextChanged;
-        public event ClashPropertyEventhandler OnMouseOverClashTest;
+        public event DependencyPropertyChangedEventHandler DataContextChanged
+        {
+            add { dataContextChangedHandler += value; }
+            remove { dataContextChangedHandler -= value; }
+        }
+        public event ClashPropertyEventhandler OnMouseOverClashTest
+        {
+            add { clashHovered += value; }
+            remove { clashHovered -= value; }
+        }
 
         private bool isInitialized;
         private ResourceDictionary darkResources;
@@ -174,7 +182,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             this.darkResources.Source = new Uri("/Resources/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
             // Only Source is assigned to these dictionaries here. They are not merged into
             // Resources in this constructor.
-            this.lightResources.Source = new Uri("/cmsgClashManagement;component/ClashGui/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
+            this.lightResources.Source = new Uri("/cmsgClashLibrary;component/ClashGui/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
 
             // Loaded and Unloaded can fire more than once as the palette is docked, hidden or
             // shown again. The handlers run each time, not only on first display.
@@ -198,7 +206,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
 
 
             this.darkResources.Source = new Uri("/Resources/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
-            this.lightResources.Source = new Uri("/cmsgClashManagement;component/ClashGui/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
+            this.lightResources.Source = new Uri("/cmsgClashLibrary;component/ClashGui/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
 
             this.Loaded += new RoutedEventHandler(ClashPaletteGui_Loaded);
             this.Unloaded += new RoutedEventHandler(ClashPaletteGui_Unloaded);
@@ -218,7 +226,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
 
             
             this.darkResources.Source = new Uri("/Resources/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
-            this.lightResources.Source = new Uri("/cmsgClashManagement;component/ClashGui/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
+            this.lightResources.Source = new Uri("/cmsgClashLibrary;component/ClashGui/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
 
             this.Loaded += new RoutedEventHandler(ClashPaletteGui_Loaded);
             this.Unloaded += new RoutedEventHandler(ClashPaletteGui_Unloaded);
@@ -240,7 +248,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
 
 
             this.darkResources.Source = new Uri("/Resources/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
-            this.lightResources.Source = new Uri("/cmsgClashManagement;component/ClashGui/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
+            this.lightResources.Source = new Uri("/cmsgClashLibrary;component/ClashGui/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
 
             this.Loaded += new RoutedEventHandler(ClashPaletteGui_Loaded);
             this.Unloaded += new RoutedEventHandler(ClashPaletteGui_Unloaded);
@@ -259,7 +267,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             
 
             this.darkResources.Source = new Uri("/Resources/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
-            this.lightResources.Source = new Uri("/cmsgClashManagement;component/ClashGui/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
+            this.lightResources.Source = new Uri("/cmsgClashLibrary;component/ClashGui/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
 
             this.Loaded += new RoutedEventHandler(ClashPaletteGui_Loaded);
             this.Unloaded += new RoutedEventHandler(ClashPaletteGui_Unloaded);

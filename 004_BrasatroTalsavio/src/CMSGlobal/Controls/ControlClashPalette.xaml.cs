@@ -9,6 +9,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
 
     using AppSupport;
 
+    using Brasatro.Talsavio.CMSGlobal.ClashReports;
     using Brasatro.Talsavio.CMSGlobal.Interface.Autocad;
     /// <summary>
     /// Interaction logic for ControlClashViewer.xaml
@@ -44,7 +45,9 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             StackPanel toolPanel = new StackPanel { Orientation = Orientation.Horizontal };
             DockPanel.SetDock(toolPanel, Dock.Top);
 
-            ClashTestComboBox = new ComboBox();
+            ClashTestComboBox = new ComboBox { DisplayMemberPath = "ClashTestName", SelectedValuePath = "ClashTestName" };
+            ClashTestComboBox.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("DisciplineClashTests"));
+            ClashTestComboBox.SetBinding(Selector.SelectedItemProperty, new Binding("SelectedClashTest") { Mode = BindingMode.TwoWay });
             ClashTestComboBox.SelectionChanged += cbClashTest_SelectionChanged;
             toolPanel.Children.Add(ClashTestComboBox);
 
@@ -65,6 +68,14 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             LoadConfigurationButton.Click += btLoadConfiguration_Click;
             toolPanel.Children.Add(LoadConfigurationButton);
 
+            Button purgeButton = new Button();
+            purgeButton.Click += btPurgeClashes_Click;
+            toolPanel.Children.Add(purgeButton);
+
+            Button resetViewButton = new Button();
+            resetViewButton.Click += btResetView_Click;
+            toolPanel.Children.Add(resetViewButton);
+
             rootPanel.Children.Add(toolPanel);
 
             // Status bar
@@ -79,37 +90,42 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             FilterLabelOne = new TextBlock();
             filterPanel.Children.Add(FilterLabelOne);
 
-            AllTestsRadio = new RadioButton();
+            AllTestsRadio = new RadioButton { Tag = FilterStatus.None };
             AllTestsRadio.Checked += rbFilterClashes_Checked;
             filterPanel.Children.Add(AllTestsRadio);
             AllTestsCountText = new TextBlock();
+            AllTestsCountText.SetBinding(TextBlock.TextProperty, new Binding("SelectedClashTest.ClashCount"));
             filterPanel.Children.Add(AllTestsCountText);
 
-            ActiveTestsRadio = new RadioButton();
+            ActiveTestsRadio = new RadioButton { Tag = FilterStatus.Active };
             ActiveTestsRadio.Checked += rbFilterClashes_Checked;
             filterPanel.Children.Add(ActiveTestsRadio);
             ActiveTestsCountText = new TextBlock();
+            ActiveTestsCountText.SetBinding(TextBlock.TextProperty, new Binding("SelectedClashTest.ActiveCount"));
             filterPanel.Children.Add(ActiveTestsCountText);
 
-            FilterRadioThree = new RadioButton();
+            FilterRadioThree = new RadioButton { Tag = FilterStatus.New };
             FilterRadioThree.Checked += rbFilterClashes_Checked;
             filterPanel.Children.Add(FilterRadioThree);
             FilterRadioThreeLabel = new TextBlock();
+            FilterRadioThreeLabel.SetBinding(TextBlock.TextProperty, new Binding("SelectedClashTest.NewCount"));
             filterPanel.Children.Add(FilterRadioThreeLabel);
 
-            FilterRadioFour = new RadioButton();
+            FilterRadioFour = new RadioButton { Tag = FilterStatus.Reviewed };
             FilterRadioFour.Checked += rbFilterClashes_Checked;
             filterPanel.Children.Add(FilterRadioFour);
             FilterRadioFourLabel = new TextBlock();
+            FilterRadioFourLabel.SetBinding(TextBlock.TextProperty, new Binding("SelectedClashTest.ReviewedCount"));
             filterPanel.Children.Add(FilterRadioFourLabel);
 
-            ApprovedRadio = new RadioButton();
+            ApprovedRadio = new RadioButton { Tag = FilterStatus.Approved };
             ApprovedRadio.Checked += rbFilterClashes_Checked;
             filterPanel.Children.Add(ApprovedRadio);
             ApprovedCountText = new TextBlock();
+            ApprovedCountText.SetBinding(TextBlock.TextProperty, new Binding("SelectedClashTest.ApprovedCount"));
             filterPanel.Children.Add(ApprovedCountText);
 
-            FilterRadioSix = new RadioButton();
+            FilterRadioSix = new RadioButton { Tag = FilterStatus.Resolved };
             FilterRadioSix.Checked += rbFilterClashes_Checked;
             filterPanel.Children.Add(FilterRadioSix);
 
@@ -131,6 +147,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             contentGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
 
             ClashListView = new ListView();
+            ClashListView.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("ClashesList"));
+            ClashListView.SetBinding(Selector.SelectedItemProperty, new Binding("SelectedClash") { Mode = BindingMode.TwoWay });
             ClashListView.GotFocus += tvClashTreeView_GotFocus;
             ClashListView.LostFocus += tvClashTreeView_LostFocus;
 
@@ -162,6 +180,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             ClashTabItem = new TabItem();
 
             propertyGrid = new Xceed.Wpf.Toolkit.PropertyGrid.PropertyGrid();
+            propertyGrid.SetBinding(Xceed.Wpf.Toolkit.PropertyGrid.PropertyGrid.SelectedObjectProperty, new Binding("SelectedClash"));
             propertyGrid.PropertyValueChanged += pgClashProperties_PropertyValueChanged;
             propertyGrid.SelectedPropertyItemChanged += pgClashProperties_SelectedPropertyItemChanged;
             propertyGrid.ClearPropertyItem += pgClashProperties_ClearPropertyItem;

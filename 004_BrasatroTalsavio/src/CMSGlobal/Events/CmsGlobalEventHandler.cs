@@ -1,7 +1,5 @@
 using Brasatro.Talsavio.CMSGlobal.ClashReports;
-#if CONTROLS_IN_BUILD
 using Brasatro.Talsavio.CMSGlobal.Controls.ViewModels;
-#endif
 
 
 
@@ -24,9 +22,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Events
     /// <summary>
     /// The sender is typed as the view model, so handlers need no cast.
     /// </summary>
-#if CONTROLS_IN_BUILD
     public delegate void ClashResultsViewModelEventhandler(ClashResultsViewModel sender, ClashResultsViewModelEventArgs e);
-#endif
     public delegate void ClashPropertyEventhandler(object sender, ClashPropertyEventArgs e);
     public delegate void ClashCommentsEventhandler(Comments sender, ClashCommentsEventArgs e);
     public delegate void ModelCollectionEventHandler(ModelCollection sender, ModelCollectionEventArgs e);

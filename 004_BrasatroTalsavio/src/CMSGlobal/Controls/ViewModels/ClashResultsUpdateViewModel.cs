@@ -54,6 +54,13 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
                 Console.WriteLine(ex.Message);
             }
 
+            // The review's report was read when the review was made: its rows are built now, and again
+            // as the report is read again.
+            _ClashResultsReview.ClashResultsLoadingEvent += DPSreview_ClashResultsLoadingEvent;
+            _ClashResultsReview.UpdatingClashResultsEvent += DPSreview_UpdatingClashResultsEvent;
+            _ClashResultsReview.ClashResultsLoadedEvent += _ClashResultsReview_ClashResultsLoadedEvent;
+            Refresh();
+
             // Raised at construction so bound views read the initial state; IsLoading starts
             // false, giving the default cursor and a collapsed progress bar.
             OnPropertyChanged("Cursor");

@@ -5,7 +5,6 @@ using System.Windows;
 using Brasatro.Talsavio.CMSGlobal.Events;
 using Brasatro.Talsavio.CMSGlobal.Configuration;
 using Brasatro.Talsavio.CMSGlobal.ClashReports;
-using Brasatro.Talsavio.CMSGlobal.Lib;
 
 namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels {
   public class ClashResultsViewModel : ClashViewModel {
@@ -45,14 +44,14 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels {
     //Methods
     /**********************/
     /// <summary>
-    /// This method is used to force loading to stop
+    /// This method is used to force loading to stop. On a test node it is the node's own results.
     /// </summary>
     public void CancelOpen() {
-      SelectedClashTest.ClashResultsList.CancelOpen();
+      (SelectedClashTest ?? this).ClashResultsList.CancelOpen();
     }
     public bool IsBusy {
       get {
-        return SelectedClashTest.ClashResultsList.IsBusy;
+        return (SelectedClashTest ?? this).ClashResultsList.IsBusy;
       }
     }
 
@@ -210,7 +209,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels {
     }
     public bool HasChanged {
       get {
-        return SelectedClashTest.ClashResultsList.FileContentHasChanged();
+        return (SelectedClashTest ?? this).ClashResultsList.FileContentHasChanged();
       }
     }
     public bool WatchFileEnabled {

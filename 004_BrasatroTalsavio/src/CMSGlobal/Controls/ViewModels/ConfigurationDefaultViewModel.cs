@@ -86,6 +86,13 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
          }
         }
         /// <summary>
+        /// As the single-argument constructor; ModelMatchesFormat checks the model's name.
+        /// </summary>
+        public ConfigurationDefaultViewModel(ConfigurationSettings _configSettings, string sModelName) : this(_configSettings)
+        {
+            _sNewModelName = sModelName;
+        }
+        /// <summary>
         /// Same wiring as the single-argument constructor. The parent is stored first, so it is
         /// kept even when the settings object is null.
         /// </summary>

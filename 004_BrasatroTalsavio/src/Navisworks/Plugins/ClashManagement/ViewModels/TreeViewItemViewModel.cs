@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using Brasatro.Talsavio.CMSGlobal.ClashReports;
+using Brasatro.Talsavio.CMSGlobal.Controls.ViewModels;
 using Brasatro.Talsavio.CMSGlobal.Events;
 using Brasatro.Talsavio.Licensing.CMSClashlicensing;
 

@@ -1,0 +1,15 @@
+namespace Brasatro.Talsavio.CMSGlobal.Controls
+{
+    using System.Windows.Controls;
+
+    /// <summary>
+    /// The add-in configuration window's Configuration Template tab.
+    /// </summary>
+    public partial class ClashAddinConfig : UserControl
+    {
+        public ClashAddinConfig()
+        {
+            InitializeComponent();
+        }
+    }
+}
