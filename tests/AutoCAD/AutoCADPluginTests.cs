@@ -29,6 +29,7 @@ namespace Brasatro.Tests.AutoCAD
         // meets it first; the jobs below only pass it by.
         static AutoCADPluginTests()
         {
+            TestEnvironment.Ensure();
             try
             {
                 new MyCommands().command_ShowClashViewerPalette();
