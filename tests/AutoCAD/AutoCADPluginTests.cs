@@ -39,11 +39,6 @@ namespace Brasatro.Tests.AutoCAD
             }
         }
 
-        public AutoCADPluginTests()
-        {
-            TestEnvironment.Ensure();
-        }
-
         // A drawing in a folder of its own, opened and made active.
         private static Document Open(string name = "Model.dwg")
         {
