@@ -32,6 +32,8 @@ namespace Brasatro.Tests.SharedLibraryViews
             var model = new ClashTestViewModel(new ClashTestCollection(configuration) { ActiveModelName = "P1-ME-A1.dwg" }, "P1-ME-A1.dwg");
             ClashPropertiesEventArgs opened = null;
             model.OnOpenComplete += (sender, e) => opened = e;
+            // As the palette's handler reads the selection it is told of.
+            model.PropertyChanged += (sender, e) => { if (e.PropertyName == "SelectedClash") { _ = model.SelectedClash.Name; } };
 
             Assert.Equal(new[] { "ME-EL", "ME-ST" }, model.DisciplineClashTests.Select(t => t.ClashTestName).OrderBy(n => n));
             model.SelectedClashTestIndex = model.DisciplineClashTests.ToList().FindIndex(t => t.ClashTestName == "ME-ST");

@@ -177,9 +177,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             // assigned.
             bool valid = CMSClashlicensing.InitializeLicense.Load();
 
-            // Without a component segment, this pack URI resolves against the application's main
-            // assembly. The URI below names this library's assembly explicitly instead.
-            this.darkResources.Source = new Uri("/Resources/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
+            // Both pack URIs name this library's assembly, so they resolve inside any host.
+            this.darkResources.Source = new Uri("/cmsgClashLibrary;component/Resources/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
             // Only Source is assigned to these dictionaries here. They are not merged into
             // Resources in this constructor.
             this.lightResources.Source = new Uri("/cmsgClashLibrary;component/ClashGui/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
@@ -205,7 +204,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             bool valid = CMSClashlicensing.InitializeLicense.Load();
 
 
-            this.darkResources.Source = new Uri("/Resources/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
+            this.darkResources.Source = new Uri("/cmsgClashLibrary;component/Resources/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
             this.lightResources.Source = new Uri("/cmsgClashLibrary;component/ClashGui/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
 
             this.Loaded += new RoutedEventHandler(ClashPaletteGui_Loaded);
@@ -225,7 +224,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             CMSClashlicensing.InitializeLicense.Load();
 
             
-            this.darkResources.Source = new Uri("/Resources/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
+            this.darkResources.Source = new Uri("/cmsgClashLibrary;component/Resources/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
             this.lightResources.Source = new Uri("/cmsgClashLibrary;component/ClashGui/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
 
             this.Loaded += new RoutedEventHandler(ClashPaletteGui_Loaded);
@@ -247,7 +246,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             bool valid = CMSClashlicensing.InitializeLicense.Load();
 
 
-            this.darkResources.Source = new Uri("/Resources/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
+            this.darkResources.Source = new Uri("/cmsgClashLibrary;component/Resources/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
             this.lightResources.Source = new Uri("/cmsgClashLibrary;component/ClashGui/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
 
             this.Loaded += new RoutedEventHandler(ClashPaletteGui_Loaded);
@@ -266,7 +265,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             bool valid = CMSClashlicensing.InitializeLicense.Load();
             
 
-            this.darkResources.Source = new Uri("/Resources/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
+            this.darkResources.Source = new Uri("/cmsgClashLibrary;component/Resources/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
             this.lightResources.Source = new Uri("/cmsgClashLibrary;component/ClashGui/ClashPaletteGui.xaml", UriKind.RelativeOrAbsolute);
 
             this.Loaded += new RoutedEventHandler(ClashPaletteGui_Loaded);

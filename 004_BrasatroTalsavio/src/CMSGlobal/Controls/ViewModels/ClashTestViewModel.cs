@@ -71,7 +71,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
             {
                 PreviousClash = selectedClash;
                 selectedClash = value;
-                OnPropertyChanged("SelectedClash");
+                base.OnPropertyChanged("SelectedClash");
                 if (value != null && value.HasXrefs && EnableXrefLoad)
                 {
                     var xrefs = new ClashPropertiesEventArgs { Value = value, HasXrefs = true };
@@ -103,8 +103,13 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
             set { toggleGlyphs = value; OnPropertyChanged("ToggleGlyphs"); }
         }
 
+        /// <summary>
+        /// A change of selection is always announced; other changes announce "SelectedClash" only while a clash
+        /// is selected, as the palette's handler reads it.
+        /// </summary>
         public new void OnPropertyChanged(string propertyName)
         {
+            if (propertyName == "SelectedClash" && selectedClash == null) { return; }
             base.OnPropertyChanged(propertyName);
         }
 
