@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -97,6 +98,19 @@ namespace Brasatro.Tests.SharedLibrary
             Assert.True(tests.CheckForClashTests());
             Assert.Equal(new[] { "CT_ME-EL", "CT_ME-ST" }, tests.Select(t => t.ClashTestName).OrderBy(n => n));
             Assert.Equal(Path.Combine(Environment.GetEnvironmentVariable("TEMP"), "Reports", "CT_ME-ST.xml"), tests["CT_ME-ST"].WorkingFileName);
+        }
+
+        [Fact]
+        public void ModelCollection_AnotherActiveModelRaisesModelLoadedOnce_TheSameOneDoesNot()
+        {
+            var models = new ModelCollection { ActiveModelName = "P1-ME-A1.dwg" };
+            var previous = new List<string>();
+            models.OnModelLoaded += (sender, e) => previous.Add(e.PreviousModel);
+
+            models.ActiveModelName = "P1-ME-A1.dwg";
+            models.ActiveModelName = "P1-ST-A1.dwg";
+
+            Assert.Equal(new[] { "P1-ME-A1.dwg" }, previous);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Brasatro.Talsavio.CMSGlobal.Events;
 
 namespace Brasatro.Talsavio.CMSGlobal.ClashReports
 {
@@ -7,7 +8,24 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
     /// </summary>
     public class ModelCollection : List<ClashTestCollection>
     {
-        public string ActiveModelName { get; set; }
+        private string activeModelName;
+
+        /// <summary>
+        /// Raised when another model becomes the active one; PreviousModel names the model left.
+        /// </summary>
+        public event ModelCollectionEventHandler OnModelLoaded;
+
+        public string ActiveModelName
+        {
+            get { return activeModelName; }
+            set
+            {
+                if (value == activeModelName) { return; }
+                ModelCollectionEventArgs e = new ModelCollectionEventArgs { PreviousModel = activeModelName };
+                activeModelName = value;
+                OnModelLoaded?.Invoke(this, e);
+            }
+        }
 
         public ClashTestCollection this[string sModelName]
         {

@@ -100,7 +100,6 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                         {
                             Console.WriteLine(e.Message);
                         }
-                        clashViewerControl.InitializeData();
                         clashViewerControl.DataContextChanged += OnClashViewerDataContextChanged;
                         clashViewerControl.OnVisibilityChanged += CvisibilityChangedHandler;
                         clashViewerControl.OnControlLoaded += OnClashesUnused;
@@ -131,6 +130,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                         // The viewport sizes set in the viewer are kept in the drawing and the user settings.
                         clashViewerControl.OnViewportWidthChanged += (s, args) => ClashPluginHelper.HomeController_ViewpointWidthChanged(s, new UI.Events.ClashViewerEventArgs { Value = args.Value });
                         clashViewerControl.OnViewportHeightChanged += (s, args) => ClashPluginHelper.HomeController_ViewpointHeightChanged(s, new UI.Events.ClashViewerEventArgs { Value = args.Value });
+                        // The data context is set once every handler listens: its change restores the drawing's palette state.
+                        clashViewerControl.InitializeData();
                         _ClashViewerHost.Child = clashViewerControl;
                     }
                     else if (activeViewerState is ConfigurationEditor)

@@ -12,8 +12,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
     public partial class ClashManagementPaletteSet : cmsBasePalette, IDisposable
     {
         /// <summary>
-        /// The palette's start: the first call builds its content (the tab list, the models, the clash viewer and the
-        /// configuration editor); every call shows it.
+        /// The palette's start: the first call builds its content (the tab list, the models, whose change of active model
+        /// refreshes the clashes, the clash viewer and the configuration editor); every call shows it.
         /// </summary>
         public void ShowPalette()
         {
@@ -21,6 +21,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             {
                 paletteSets = new List<IPaletteSet>();
                 modelCollection = new ModelCollection();
+                modelCollection.OnModelLoaded += OnModelCollectionLoaded;
                 AddPalette(new ClashPaletteGui(Configuration, MyCommands.ActiveDocument.Name));
                 AddPalette(new ConfigurationEditor());
             }
