@@ -76,10 +76,10 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
 
                 if (clashViewerControl != null)
                 {
-                    // The attach pass reads Xrefs.AutoLoadXrefs, not the control's flag that is
-                    // set on the next line.
-                    AttachXrefsOnIdle(this, new EventArgs());
+                    // The control's flag is set before the attach pass, which reads
+                    // Xrefs.AutoLoadXrefs and needs a selected clash test.
                     clashViewerControl.AutoloadXrefs = value;
+                    AttachXrefsOnIdle(this, new EventArgs());
                 }
             }
         }

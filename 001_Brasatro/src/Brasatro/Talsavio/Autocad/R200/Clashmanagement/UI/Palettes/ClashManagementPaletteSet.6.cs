@@ -318,7 +318,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                             }
                         }
                         // Defaults when a record is missing: glyphs on, isolation off, single
-                        // viewport off.
+                        // viewport off, xref auto-load off.
+                        clashViewerControl.AutoloadXrefs = AutoLoadXrefs;
                         ToggleGlyphs = NamedObjectStorage.GetRecord(SettingsKeys.EnableClickAndDrag) != null
                                 ? Convert.ToBoolean(NamedObjectStorage.GetRecord(SettingsKeys.EnableClickAndDrag))
                                 : true;

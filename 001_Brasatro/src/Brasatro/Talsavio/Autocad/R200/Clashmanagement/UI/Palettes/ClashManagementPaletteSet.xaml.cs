@@ -207,10 +207,9 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         {
             try
             {
-				// Convert.ToInt32 turns a missing (null) record into 0. When nothing is stored,
-				// selecting index 0 counts as unchanged and returns early with no store, no
-				// notification and no Regen.
-				int nSelectedIndex = Convert.ToInt32(NamedObjectStorage.GetRecord(ResourceStrings.GetString(14829)));
+				// A missing record reads as no selection (-1), so the first clash selected on a
+				// drawing is handled too.
+				int nSelectedIndex = NamedObjectStorage.GetRecord(ResourceStrings.GetString(14829)) == null ? -1 : Convert.ToInt32(NamedObjectStorage.GetRecord(ResourceStrings.GetString(14829)));
 
                 if (e.SelectedResultIndex == nSelectedIndex)
                 {
