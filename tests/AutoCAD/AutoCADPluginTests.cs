@@ -101,21 +101,26 @@ namespace Brasatro.Tests.AutoCAD
         }
 
         [Fact]
-        public void InstallClashMenu_WritesThePartialMenuWithRegisteredCommands()
+        public void CmsEnabled_InstallsThePartialMenuWithRegisteredCommandsAndLoadsIt()
         {
             Document doc = Open();
             string cui = Path.Combine(Path.GetDirectoryName(doc.Name), "acad");
             File.WriteAllText(cui + ResourceStrings.GetString(5132), "<CustomizationSection MenuGroup=\"ACAD\"><Workspace ElementID=\"WS1\" Name=\"Drafting\" /></CustomizationSection>");
             Application.SetSystemVariable(ResourceStrings.GetString(5115), cui);
             Application.SetSystemVariable(ResourceStrings.GetString(5593), "Drafting");
+            // The plug-in's Initialize (WPF) subscribes this handler.
+            var handler = (SystemVariableChangedEventHandler)Delegate.CreateDelegate(typeof(SystemVariableChangedEventHandler), new solteFen_plugin(), "OnSystemVariableChanged");
+            Application.SystemVariableChanged += handler;
 
-            Assert.True(CuiMenuManager.InstallClashMenu(true));
+            Application.SetSystemVariable("CMSENABLED", 1);
+            Application.SystemVariableChanged -= handler;
 
             string partial = CuiMenuManager.MenuFileDirectory + ResourceStrings.GetString(5174) + CuiMenuManager.MenuFile;
+            Assert.Contains(partial, Application.PartialMenus);
             var menu = XElement.Load(partial);
             // A macro ends in a blank, which AutoCAD reads as Enter; the rest is the command it runs.
             var macros = menu.Descendants("MenuMacro").Select(m => ((string)m.Attribute("Command")).Substring(0, ((string)m.Attribute("Command")).Length - 1)).ToList();
-            Assert.Equal(14, macros.Count);
+            Assert.Equal(13, macros.Count);
             Assert.Empty(macros.Except(Commands.Select(GlobalName)));
             Assert.Contains("CMSA_TLCL_ABOUT", macros);
             Assert.Single(menu.Elements("PopMenu"), p => p.Elements("Alias").Any(a => a.Value == ResourceStrings.GetString(5053)));

@@ -580,10 +580,10 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement
                                 // licence feature check made at that moment.
                                 CuiMenuManager.InstallClashMenu(InitializeLicense.CheckIfFeatureIsValid(ApplicationFeatures.TalsavioClashAnaltyicsUI, true));
                             }
-                            // The menu is loaded from the full path under MenuFileDirectory, but
-                            // unloaded by its file name alone. MenuFile must therefore be the name
-                            // AutoCAD registered the partial menu under.
-                            var eventThrown = App.LoadPartialMenu(CuiMenuManager.MenuFileDirectory + @"/" + @"Resources/Menu/" + CuiMenuManager.MenuFile);
+                            // The menu is loaded from the file the install writes, by its full path
+                            // under MenuFileDirectory, but unloaded by its file name alone. MenuFile
+                            // must therefore be the name AutoCAD registered the partial menu under.
+                            var eventThrown = App.LoadPartialMenu(CuiMenuManager.MenuFileDirectory + ResourceStrings.GetString(5174) + CuiMenuManager.MenuFile);
                         }
                         else
                         {
