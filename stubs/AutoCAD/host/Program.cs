@@ -1,7 +1,8 @@
 // Host example for the AutoCAD plug-in, standing in for AutoCAD's start of a plug-in: it loads the plug-in assembly,
 // creates the class its [assembly: ExtensionApplication] names and calls Initialize, then runs the [CommandMethod]
 // commands named on its command line (by global name) against a stand-in document, and prints what the command
-// line shows. A failing step (such as WPF missing) is reported and the next one runs.
+// line shows. A failing step (such as WPF missing) is reported and the next one runs. The shared library's update
+// feeds are the feed file beside the host (UpdateFeed.xml).
 // Usage: AutoCADHost <plug-in dll> <drawing name> [command | SYSVAR=value]...
 using System;
 using System.Collections.Generic;
@@ -30,6 +31,14 @@ internal static class Program
                 Environment.SetEnvironmentVariable(name, Directory.CreateDirectory(Path.Combine(root, name)).FullName);
 
         Assembly plugin = Assembly.LoadFrom(args[0]);
+        // The update feeds of the plug-in's shared library point at the feed file beside the host, as the tests set them.
+        string library = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(args[0])), "cmsgClashLibrary.dll");
+        if (File.Exists(library))
+        {
+            object settings = Assembly.LoadFrom(library).GetType("Brasatro.Talsavio.CMSGlobal.Properties.Settings").GetProperty("Default").GetValue(null);
+            string feed = new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpdateFeed.xml")).AbsoluteUri;
+            foreach (string name in new[] { "UpdateFeedUrl", "FreeUpdateFeedUrl" }) settings.GetType().GetProperty(name).SetValue(settings, feed);
+        }
         var document = Application.DocumentManager.Add(args[1]);
         Console.WriteLine("drawing " + document.Name);
         foreach (ExtensionApplicationAttribute start in plugin.GetCustomAttributes(typeof(ExtensionApplicationAttribute), false))
