@@ -516,7 +516,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
         {
         }
 
-        private void ReviewClash_OnReviewPaneVisibilityOn(object sender, CMSGlobal.Events.ReportViewerEventArgs e)
+        internal static void ReviewClash_OnReviewPaneVisibilityOn(object sender, CMSGlobal.Events.ReportViewerEventArgs e)
         {
             // Subscribed when the pane is shown and removed when it is hidden, so model update
             // requests are handled only while the pane is visible. Removed first, so it is never subscribed twice.
@@ -525,7 +525,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
 
         }
 
-        private void ReviewClash_OnUpdateModelRequested(object sender, CMSGlobal.Events.ReportViewerEventArgs e)
+        private static void ReviewClash_OnUpdateModelRequested(object sender, CMSGlobal.Events.ReportViewerEventArgs e)
         {
             NWClashReports.UpdateClashResults(e.ClashTestName, e.ClashResult);
         }

@@ -30,7 +30,8 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.DockPanes
     }
 
     /// <summary>
-    /// The review pane: the clash tests with new comments, handed on each time the pane is shown.
+    /// The review pane: the clash tests with new comments, handed on each time the pane is shown, and the ribbon's
+    /// handler that attaches Apply's write-back once, however the pane was opened.
     /// </summary>
     [Plugin("Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.UI.Palettes.Review", "JALNOLIX")]
     [DockPanePlugin(300, 400)]
@@ -43,6 +44,8 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.DockPanes
                 cmsNWRibbon.ReviewClash ??= new ReviewClashUpdates();
                 cmsNWRibbon.ReviewClash.OnReviewPaneVisibilityOn -= ReviewClash_OnReviewPaneVisibilityOn;
                 cmsNWRibbon.ReviewClash.OnReviewPaneVisibilityOn += ReviewClash_OnReviewPaneVisibilityOn;
+                cmsNWRibbon.ReviewClash.OnReviewPaneVisibilityOn -= cmsNWRibbon.ReviewClash_OnReviewPaneVisibilityOn;
+                cmsNWRibbon.ReviewClash.OnReviewPaneVisibilityOn += cmsNWRibbon.ReviewClash_OnReviewPaneVisibilityOn;
                 return cmsNWRibbon.ReviewClash;
             }
         }
