@@ -295,21 +295,23 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void UpdateNotify_OnSoftwareUpToDate(object sender, AutoUpdateEventArgs e)
+        internal static void UpdateNotify_OnSoftwareUpToDate(object sender, AutoUpdateEventArgs e)
         {
             DisplayUpdateNotification("Software Up to Date");
             UpdateNotify.OnUpdateAvailable -= UpdateNotify_OnUpdateAvailable;
+            UpdateNotify.OnSoftwareUpToDate -= UpdateNotify_OnSoftwareUpToDate;
         }
         /// <summary>
         /// Update Available in here
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void UpdateNotify_OnUpdateAvailable(object sender, AutoUpdateEventArgs e)
+        internal static void UpdateNotify_OnUpdateAvailable(object sender, AutoUpdateEventArgs e)
         {
-            // Unsubscribes itself, so only the first update notification is shown.
+            // Detaches both answers, so one check shows one notification.
             DisplayUpdateNotification("Update Available");
             UpdateNotify.OnUpdateAvailable -= UpdateNotify_OnUpdateAvailable;
+            UpdateNotify.OnSoftwareUpToDate -= UpdateNotify_OnSoftwareUpToDate;
         }
         #region Events
 

@@ -42,6 +42,12 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.UI.Commands
                         InitializeLicense.DisableRegistrationEvents();
                         break;
                     case "ID_CMSA_TLCL_CKUPD":
+                        // Both answers are attached before the check, once each (the start-up check may have
+                        // left one attached); whichever answers shows its notification and detaches both.
+                        UpdateNotify.OnUpdateAvailable -= cmsNWRibbon.UpdateNotify_OnUpdateAvailable;
+                        UpdateNotify.OnSoftwareUpToDate -= cmsNWRibbon.UpdateNotify_OnSoftwareUpToDate;
+                        UpdateNotify.OnUpdateAvailable += cmsNWRibbon.UpdateNotify_OnUpdateAvailable;
+                        UpdateNotify.OnSoftwareUpToDate += cmsNWRibbon.UpdateNotify_OnSoftwareUpToDate;
                         UpdateNotify.CheckForUpdate(true, InitializeLicense.HostAssembly);
                         break;
                     default:
