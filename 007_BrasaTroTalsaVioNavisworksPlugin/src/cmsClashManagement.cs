@@ -295,21 +295,23 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void UpdateNotify_OnSoftwareUpToDate(object sender, AutoUpdateEventArgs e)
+        internal static void UpdateNotify_OnSoftwareUpToDate(object sender, AutoUpdateEventArgs e)
         {
             DisplayUpdateNotification("Software Up to Date");
             UpdateNotify.OnUpdateAvailable -= UpdateNotify_OnUpdateAvailable;
+            UpdateNotify.OnSoftwareUpToDate -= UpdateNotify_OnSoftwareUpToDate;
         }
         /// <summary>
         /// Update Available in here
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void UpdateNotify_OnUpdateAvailable(object sender, AutoUpdateEventArgs e)
+        internal static void UpdateNotify_OnUpdateAvailable(object sender, AutoUpdateEventArgs e)
         {
-            // Unsubscribes itself, so only the first update notification is shown.
+            // Detaches both answers, so one check shows one notification.
             DisplayUpdateNotification("Update Available");
             UpdateNotify.OnUpdateAvailable -= UpdateNotify_OnUpdateAvailable;
+            UpdateNotify.OnSoftwareUpToDate -= UpdateNotify_OnSoftwareUpToDate;
         }
         #region Events
 
@@ -516,7 +518,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
         {
         }
 
-        private void ReviewClash_OnReviewPaneVisibilityOn(object sender, CMSGlobal.Events.ReportViewerEventArgs e)
+        internal static void ReviewClash_OnReviewPaneVisibilityOn(object sender, CMSGlobal.Events.ReportViewerEventArgs e)
         {
             // Subscribed when the pane is shown and removed when it is hidden, so model update
             // requests are handled only while the pane is visible. Removed first, so it is never subscribed twice.
@@ -525,7 +527,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
 
         }
 
-        private void ReviewClash_OnUpdateModelRequested(object sender, CMSGlobal.Events.ReportViewerEventArgs e)
+        private static void ReviewClash_OnUpdateModelRequested(object sender, CMSGlobal.Events.ReportViewerEventArgs e)
         {
             NWClashReports.UpdateClashResults(e.ClashTestName, e.ClashResult);
         }
