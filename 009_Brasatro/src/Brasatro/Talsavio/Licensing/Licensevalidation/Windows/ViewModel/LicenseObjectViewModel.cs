@@ -129,7 +129,8 @@ namespace Brasatro.Talsavio.Licensing.Licensevalidation.Windows.ViewModel
 
         private void DoRegister()
         {
-            Registration oRegistration = new Registration(_oInternalLicenseValidation, this.Title, this.WebPageID);
+            // The licence validation passes the key entered or requested there on to its own events.
+            Registration oRegistration = _oInternalLicenseValidation.ShowRegistrationWindow(this.Title, this.WebPageID);
             oRegistration.ShowDialog();
         }
 
