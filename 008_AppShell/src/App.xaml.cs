@@ -14,6 +14,14 @@ namespace AppShell
         {
         }
 
+        /// <summary>
+        /// The program has no logo of its own: the about window shows a blank placeholder.
+        /// </summary>
+        private static System.Drawing.Bitmap Logo
+        {
+            get { return new System.Drawing.Bitmap(typeof(LicenseApp).Assembly.GetManifestResourceStream("AppShell.Logo.png")); }
+        }
+
         private void App_Startup(object sender, StartupEventArgs e)
         {
             string[] args = e.Args;
@@ -57,7 +65,7 @@ namespace AppShell
             {
                 try
                 {
-                    About about = new About();
+                    Window about = InitializeLicense.ShowAboutWindow(Logo);
                     Application.Current.MainWindow = about;
                     bool? result = Application.Current.MainWindow.ShowDialog();
                     exitCode = result.GetValueOrDefault() ? 0 : 5000;
@@ -95,7 +103,7 @@ namespace AppShell
                 }
                 else if (args.Length == 1 && args[0] == EmbeddedResourceLoader.GetString(47))
                 {
-                    window = new About();
+                    window = InitializeLicense.ShowAboutWindow(Logo);
                 }
                 else if (args.Length == 2 && args[0] == EmbeddedResourceLoader.GetString(8) && args[1] == EmbeddedResourceLoader.GetString(200))
                 {
