@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Brasatro.Talsavio.Licensing.CMSClashlicensing;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -22,9 +21,6 @@ namespace Brasatro.Tests
             }
             Directory.CreateDirectory(Path.Combine(Root, "USERPROFILE", "AppData"));
             Directory.CreateDirectory(Path.Combine(Root, "TEMP"));
-            // The licence facade takes the assembly that first asks as its host; here that is the tests' own,
-            // whichever test runs first.
-            _ = InitializeLicense.HostAssembly;
         }
 
         internal static void Ensure()

@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using Brasatro.Talsavio.CMSGlobal.Controls.ViewModels;
 using Brasatro.Talsavio.Licensing.CMSClashlicensing;
 using Brasatro.Talsavio.Licensing.Licensevalidation;
 using Brasatro.Talsavio.Licensing.Licensevalidation.Events;
@@ -32,11 +34,36 @@ namespace Brasatro.Tests.Licensing
 
             var store = new LicenseObjects();
             Assert.True(store.Load());
-            LicenseObject record = store.LicenseObjectCollection.GetLicenceObject("Brasatro.Tests").Single();
+            LicenseObject record = store.LicenseObjectCollection.GetLicenceObject("Brasatro.Talsavio.Licensing").Single();
             Assert.Equal("ENTERED-KEY", record.LicenseKey);
             Assert.Equal("CMSClash.lic", record.LicenseFileID);
             Assert.False(InitializeLicense.IsLicenseValid);
             Assert.Equal("This application has not been licensed.", InitializeLicense.Status);
+        }
+
+        [Fact]
+        public void KeyEnteredInTheLicenceProgram_IsTheKeyThePlugInsLoad_StillRefused()
+        {
+            FieldInfo facade = typeof(InitializeLicense).GetField("_License", BindingFlags.NonPublic | BindingFlags.Static);
+            try
+            {
+                // The licence program's registration window hands the entered key straight to the facade.
+                typeof(InitializeLicense).GetMethod("SaveEnteredLicense", BindingFlags.NonPublic | BindingFlags.Static)
+                    .Invoke(null, new object[] { null, new LicenseEventsArgs() { LicenseCode = "PROGRAM-KEY" } });
+
+                // A plug-in runs in a process of its own; in Navisworks the shared library asks first.
+                facade.SetValue(null, null);
+                new ClashResultsUpdatedViewModel(null);
+                Assert.Equal("PROGRAM-KEY", ((InternalLicenseValidation)facade.GetValue(null)).LicenseCode);
+                Assert.False(InitializeLicense.IsLicenseValid);
+                Assert.Equal("This application has not been licensed.", InitializeLicense.Status);
+            }
+            finally
+            {
+                // The other tests start without a stored key.
+                File.Delete(Path.Combine(Environment.GetEnvironmentVariable("PROGRAMDATA"), "Brasatro", "LicenseDatabase.xml"));
+                facade.SetValue(null, null);
+            }
         }
 
         [Fact]
@@ -52,7 +79,8 @@ namespace Brasatro.Tests.Licensing
         [Fact]
         public void LicenceStore_KeepsSavedRecordAndDefaultServerOverReload()
         {
-            Assembly host = typeof(LicenseObjects).Assembly;
+            // Apart from the facade's record (the licensing library's): a saved record is updated by its host's name.
+            Assembly host = typeof(LicensingTests).Assembly;
             var license = new InternalLicenseValidation("store", host);
             license.LicenseFileID = "store.lic";
             license.LicenseCode = "STORED-KEY";

@@ -42,7 +42,8 @@ namespace Brasatro.Talsavio.Licensing.CMSClashlicensing
         }
 
         /// <summary>
-        /// The licence of the assembly that first asks for it; its key file lives under the user's AppData folder.
+        /// The add-in's one licence, filed under this licensing library, which the licence program and both plug-ins
+        /// share; its key file lives under the user's AppData folder.
         /// </summary>
         internal static InternalLicenseValidation License
         {
@@ -50,7 +51,7 @@ namespace Brasatro.Talsavio.Licensing.CMSClashlicensing
             {
                 if (_License == null)
                 {
-                    _License = new InternalLicenseValidation(C_VALIDATIONKEY, FindHostAssembly());
+                    _License = new InternalLicenseValidation(C_VALIDATIONKEY, typeof(InitializeLicense).Assembly);
                     if (string.IsNullOrEmpty(_License.FileStoragePath))
                     {
                         _License.FileStoragePath = Environment.GetEnvironmentVariable("USERPROFILE") + @"\" + "AppData" + @"\" + C_LICENSEFILEID;
@@ -64,9 +65,12 @@ namespace Brasatro.Talsavio.Licensing.CMSClashlicensing
             }
         }
 
+        /// <summary>
+        /// The program or plug-in that asks (the plug-ins' update checks compare its version as the installed one).
+        /// </summary>
         public static Assembly HostAssembly
         {
-            get { return License.HostAssembly; }
+            get { return FindHostAssembly(); }
         }
 
         public static bool IsLicenseValid
