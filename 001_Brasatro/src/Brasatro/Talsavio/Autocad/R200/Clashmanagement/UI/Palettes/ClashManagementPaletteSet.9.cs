@@ -20,7 +20,9 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             if (paletteSets == null)
             {
                 paletteSets = new List<IPaletteSet>();
-                modelCollection = new ModelCollection();
+                // The first model is the placeholder that LoadConfiguration makes active before the drawing, so a new
+                // configuration refreshes the clashes.
+                modelCollection = new ModelCollection { new ClashTestCollection { ActiveModelName = StringConstants.PlaceHolderClashModel } };
                 modelCollection.OnModelLoaded += OnModelCollectionLoaded;
                 AddPalette(new ClashPaletteGui(Configuration, MyCommands.ActiveDocument.Name));
                 AddPalette(new ConfigurationEditor());
