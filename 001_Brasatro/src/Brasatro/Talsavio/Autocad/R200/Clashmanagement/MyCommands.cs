@@ -237,6 +237,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement
             // GUIDs.
             CMSClashlicensing.InitializeLicense.OnRegistrationWindowClosed += InitializeLicenseOnOnRegistrationWindowClosed;
             var DlgOk = Autodesk.AutoCAD.ApplicationServices.Core.Application.ShowModalWindow(CMSClashlicensing.InitializeLicense.ShowAboutWindow(UiResources.Application));
+            CMSClashlicensing.InitializeLicense.DisableRegistrationEvents();
         }
 
         [CommandMethod("CMSA_TOOLS", "CMSA_TLCL_HELP", "CMSA_TLCL_HELP", CommandFlags.Modal, null, "cmsACClashManagement.chm", "Menus")]

@@ -129,9 +129,9 @@ namespace Brasatro.Talsavio.Licensing.Licensevalidation.Windows.ViewModel
 
         private void DoRegister()
         {
-            // The licence validation passes the key entered or requested there on to its own events.
-            Registration oRegistration = _oInternalLicenseValidation.ShowRegistrationWindow(this.Title, this.WebPageID);
-            oRegistration.ShowDialog();
+            // The add-in's registration window: the key entered there is saved to the facade's store, and its closing
+            // raises OnRegistrationWindowClosed.
+            CMSClashlicensing.InitializeLicense.ShowRegisterWindow(false).ShowDialog();
         }
 
         public ICommand BrowseCommand
