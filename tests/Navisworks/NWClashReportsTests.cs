@@ -22,14 +22,25 @@ namespace Brasatro.Tests.Navisworks
             clashTest.results().Add(result);
             ((InwOpClashElement)ComApiBridge.State.Plugins()[1]).Tests().Add(clashTest);
             Application.OpenDocument("Site.nwd");
-            var report = new ClashResults { ClashName = "ME-ST" };
-            report.Open(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Navisworks", "ME-ST.xml"));
+            string file = Path.Combine(TestEnvironment.Root, "ME-ST.xml");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Navisworks", "ME-ST.xml"), file, true);
+            // The Review pane's row of the clash (its view model, WPF, saves the report when the row's clash changes).
+            var review = new ClashResultReviewObject("ME-ST", file, File.GetLastWriteTime(file), null);
+            ClashResult row = review.UpdatedClashResults.Single();
+            bool saveRequested = false;
+            row.PropertyChanged += (sender, e) => saveRequested |= e.PropertyName == "ClashComments" && ClashResultsBase.SaveRequired;
 
-            NWClashReports.UpdateClashResults("ME-ST", report["Clash1"]);
+            NWClashReports.UpdateClashResults("ME-ST", row);
 
             Assert.Equal(nwETestResultStatus.nwETestResultReviewed, result.status);
             Assert.Equal(new[] { "carol: Pipe lowered", "carol: Checked on site" }, result.Comments().Select(c => c.User + ": " + c.Body));
             Assert.Equal(new[] { "1", "2" }, NWClashReports.GetCommentID("ME-ST", "Clash1").Cast<string>());
+            // The review's save keeps the applied comments' ids, so the next review lists no new comments.
+            Assert.True(saveRequested);
+            review.ClashResults.Save(true, false);
+            var report = new ClashResultReviewObject("ME-ST", file, File.GetLastWriteTime(file), null);
+            Assert.Equal(new[] { 1d, 1d, 2d }, report.ClashResults["Clash1"].Comments.Select(c => c.ID));
+            Assert.Null(report.UpdatedClashResults);
         }
     }
 }

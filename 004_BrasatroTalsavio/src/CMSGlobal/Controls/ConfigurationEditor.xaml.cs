@@ -97,6 +97,26 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             }
         }
 
+        /// <summary>
+        /// Opens a configuration file; the view model's reload tells the host of the file.
+        /// </summary>
+        private void OpenConfiguration_Click(object sender, RoutedEventArgs e)
+        {
+            (DataContext as ConfigurationDefaultViewModel)?.OpenSaveConfiguration(true);
+        }
+
+        /// <summary>
+        /// Saves the configuration as a file, which then keeps its edits, and tells the host of another file.
+        /// </summary>
+        private void SaveConfigurationAs_Click(object sender, RoutedEventArgs e)
+        {
+            (DataContext as ConfigurationDefaultViewModel)?.OpenSaveConfiguration(false);
+            if (FileName != fileName)
+            {
+                Configuration_PropertyChanged(DataContext, new PropertyChangedEventArgs(nameof(FileName)));
+            }
+        }
+
         private void ConfigurationEditor_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             OnVisibilityChanged?.Invoke(this, new ControlEventArgs { IsVisible = IsVisible });

@@ -232,6 +232,9 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
                                 this.Children.Add(
                                         new ClashResultUpdateViewModel(updatedClashResult, this)
                                 );
+                                // Once each: the report is saved when the row's clash result changes.
+                                updatedClashResult.PropertyChanged -= _ClashResultUpdateViewModel_Property_OnPropertyChangedEvent;
+                                updatedClashResult.PropertyChanged += _ClashResultUpdateViewModel_Property_OnPropertyChangedEvent;
                             }
                             catch (Exception) { }
                         }
@@ -358,6 +361,9 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
                                 this.Children.Add(
                                         new ClashResultUpdateViewModel(updatedClashResult, this)
                                 );
+                                // Once each: the report is saved when the row's clash result changes.
+                                updatedClashResult.PropertyChanged -= _ClashResultUpdateViewModel_Property_OnPropertyChangedEvent;
+                                updatedClashResult.PropertyChanged += _ClashResultUpdateViewModel_Property_OnPropertyChangedEvent;
                             }
                             catch (Exception) { }
                         }
