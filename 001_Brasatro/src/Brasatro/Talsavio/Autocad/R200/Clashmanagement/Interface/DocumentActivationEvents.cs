@@ -44,8 +44,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 		{
 			try
 			{
-				// The same file name destroyed twice in a row is passed on once. A null name is
-				// recorded but never passed on.
+				// The same file name destroyed twice in a row, with no document created between,
+				// is passed on once. A null name is recorded but never passed on.
 				if (DocumentActivationEvents.lastDestroyedFileName != e.FileName)
 				{
 					if (e.FileName != null && DocumentActivationEvents.DocumentDestroyed != null)
@@ -67,6 +67,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 		{
 			try
 			{
+				// A new document means a later destroy of the same file name is a new close.
+				DocumentActivationEvents.lastDestroyedFileName = null;
 				// This shares lastActiveDocument with OnDocumentActivated, so activating the
 				// document just created raises no ActiveDocumentChanged.
 				if (DocumentActivationEvents.lastActiveDocument != e.Document)
