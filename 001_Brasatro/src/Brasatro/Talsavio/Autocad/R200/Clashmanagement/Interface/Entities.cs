@@ -186,13 +186,13 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                                 // transaction as the new highlight. It is committed only if both
                                 // new members are handled, and any failure rolls back the reset
                                 // too.
-                                enPrevEntityID01.Transparency = new Transparency(TransparencyMethod.ByLayer);
+                                (tr.GetObject(enPrevEntityID01.ObjectId, OpenMode.ForWrite) as Entity).Transparency = new Transparency(TransparencyMethod.ByLayer);
                             }
 
                             // Restore Entity02
                             if (enPrevEntityID02 != null)
                             {
-                                enPrevEntityID02.Transparency = new Transparency(TransparencyMethod.ByLayer);
+                                (tr.GetObject(enPrevEntityID02.ObjectId, OpenMode.ForWrite) as Entity).Transparency = new Transparency(TransparencyMethod.ByLayer);
                             }
 
                             #endregion
@@ -407,16 +407,18 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 
                 using (DocumentLock l1 = Document.LockDocument())
                 {
-                    // enPrevEntityID02 is reset only inside this block, so only when
-                    // enPrevEntityID01 is also set.
-                    if (enPrevEntityID01 != null)
+                    // Each stored entity is reset on its own, and its reference is dropped once
+                    // the reset is committed.
+                    if (enPrevEntityID01 != null || enPrevEntityID02 != null)
                     {
+                        if (enPrevEntityID01 != null)
                         using (tr = Document.TransactionManager.StartTransaction())
                         {
                             (tr.GetObject(((DBObject)enPrevEntityID01).ObjectId, OpenMode.ForWrite) as Entity).Transparency = new Transparency(TransparencyMethod.ByLayer);
                             try
                             {
                                 tr.Commit();
+                                enPrevEntityID01 = null;
                             }
                             catch
                             {
@@ -438,6 +440,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                                 try
                                 {
                                     tr2.Commit();
+                                    enPrevEntityID02 = null;
                                 }
                                 catch
                                 {
