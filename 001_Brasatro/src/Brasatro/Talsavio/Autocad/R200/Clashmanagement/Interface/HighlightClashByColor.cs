@@ -340,10 +340,10 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                                 {
                                     try
                                     {
-                                        // The xref test uses the incoming handle EntityID01, not
-                                        // the stored object. EntityIsInXref takes its own document
-                                        // lock and transaction for it.
-                                        if (!EntityIsInXref(EntityID01))
+                                        // The xref test uses the handle of the stored object.
+                                        // EntityIsInXref takes its own document lock and
+                                        // transaction for it.
+                                        if (!EntityIsInXref(enPrevEntityID01.ObjectId.Handle.ToString()))
                                             ((Entity)tr.GetObject(enPrevEntityID01.ObjectId, OpenMode.ForWrite)).Color = _colPrevEntityID01;
                                     }
                                     catch (Autodesk.AutoCAD.Runtime.Exception exc)
@@ -364,7 +364,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                                 {
                                     try
                                     {
-                                        if (!EntityIsInXref(EntityID02))
+                                        if (!EntityIsInXref(enPrevEntityID02.ObjectId.Handle.ToString()))
                                             ((Entity)tr.GetObject(enPrevEntityID02.ObjectId, OpenMode.ForWrite)).Color = _colPrevEntityID02;
                                     }
                                     catch (Autodesk.AutoCAD.Runtime.Exception exc)
