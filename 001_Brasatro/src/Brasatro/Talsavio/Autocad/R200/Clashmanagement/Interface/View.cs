@@ -291,14 +291,15 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
 		public static void ZoomToPoint(Point3d pt3DZoomCenter)
 		{
-			// Recentres on the X and Y of the point, and Z is dropped. The view is also stored in
+			// Recentres on the point as seen along the current view direction. The view is also stored in
 			// viewStart, so SetClashIsoView(true) comes back here.
 			ViewTableRecord view = null;
 			Database db = HostApplicationServices.WorkingDatabase;
 			Editor ed = Document.Editor;
 			viewStart = ed.GetCurrentView();
 			view = viewStart;
-			view.CenterPoint = new Point2d(pt3DZoomCenter.X, pt3DZoomCenter.Y);
+			Point3d ptDCS = pt3DZoomCenter.TransformBy(GetDCSInverse(view).Inverse());
+			view.CenterPoint = new Point2d(ptDCS.X, ptDCS.Y);
 			ed.SetCurrentView(view);
 			ed.Regen();
 		}
