@@ -35,6 +35,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 			Matrix3d mat = Matrix3d.PlaneToWorld(view.ViewDirection);
 			mat = Matrix3d.Displacement(view.Target - Point3d.Origin) * mat;
 			mat = Matrix3d.Rotation(-view.ViewTwist, view.ViewDirection, view.Target) * mat;
+			mat = mat.Inverse();
 			Point3d ptLowLeft1 = ptLowLeft.TransformBy(mat);
 			Point3d ptUpRight1 = ptUpRight.TransformBy(mat);
 			Point2d ptLowLeft2D = new Point2d(ptLowLeft1.X, ptLowLeft1.Y);
