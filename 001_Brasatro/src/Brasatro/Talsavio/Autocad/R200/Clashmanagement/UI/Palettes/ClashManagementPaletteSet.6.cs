@@ -234,7 +234,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                                     ClashPluginHelper.AttachedXrefs =
                                         new Interface.Objects.XrefCollection(Interface.Xrefs.Document.Name);
                                 Interface.Xrefs.AttachXref(fileName, xrefWasLoaded, loadState);
-                                allIsWell = false;
+                                allIsWell = true;
                             }
                             else
                             {
@@ -314,6 +314,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                         {
                             if (MyCommands.ActiveDocument.IsNamedDrawing)
                             {
+                                Application.Idle -= AttachXrefsOnIdle;
                                 Application.Idle += AttachXrefsOnIdle;
                             }
                         }
