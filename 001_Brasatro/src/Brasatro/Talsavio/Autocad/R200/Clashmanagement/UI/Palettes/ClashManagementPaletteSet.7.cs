@@ -237,12 +237,15 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                                                     {
                                                         if (TestViewModel.DisciplineClashTests.Count > 0)
                                                         {
-                                                            // Events do not merge repeat subscriptions, so every
-                                                            // Startup call with results present attaches these
-                                                            // handlers once more.
+                                                            // Events do not merge repeat subscriptions, so each
+                                                            // handler is detached before it is attached again.
+                                                            plObject.ClashFeaturePlugin.OnRibbonEnabled -= new PluginEventHandler(OnPluginNotSupported);
                                                             plObject.ClashFeaturePlugin.OnRibbonEnabled += new PluginEventHandler(OnPluginNotSupported);
+                                                            plObject.ClashFeaturePlugin.OnRibbonDisabled -= new PluginEventHandler(OnPluginUpdated);
                                                             plObject.ClashFeaturePlugin.OnRibbonDisabled += new PluginEventHandler(OnPluginUpdated);
+                                                            plObject.ClashFeaturePlugin.OnClashReportsRequested -= new PluginEventHandler(OnFeatureReportsRequested);
                                                             plObject.ClashFeaturePlugin.OnClashReportsRequested += new PluginEventHandler(OnFeatureReportsRequested);
+                                                            plObject.ClashFeaturePlugin.OnConfigurationRequested -= new PluginEventHandler(OnFeatureConfigurationRequested);
                                                             plObject.ClashFeaturePlugin.OnConfigurationRequested += new PluginEventHandler(OnFeatureConfigurationRequested);
                                                         }
                                                     }
@@ -340,10 +343,12 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                                                         {
                                                             if (TestViewModel.DisciplineClashTests.Count > 0)
                                                             {
-                                                                // Each clash selection runs this path, so each one
-                                                                // adds another subscription of the reports and
-                                                                // configuration handlers.
+                                                                // Each clash selection runs this path, so the reports
+                                                                // and configuration handlers are detached before they
+                                                                // are attached again.
+                                                                plObject.ClashFeaturePlugin.OnClashReportsRequested -= new PluginEventHandler(OnFeatureReportsRequested);
                                                                 plObject.ClashFeaturePlugin.OnClashReportsRequested += new PluginEventHandler(OnFeatureReportsRequested);
+                                                                plObject.ClashFeaturePlugin.OnConfigurationRequested -= new PluginEventHandler(OnFeatureConfigurationRequested);
                                                                 plObject.ClashFeaturePlugin.OnConfigurationRequested += new PluginEventHandler(OnFeatureConfigurationRequested);
                                                             }
                                                         }
@@ -364,7 +369,9 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                                                         {
                                                             if (TestViewModel.DisciplineClashTests.Count > 0)
                                                             {
+                                                                plObject.ClashDocMgtPlugin.OnClashReportsRequested -= new PluginEventHandler(OnDocReportsRequested);
                                                                 plObject.ClashDocMgtPlugin.OnClashReportsRequested += new PluginEventHandler(OnDocReportsRequested);
+                                                                plObject.ClashDocMgtPlugin.OnConfigurationRequested -= new PluginEventHandler(OnDocConfigurationRequested);
                                                                 plObject.ClashDocMgtPlugin.OnConfigurationRequested += new PluginEventHandler(OnDocConfigurationRequested);
                                                             }
                                                         }
