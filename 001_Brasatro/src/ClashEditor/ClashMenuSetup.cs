@@ -346,6 +346,11 @@ namespace ClashEditor
                 MacroList.MenuMacros.Remove(ClashEditorLoadConfig);
                 MacroList.MenuMacros.Remove(ClashEditorExportConfig);
                 MacroList.MenuMacros.Remove(ClashEditorNewConfig);
+                MacroList.MenuMacros.Remove(ClashEditorIsolateClashMacro);
+                MacroList.MenuMacros.Remove(ClashEditorSingleViewportMacro);
+                MacroList.MenuMacros.Remove(ClashEditorShowGlyphsMacro);
+                MacroList.MenuMacros.Remove(RegistrationMacro);
+                MacroList.MenuMacros.Remove(CheckForUpdatesMacro);
                 MacroList.MenuMacros.Remove(ClashAddinConfig);
                 MacroList.MenuMacros.Remove(AboutMacro);
                 MacroList.MenuMacros.Remove(HelpMacro);
