@@ -8,6 +8,7 @@ namespace ClashEditor
     using Brasatro.Talsavio.CMSGlobal.Properties;
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Windows.Controls;
 
     /// <summary>
@@ -146,7 +147,7 @@ namespace ClashEditor
                         return false;
                     }
                     // Checks the source this class built before scanning the panels.
-                    if ((PanelSource != null) && (ClashPanel.Source == PanelSource))
+                    if ((PanelSource != null) && ClashTab.Panels.Any(p => p.Source == PanelSource))
                     {
                         return true;
                     }
@@ -155,9 +156,8 @@ namespace ClashEditor
                         while (enumerator.MoveNext())
                         {
                             RibbonPanel current = enumerator.Current;
-                            // Matches a panel by UID or by its source. ClashPanelSource can attach
-                            // a new empty source to the clash panel while this loop runs.
-                            if ((current.UID == ResourceStrings.GetString(0x3398)) || current.Source.Equals(ClashPanelSource))
+                            // Matches a panel by UID or by its source.
+                            if ((current.UID == ResourceStrings.GetString(0x3398)) || ((PanelSource != null) && (current.Source == PanelSource)))
                             {
                                 return true;
                             }
