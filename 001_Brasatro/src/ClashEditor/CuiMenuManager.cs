@@ -413,7 +413,10 @@ namespace ClashEditor
 					{
 						mainMenu = clashSection.getPopMenu(ResourceStrings.GetString(5053));
 					}
-					clashSection.MenuGroup.PopMenus.Add(mainMenu);
+					if (clashSection.MenuGroup.PopMenus.FindPopWithAlias(ResourceStrings.GetString(5053)) == null)
+					{
+						clashSection.MenuGroup.PopMenus.Add(mainMenu);
+					}
 					// The submenu is built only once. Its ElementID and the ref's ElementID are
 					// both resource 5082, which is the MenuReference that HasClashMenuEntry looks
 					// for.
@@ -458,7 +461,10 @@ namespace ClashEditor
 						}
 						subMenuRef = new PopMenuRef(subMenu, mainMenu, -1);
 						((Autodesk.AutoCAD.Customization.CustomizationElement)subMenuRef).ElementID = ResourceStrings.GetString(5082);
-						mainMenu.PopMenuItems.Add(subMenuRef);
+						if (!HasClashMenuEntry)
+						{
+							mainMenu.PopMenuItems.Add(subMenuRef);
+						}
 					}
 					result = true;
 				}
@@ -623,7 +629,7 @@ namespace ClashEditor
 					try
 					{
 						WSRibbonRoot newRibbonRoot = new WSRibbonRoot();
-						Autodesk.AutoCAD.Customization.WSRibbonRoot workspaceRibbonRoot = workspace.WorkspaceRibbonRoot;
+						Autodesk.AutoCAD.Customization.WSRibbonRoot workspaceRibbonRoot = workspace?.WorkspaceRibbonRoot;
 						clashSection.RemoveWSToolbarFromAllWorkspaces(clashViewToolbar, clashSection);
 					}
 					catch
