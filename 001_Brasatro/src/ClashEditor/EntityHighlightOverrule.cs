@@ -6,6 +6,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 
 
 using System;
+using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
 using System.Windows;
 
@@ -21,10 +22,11 @@ namespace ClashEditor
     class EntityHighlightOverrule : HighlightOverrule
     {
         /// <summary>
-        /// One slot is shared by all entities, and each Highlight overwrites it. If two objects are
-        /// highlighted before an unhighlight, both get back the index saved last.
+        /// Holds the index saved last by Highlight. Unhighlight falls back to it for an entity
+        /// that has no index of its own saved.
         /// </summary>
         private int _savedColor;
+        private readonly Dictionary<ObjectId, int> _savedColors = new Dictionary<ObjectId, int>();
         /// <summary>
         /// The index written to a highlighted entity. OverruleColorIndex changes it for later
         /// highlights only.
@@ -95,6 +97,7 @@ namespace ClashEditor
                                 // highlight index would be saved. An object set to ByLayer saves
                                 // 256, which Unhighlight writes back as ByLayer.
                                 _savedColor = ent.ColorIndex;
+                                _savedColors[ent.ObjectId] = _savedColor;
                                 ent.ColorIndex = _highlightColorIndex;
                                 ent.DowngradeOpen();
                             }
@@ -169,7 +172,12 @@ namespace ClashEditor
                             ent.UpgradeOpen();
                             // Writes back the shared saved index even if Highlight never ran for
                             // this entity. Before any highlight the index is 0, which is ByBlock.
-                            ent.ColorIndex = _savedColor;
+                            int saved;
+                            if (_savedColors.TryGetValue(ent.ObjectId, out saved))
+                                _savedColors.Remove(ent.ObjectId);
+                            else
+                                saved = _savedColor;
+                            ent.ColorIndex = saved;
                             ent.DowngradeOpen();
                         }
 
