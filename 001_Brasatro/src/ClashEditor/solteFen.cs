@@ -443,7 +443,7 @@ namespace ClashEditor
         {
             get
             {
-                return Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Autodesk\\AutoCAD" + AcadProductVersion, false).GetValue("ADN_ProductLCID").ToString();
+                return Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Autodesk\\AutoCAD\\" + AcadProductVersion, false).GetValue("ADN_ProductLCID").ToString();
             }
         }
 
@@ -472,10 +472,10 @@ namespace ClashEditor
                 bool bResponse = true;
                 RegistryKey registryKey;
 
-                registryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(RegistryRoot + AcadProductVersion + "\\" + AdnProductLocalizationKey, false);
-
                 try
                 {
+                    registryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(RegistryRoot + AcadProductVersion + "\\" + AdnProductLocalizationKey, false);
+
                     // Goes through Int32, so any non-zero DWORD reads as enabled.
                     bResponse = Convert.ToBoolean(Convert.ToBoolean(Convert.ToInt32(registryKey.GetValue("LoadOnAutocadStartup"))));
                     registryKey.Close();
