@@ -109,9 +109,10 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
             get
             {
                 // Only the first four characters of the lowercased user name are used. Names
-                // shorter than four characters make ToInt32 throw. Users whose names share those
+                // shorter than four characters are padded with zero bytes. Users whose names share those
                 // four characters get the same ID.
                 byte[] b = System.Text.Encoding.ASCII.GetBytes(System.Environment.UserName.ToLower());
+                if (b.Length < 4) Array.Resize(ref b, 4);
                 // Reads the bytes in machine byte order. ASCII bytes are at most 0x7F, so the
                 // value is never negative. On a little-endian machine, "abcd" gives 1684234849.
                 int i = BitConverter.ToInt32(b, 0);
