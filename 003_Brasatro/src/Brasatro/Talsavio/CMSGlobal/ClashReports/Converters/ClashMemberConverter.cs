@@ -19,14 +19,14 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports.Converters
 
         public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, System.Attribute[] attributes)
         {
-            List<ClashMemberDescriptor> pdc;
+            List<PropertyDescriptor> pdc;
 
             PropertyDescriptorCollection sourceCollection = base.GetProperties(context, value, attributes);
-            pdc = new List<ClashMemberDescriptor>(sourceCollection.Count);
+            pdc = new List<PropertyDescriptor>(sourceCollection.Count);
             string compName ;
-            // The typed loop variable casts every descriptor. A base descriptor that is not a
-            // ClashMemberDescriptor throws InvalidCastException.
-            foreach (ClashMemberDescriptor t in sourceCollection)
+            // The loop variable uses the base descriptor type, so every descriptor returned by
+            // the base converter is accepted.
+            foreach (PropertyDescriptor t in sourceCollection)
             {
                 compName = t.Name;
                 switch (compName)
