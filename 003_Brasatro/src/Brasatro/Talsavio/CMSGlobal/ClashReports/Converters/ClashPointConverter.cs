@@ -26,9 +26,9 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports.Converters
           if (value is string)
           {
               coords = ((string)value).Split(',');
-              d3.X = Convert.ToDouble(coords[0]);
-              d3.Y = Convert.ToDouble(coords[1]);
-              d3.Z = Convert.ToDouble(coords[2]);
+              d3.X = Convert.ToDouble(coords[0], System.Globalization.CultureInfo.InvariantCulture);
+              d3.Y = Convert.ToDouble(coords[1], System.Globalization.CultureInfo.InvariantCulture);
+              d3.Z = Convert.ToDouble(coords[2], System.Globalization.CultureInfo.InvariantCulture);
               return d3;
           }
           return base.ConvertFrom(context, culture, value);
@@ -41,7 +41,7 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports.Converters
           {
               // value must be a Point3D. For example, (1.5, 2, 0) formats as "1.5,2,0".
               d3 = (Point3D)value;
-              return string.Format("{0},{1},{2}", d3.X, d3.Y, d3.Z);
+              return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2}", d3.X, d3.Y, d3.Z);
           }
           return base.ConvertTo(context, culture, value, destinationType);
       }
