@@ -82,8 +82,8 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
             get
             {
                 // ToInt32 reads the first four bytes, so a user name shorter than four characters
-                // makes this throw ArgumentException.
-                var bUserName = Encoding.ASCII.GetBytes(Environment.UserName.ToLower());
+                // is padded with zero bytes up to four.
+                var bUserName = Encoding.ASCII.GetBytes(Environment.UserName.ToLower().PadRight(4, '\0'));
                 var dUserID = BitConverter.ToInt32(bUserName, 0);
                 // The digits "304" are prefixed as text, so an integer of 12345 gives 30412345,
                 // which keeps IDs from different users apart.
