@@ -44,10 +44,11 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
                 catch
                 {
                 }
-                // A new view model is built only when there is none yet or the active model has
-                // changed, so setting the same collection twice for one model keeps the current
-                // view model and its selection.
-                if (DataContextViewModel == null || DataContextViewModel.ActiveModel != this.ActiveModelName)
+                // A new view model is built only when there is none yet, the active model has
+                // changed or a different collection is assigned, so setting the same collection
+                // twice for one model keeps the current view model and its selection.
+                if (DataContextViewModel == null || DataContextViewModel.ActiveModel != this.ActiveModelName
+                    || DataContextViewModel.ClashTestCollection != value)
                 {
                     this.DataContextChanged += new DependencyPropertyChangedEventHandler(ClashPaletteGui_DataContextChanged);
 
