@@ -2,6 +2,7 @@ using AppSupport;
 using Brasatro.Talsavio.CMSGlobal.ClashReports;
 using Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.ViewModels;
 using System;
+using System.Runtime.InteropServices;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Interop;
@@ -15,6 +16,10 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
     {
         #region Variables
         private readonly ClashResult _Property;
+
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
         #endregion
 
         #region Constructors
@@ -81,11 +86,24 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
                         bitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(ClashResultsUpdatedViewModel.ClashResultsFolder + @"\" + this._Property.Image);
                         // Passing the bitmap's own width and height keeps the snapshot at its
                         // native size.
-                        image = Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(bitmap.Width, bitmap.Height));
+                        IntPtr hBitmap = bitmap.GetHbitmap();
+                        try
+                        {
+                            image = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(bitmap.Width, bitmap.Height));
+                        }
+                        finally
+                        {
+                            DeleteObject(hBitmap);
+                        }
                     }
                     catch
                     {
                         image = null;
+                    }
+                    finally
+                    {
+                        if (bitmap != null)
+                            bitmap.Dispose();
                     }
                     return image;
                 }
