@@ -648,11 +648,13 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
               ArrayList.Adapter(specialties).Sort();
               // Removes every entry that starts or ends with another, shorter entry, keeping the
               // shorter one. For example "Mech" and "MechDuct" leave only "Mech". The list is
-              // changed while it is being walked, so after a RemoveAt the next entry moves into
-              // index y and is skipped on that pass.
+              // changed while it is being walked, so after a RemoveAt index y is stepped back so
+              // the entry that moved into it is still checked.
               for(int x=0; x < specialties.Count; x++) 
               {
                   string s = specialties[x];
+                  if(String.IsNullOrEmpty(s))
+                      continue;
                     for(int y=0;y < specialties.Count; y++) 
                     {
                         if(specialties [y] != s)
@@ -664,6 +666,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
                                     if(specialties[y].Length > s .Length )
                                     { 
                                         specialties .RemoveAt (y );
+                                        if(y < x) x--;
+                                        y--;
                                         // Skips the EndsWith check because index y now holds a
                                         // different entry.
                                         continue;
@@ -674,6 +678,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
                                     if(specialties[y].Length> s .Length) 
                                     {
                                         specialties.RemoveAt (y );
+                                        if(y < x) x--;
+                                        y--;
                                       
                                     }
                                 }
