@@ -15,6 +15,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
 
         private ConfigurationDefaultViewModel m_selectedConfiguration;
 
+        private string m_selectedConfigurationFileName;
+
         private bool _IsAddingClashSettings;
 
         private string m_configurationName = @"\{0}.fm.xml";
@@ -27,7 +29,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
                 {
                     SelectConfigurationFolder();
                 }
-                // This is captured once. Later changes to ConfigurationLocation do not alter it.
+                // This is captured here and updated when ConfigurationFolder is assigned.
                 // If the user cancelled the prompt and the location is still null, concatenation
                 // yields "\{0}.fm.xml".
                 m_configurationName = Settings.ConfigurationLocation + @"\{0}.fm.xml";
@@ -101,9 +103,9 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
                     for (int i = 0; i < array.Length; i++)
                     {
                         string path = array[i];
-                        // GetFileNameWithoutExtension removes only the last extension, so
-                        // "Pipe.fm.xml" is listed as "Pipe.fm".
-                        this.m_configurationFiles.Add(System.IO.Path.GetFileNameWithoutExtension(path));
+                        // GetFileNameWithoutExtension removes only the last extension, so it is
+                        // applied twice and "Pipe.fm.xml" is listed as "Pipe".
+                        this.m_configurationFiles.Add(System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetFileNameWithoutExtension(path)));
                     }
                 }
                 // These notifications are raised on every read, not only when the list is loaded.
@@ -118,15 +120,19 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
         {
             get
             {
-                // Each read builds a new instance from the current file name. A value assigned
-                // through the setter is not returned by later reads, and each Save handler below
-                // acts on its own fresh instance.
-                this.m_selectedConfiguration = new ConfigurationDefaultViewModel(this.SelectedConfigurationFileName);
+                // A new instance is built only when none is held or the file name has changed.
+                string fileName = this.SelectedConfigurationFileName;
+                if (this.m_selectedConfiguration == null || this.m_selectedConfigurationFileName != fileName)
+                {
+                    this.m_selectedConfiguration = new ConfigurationDefaultViewModel(fileName);
+                    this.m_selectedConfigurationFileName = fileName;
+                }
                 return this.m_selectedConfiguration;
             }
             set
             {
                 this.m_selectedConfiguration = value;
+                this.m_selectedConfigurationFileName = this.SelectedConfigurationFileName;
                 this.OnPropertyChanged("SelectedConfiguration");
                 this.OnPropertyChanged("Configurations");
             }
@@ -231,7 +237,11 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
                 if (Settings.ConfigurationLocation != value)
                 {
                     Settings.ConfigurationLocation = value;
+                    this.m_configurationName = value + @"\{0}.fm.xml";
+                    this.m_configurationFiles = null;
+                    this.configurationSettings = null;
                     this.OnPropertyChanged("ConfigurationFolder");
+                    this.OnPropertyChanged("ConfigurationDefaults");
                 }
             }
         }
@@ -283,7 +293,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
             for (int i = 0; i < array.Length; i++)
             {
                 string path = array[i];
-                this.m_configurationFiles.Add(System.IO.Path.GetFileNameWithoutExtension(path));
+                this.m_configurationFiles.Add(System.IO.Path.GetFileNameWithoutExtension(System.IO.Path.GetFileNameWithoutExtension(path)));
             }
             this.Refresh();
         }
