@@ -13,10 +13,10 @@ namespace Brasatro.Talsavio.CMSGlobal.Events
         DisciplineDefinitionChanged = 0x04,
         ColorChanged = 0x08,
         /// <summary>
-        /// Written as hex 0x16, which is decimal 22. That value shares bits with LayersChanged and
-        /// ColorChanged.
+        /// Written as hex 0x10, which is decimal 16. That value shares no bits with the other
+        /// flags.
         /// </summary>
-        DrawingFormatChanged = 0x16
+        DrawingFormatChanged = 0x10
     }
 
 }
