@@ -72,16 +72,15 @@ namespace Brasatro.Talsavio.CMSGlobal.Windows
 
             InstalledPlugins = _InstalledPlugins;
 
-            // A null list from the caller means none is installed yet; one is created and saved
-            // for sPluginFolder.
+            // A null list from the caller means none is installed yet; one is created for
+            // sPluginFolder, filled from any saved file, and saved.
             if (InstalledPlugins == null)
             {
                 InstalledPlugins = new ClashPluginObjects
                 {
                     PluginFolder = sPluginFolder
                 };
-                // Save before Load so that Load below finds a file in the plugin folder when the
-                // list was just created.
+                InstalledPlugins.Load(false);
                 InstalledPlugins.Save(false);
             }
 
@@ -109,14 +108,15 @@ namespace Brasatro.Talsavio.CMSGlobal.Windows
             }
 
             // InstalledPlugins has not been assigned yet in this constructor, so this branch
-            // always runs: a new list is created for the given folder and saved on every
-            // construction.
+            // always runs: a new list is created for the given folder, filled from any saved
+            // file, and saved on every construction.
             if (InstalledPlugins == null)
             {
                 InstalledPlugins = new ClashPluginObjects
                 {
                     PluginFolder = sPluginFolder
                 };
+                InstalledPlugins.Load(false);
                 InstalledPlugins.Save(false);
             }
 
