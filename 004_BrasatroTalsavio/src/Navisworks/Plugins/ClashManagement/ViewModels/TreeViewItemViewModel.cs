@@ -559,7 +559,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.ViewModels
                     for (i = 0; i < Children.Count; i++)
                     {
                         Childry = Children[i].IsChecked;
-                        if (result = (bool)Childry) break;
+                        if (result = (Childry == true)) break;
                     }
                     return result;
                 }
@@ -802,7 +802,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.ViewModels
                 if (updateChildren)
                 {
                     if (this._isChecked != null)
-                        Children.ForEach(c => c.SetIsChecked(this._isChecked, true, false));
+                        Children.ForEach(c => { if (c != DummyChild) c.SetIsChecked(this._isChecked, true, false); });
                 }
 
                 // The parent is recomputed after this node's value is stored, so it reads the new
