@@ -275,7 +275,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                         
                         // The name list is static and kept across calls, so names already gathered
                         // are not appended again.
-                        if (sClashTestNames.Contains(test2.Name))
+                        if (Array.IndexOf(sClashTestNames.Split(new[] { "\r\n" }, StringSplitOptions.None), (string)test2.Name) >= 0)
                             continue;
                         // Names are joined by CRLF, e.g. tests "A" and "B" give "A\r\nB".
                         if (string.IsNullOrEmpty(sClashTestNames))

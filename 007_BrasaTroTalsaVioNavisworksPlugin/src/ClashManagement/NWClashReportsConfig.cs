@@ -244,9 +244,8 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                     try
                     {
                         dynamic a = outputTests[ix];
-                        // This is a substring match on the joined text, so a name contained in one
-                        // already listed is skipped as well.
-                        if(sClashTestNames.Contains(a.Name))
+                        // Names already gathered are not appended again.
+                        if(Array.IndexOf(sClashTestNames.Split(new[] { "\r\n" }, StringSplitOptions.None), (string)a.Name) >= 0)
                         {
                             continue;
                         }
