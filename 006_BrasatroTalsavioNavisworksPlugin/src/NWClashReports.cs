@@ -53,7 +53,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                             {
                                 NW.InwCommentsColl ioCommentsColl =
                                     oResult.Comments();
-                                for (int j = 0; j < ioCommentsColl.Count; j++)
+                                for (int j = 1; j <= ioCommentsColl.Count; j++)
                                 {
                                     // A comment that fails to cast or read is skipped silently, so
                                     // the list can be shorter than the collection.
@@ -182,8 +182,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
         {
             NW.InwOpClashElement oCTests = null;
             // This counts the active document's CurrentComments, not this result's comments. It is
-            // read once per call and then serves as the running ID and the scan bound for every
-            // matched result.
+            // read once per call and then serves as the running ID for every matched result.
             int _comments = Autodesk.Navisworks.Api.Application
                 .ActiveDocument.CurrentComments.Value.Count;
             try
@@ -288,12 +287,12 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                                                     null) as NW.InwOpComment;
                                         newcomment.User = comment.User;
                                         newcomment.Body = comment.Body;
-                                        // With a count of zero, the first new comment is added
-                                        // without checks and the count becomes 1. Any later
-                                        // comments then go through the scan branch. For example,
-                                        // three new comments give one direct add and then two
-                                        // scans over j = 1..1 and beyond.
-                                        if (_comments == 0)
+                                        // When the result has no comments, the first new comment
+                                        // is added without checks. Any later comments then go
+                                        // through the scan branch. For example, three new
+                                        // comments give one direct add and then two scans over
+                                        // the result's comments.
+                                        if (result.Comments().Count == 0)
                                         {
                                             // Triple newlines are stripped only on this
                                             // first-comment path. Comments added later keep their
@@ -315,11 +314,11 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                                         }
                                         else
                                         {
-                                            // _comments grows inside this loop and j <= _comments
+                                            // The result's comment count grows inside this loop and
                                             // is re-read on every pass, so each addition lengthens
                                             // the scan by one.
                                             for (int j = 1; 
-                                                 j <= _comments; 
+                                                 j <= result.Comments().Count; 
                                                  j++)
                                             {
                                                 NW.InwOpComment _comment
@@ -339,10 +338,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                                                         NW.nwETestResultStatus
                                                         .eTestResultStatus_RESOLVED;
                                                 }
-                                                else if (comment.ID >= 10000d && 
-                                                         result.Comments().Count < 
-                                                        comments.Count()
-                                                    )
+                                                else if (comment.ID >= 10000d)
                                                 {
                                                     result.Comments().Add(
                                                             newcomment);

@@ -159,9 +159,8 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
         {
             InwOpClashElement oClashElementPlugin = null;
             // Read once from the document-wide comment collection, not from this clash result. It
-            // picks the first-comment branch, bounds the scan of existing comments and seeds the
-            // IDs given to added comments, so with 3 document comments the next added one gets ID
-            // 4.
+            // seeds the IDs given to added comments, so with 3 document comments the next added
+            // one gets ID 4.
             Int32 iCommentCount = Application.ActiveDocument.CurrentComments.Value.Count;
             try
             {
@@ -239,11 +238,11 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                                                 _oComment.User = oBrasatroComment.User;
                                                 _oComment.Body = oBrasatroComment.Body;
                                                 
-                                                // With no comments in the document, the body loses
-                                                // any triple line breaks and gets ID 1. After that
-                                                // the count is nonzero, so later comments in the
+                                                // With no comments on the clash result, the body loses
+                                                // any triple line breaks and is added. After that
+                                                // the result has a comment, so later comments in the
                                                 // same call take the other branch.
-                                                if(iCommentCount == 0)
+                                                if(_InwOclTestResult.Comments().Count == 0)
                                                 {
                                                     _oComment.Body = oBrasatroComment.Body.Replace("\n\n\n", "");
                                                     _InwOclTestResult.Comments().Add(_oComment);
@@ -266,7 +265,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                                                     // Existing comments are read by index 1 through the
                                                     // count. An "Approved By:" or "Resolved By:" body
                                                     // overrides the status set from the review file.
-                                                    for (int j = 1; j <= iCommentCount; j++)
+                                                    for (int j = 1; j <= _InwOclTestResult.Comments().Count; j++)
                                                     {
                                                         _NWComment = (InwOpComment)_InwOclTestResult.Comments()[j];
                                                         if (_NWComment.Body.Contains("Approved By:"))
@@ -277,7 +276,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                                                         {
                                                             _InwOclTestResult.status = nwETestResultStatus.nwETestResultResolved;
                                                         }
-                                                        else if ((_NWComment != null) && (oBrasatroComment.ID >= 10000) && (_InwOclTestResult.Comments().Count <= oBrasatroComments.Count()))
+                                                        else if ((_NWComment != null) && (oBrasatroComment.ID >= 10000))
                                                         {
                                                             _InwOclTestResult.Comments().Add(_oComment);
                                                             // "Resolve" is tested first, so a body containing
