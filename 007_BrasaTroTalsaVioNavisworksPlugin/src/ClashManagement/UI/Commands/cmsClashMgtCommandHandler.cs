@@ -95,7 +95,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.UI.Commands
             
             // Buttons are enabled only for a saved model. A name containing "untitled" in any
             // letter case disables them.
-            return (!cmsNWRibbon.CurrentFileName.ToLower().Contains("untitled")) && (!String.IsNullOrEmpty(cmsNWRibbon.CurrentFileName));
+            return (!String.IsNullOrEmpty(cmsNWRibbon.CurrentFileName)) && (!cmsNWRibbon.CurrentFileName.ToLower().Contains("untitled"));
         }
 
         /// <summary>
