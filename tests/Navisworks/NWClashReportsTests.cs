@@ -42,5 +42,26 @@ namespace Brasatro.Tests.Navisworks
             Assert.Equal(new[] { 1d, 1d, 2d }, report.ClashResults["Clash1"].Comments.Select(c => c.ID));
             Assert.Null(report.UpdatedClashResults);
         }
+
+        [Fact]
+        public void ReviewedClash_GetsItsNewComments_WhenTheDocumentHoldsMoreCommentsThanTheClash()
+        {
+            TestEnvironment.Ensure();
+            ComApiBridge.State = new InwOpState10();
+            var clashTest = new InwOclClashTest { name = "ME-ST" };
+            var result = new InwOclTestResult { name = "Clash1" };
+            clashTest.results().Add(result);
+            ((InwOpClashElement)ComApiBridge.State.Plugins()[1]).Tests().Add(clashTest);
+            Application.OpenDocument("Site.nwd");
+            Application.ActiveDocument.CurrentComments.Value.Add("Comment on another clash");
+            string file = Path.Combine(TestEnvironment.Root, "ME-ST-2.xml");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Navisworks", "ME-ST.xml"), file, true);
+            ClashResult row = new ClashResultReviewObject("ME-ST", file, File.GetLastWriteTime(file), null).UpdatedClashResults.Single();
+
+            NWClashReports.UpdateClashResults("ME-ST", row);
+
+            Assert.Equal(new[] { "Pipe lowered", "Checked on site" }, result.Comments().Select(c => c.Body));
+            Assert.Equal(new[] { 1d, 2d, 3d }, row.Comments.Select(c => c.ID));
+        }
     }
 }

@@ -6,6 +6,7 @@ using Brasatro.Talsavio.CMSGlobal.Configuration;
 using Brasatro.Talsavio.CMSGlobal.Controls.ViewModels;
 using Brasatro.Talsavio.CMSGlobal.Events;
 using Brasatro.Talsavio.CMSGlobal.Interface.Plugins;
+using Brasatro.Talsavio.CMSGlobal.Library.Defaults;
 using Brasatro.Tests.SharedLibrary;
 using Xunit;
 
@@ -71,6 +72,20 @@ namespace Brasatro.Tests.SharedLibraryViews
             Assert.Equal("D:/Reports", saved.GetClashReportFolder());
             Assert.True(model.ModelMatchesFormat);
             Assert.False(new ConfigurationDefaultViewModel(saved, "P1-XX-A1").ModelMatchesFormat);
+        }
+
+        [Fact]
+        public void ConfigurationDefaultsViewModel_ListsTheFoldersTemplatesByTheNameThatSelectsTheirFile()
+        {
+            string folder = Path.Combine(TestEnvironment.Root, "Templates");
+            Directory.CreateDirectory(folder);
+            File.Copy(ClashReportTests.Data("Project.config"), Path.Combine(folder, "Pipe.fm.xml"), true);
+            Settings.ConfigurationLocation = folder;
+            var model = new ConfigurationDefaultsViewModel();
+
+            Assert.Equal(new[] { "Pipe" }, model.ConfigurationDefaults);
+            model.SelectedConfigurationName = model.ConfigurationDefaults.Single();
+            Assert.Equal("C:/Project/Reports", model.SelectedConfiguration.ClashReportFolder);
         }
 
         [Fact]
