@@ -373,7 +373,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                     CMSGlobal.ClashReports.ClashResultReviewObjects clashReviewObjects;
                     // The flag is the negation of the return value. Automatic updating and the
                     // startup review pane run only when ClashTestsToUpdate returns false.
-                    bool bUpdateCheckComplete = !NWClashReports.ClashTestsToUpdate(out clashReviewObjects);
+                    bool bHasTestsToUpdate = !NWClashReports.ClashTestsToUpdate(out clashReviewObjects);
                     TestsToUpdate = clashReviewObjects;
                     if (!CurrentFileName.ToLower().Contains("untitled") && !string.IsNullOrEmpty(CurrentFileName))
                     {
@@ -385,7 +385,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                             // the review pane is refreshed afterwards.
                             Autodesk.Navisworks.Api.Application.ProgressBeginning += new EventHandler<ProgressBeginningEventArgs>(updatingClashes_ProgressBeginning);
 
-                            if (bUpdateCheckComplete)
+                            if (bHasTestsToUpdate)
                             {
                                 try
                                 {
@@ -440,10 +440,10 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                                 // The progress hooks added in updatingClashes_ProgressBeginning
                                 // stay attached until updateClash_ProgressEnded removes them.
                                 Autodesk.Navisworks.Api.Application.ProgressBeginning -= new EventHandler<ProgressBeginningEventArgs>(updatingClashes_ProgressBeginning);
-                            }//Updatecheck complete
+                            }//Has tests to update
 
                         }
-                        else if (!Autodesk.Navisworks.Api.Application.Gui.GetDockPanePluginVisibility("Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.UI.Palettes.Review.JALNOLIX") && Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.Properties.Settings.Default.ReviewCommentsAtStartup && bUpdateCheckComplete)
+                        else if (!Autodesk.Navisworks.Api.Application.Gui.GetDockPanePluginVisibility("Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.UI.Palettes.Review.JALNOLIX") && Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.Properties.Settings.Default.ReviewCommentsAtStartup && bHasTestsToUpdate)
                         {
                             // The review pane opens at startup only when it is not already
                             // visible, the ReviewCommentsAtStartup setting is on and automatic
