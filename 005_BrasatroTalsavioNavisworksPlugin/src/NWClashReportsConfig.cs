@@ -150,7 +150,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
         internal static DateTime GetClashLastRunDate()
         {
             // 1/1/0001 equals DateTime.MinValue and is returned when no run date can be read.
-            DateTime _rtnDate = new DateTime(1,1,1,0,0,0);
+            DateTime _rtnDate = DateTime.MinValue;
             try
             {
                 var theOpClashElement = NWClashReports.GetClashTests();

@@ -77,8 +77,6 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
         {
             NW.InwOpClashElement oCTests = null;
             NW.InwOpState10 oState = ComApiBridge.State;
-            var oDoc = Application.ActiveDocument;
-            PublishProperties publishProperties = new PublishProperties();
             // Returns null when the clash plugin is not loaded. Every caller checks for null and
             // then does nothing.
             foreach (NW.InwBase oPlugin in oState.Plugins())

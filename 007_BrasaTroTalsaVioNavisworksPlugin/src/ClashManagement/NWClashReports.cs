@@ -75,8 +75,6 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
         internal static InwOpClashElement GetClashTests()
         {
             InwOpState10 oState = Autodesk.Navisworks.Api.ComApi.ComApiBridge.State;
-            Autodesk.Navisworks.Api.Document oNavisDoc = Application.ActiveDocument;
-            PublishProperties pp = new PublishProperties();
             InwOpClashElement oClashElementPlugin = null;
             // Get Clash Tests from Navisworks file.
             foreach (InwBase oPluginRecord in oState.Plugins())
@@ -177,8 +175,6 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                 
                 foreach (InwOclClashTest clashTest in oClashElementPlugin.Tests())
                 {
-                    Int32 iNumberofClashes = clashTest.results().Count;
-
                     // This is checked at the top of the next pass, so only the first test with a
                     // matching name is updated.
                     if(resultFound)
@@ -188,8 +184,6 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
 
                     if( sClashTestName == clashTest.name )
                     {
-                        Int32 iNumberofClashResults = clashTest.results().Count;
-                        
                         foreach (InwOclTestResult _InwOclTestResult in clashTest.results())
                         {
                             // Clash names match case-insensitively here, but exactly in
@@ -400,7 +394,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                     UpdateClashReportProgress.WorkingFileName = _clashData.Name;
                     _UpdateClashResults(sClashTestName, _clashData);
                     // Progress is i / Count, so with 10 clashes the last update reports 0.9.
-                    UpdateClashReportProgress.Update(((((Double)i) * 1) / ClashList.Count));
+                    UpdateClashReportProgress.Update((Double)i / ClashList.Count);
                 }
                 catch (Exception Err)
                 {

@@ -92,7 +92,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                 else
                 {
                     // load configuration from file
-                    ((ConfigurationSettingsBase)cmsNWRibbon.ClashConfiguration).Load(cmsNWRibbon.ModelClashSettings.ConfigurationFile, false);
+                    cmsNWRibbon.ClashConfiguration.Load(cmsNWRibbon.ModelClashSettings.ConfigurationFile, false);
                     // A loaded file is taken as complete. This early return skips test-name
                     // gathering and the report-folder override below.
                     return;
@@ -150,7 +150,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
         /// </summary>
         internal static DateTime GetClashLastRunDate()
         {
-            DateTime dteClashRunDate = new DateTime(1,1,1,0,0,0);
+            DateTime dteClashRunDate = DateTime.MinValue;
 
             try
             {
