@@ -48,34 +48,34 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         #region Event Handlers
         private void iudViewportHeight_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
-            Decimal? values = ClearanceUpDown.Value;
-            // A Clearance of exactly 0 raises no event; a null value still does, with Value null.
+            Decimal? values = ViewportHeightUpDown.Value;
+            // A height of exactly 0 raises no event; a null value still does, with Value null.
             var result = (values.GetValueOrDefault() == new decimal(0) && values.HasValue) ? true : false;
 
             if (result) return;
 
-            if (onClashPropertiesCopiedHandler != null)
+            if (viewportHeightChangedHandler != null)
             {
                 var properties = new ClashPropertiesEventArgs();
-                properties.Value = ClearanceUpDown.Value;
-                onClashPropertiesCopiedHandler(this, properties);
+                properties.Value = ViewportHeightUpDown.Value;
+                viewportHeightChangedHandler(this, properties);
             }
         }
 
         private void iudViewportWidth_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
-            Decimal? values = ToleranceUpDown.Value;
-            // Same rule as the height handler: a Tolerance of exactly 0 is ignored, null is passed
+            Decimal? values = ViewportWidthUpDown.Value;
+            // Same rule as the height handler: a width of exactly 0 is ignored, null is passed
             // on.
             var result = (values.GetValueOrDefault() == new decimal(0) && values.HasValue) ? true : false;
 
             if (result) return;
 
-            if (onClashPropertiesMovedHandler != null)
+            if (viewportWidthChangedHandler != null)
             {
                 var properties = new ClashPropertiesEventArgs();
-                properties.Value = ToleranceUpDown.Value;
-                onClashPropertiesMovedHandler(this, properties);
+                properties.Value = ViewportWidthUpDown.Value;
+                viewportWidthChangedHandler(this, properties);
             }
         }
 
@@ -207,7 +207,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         private void ctlClashViewer_Unloaded(object sender, RoutedEventArgs e)
         {
             // Detached so visibility changes after unload no longer raise
-            // onControlActivatedHandler.
+            // visibilityChangedHandler.
             this.IsVisibleChanged -= ctlClashViewer_IsVisibleChanged;
             ClashPropertiesEventArgs properties = null;
 
@@ -222,12 +222,12 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         {
             ControlEventArgs properties = null;
 
-            if (this.onControlActivatedHandler != null)
+            if (this.visibilityChangedHandler != null)
             {
                 properties = new ControlEventArgs();
                 // Listeners get the current IsVisible, not e.NewValue.
                 properties.IsVisible = this.IsVisible;
-                this.onControlActivatedHandler(this, properties);
+                this.visibilityChangedHandler(this, properties);
             }
         }
 
@@ -362,7 +362,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
                     System.Windows.Forms.MessageBoxDefaultButton.Button1);
 
                 // Restoring the previous status here, before returning, keeps the grid refresh and
-                // onClashPropertyRefreshedHandler from ever seeing FalsePositive.
+                // statusChangedHandler from ever seeing FalsePositive.
                 DataContextViewModel.SelectedClash.ResultStatus = e.PreviousResultStatus;
                 return;
             }
@@ -371,8 +371,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             // the clash.
             propertyGrid.GetBindingExpression(Xceed.Wpf.Toolkit.PropertyGrid.PropertyGrid.SelectedObjectProperty).UpdateTarget();
 
-            if (onClashPropertyRefreshedHandler != null)
-                onClashPropertyRefreshedHandler(sender, e);
+            if (statusChangedHandler != null)
+                statusChangedHandler(sender, e);
         }
 
         private void Comments_OnClashCommentEdited(ClashReports.Comments sender, ClashCommentsEventArgs e)
@@ -397,7 +397,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         {
             ClashPropertyEventArgs properties = null;
 
-            if (onClashPropertySortedHandler != null)
+            if (viewResetClickedHandler != null)
             {
                 properties = new ClashPropertyEventArgs();
                 try
@@ -410,7 +410,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
                 catch
                 {
                 }
-                onClashPropertySortedHandler(sender, properties);
+                viewResetClickedHandler(sender, properties);
             }
         }
 

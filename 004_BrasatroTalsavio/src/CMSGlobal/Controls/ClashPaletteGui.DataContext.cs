@@ -34,8 +34,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         /// </summary>
         public event ControlEventHandler OnVisibilityChanged
         {
-            add { onControlActivatedHandler += value; }
-            remove { onControlActivatedHandler -= value; }
+            add { visibilityChangedHandler += value; }
+            remove { visibilityChangedHandler -= value; }
         }
 
         /// <summary>
@@ -43,8 +43,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         /// </summary>
         public event ClashPropertyEventhandler OnViewResetClicked
         {
-            add { onClashPropertySortedHandler += value; }
-            remove { onClashPropertySortedHandler -= value; }
+            add { viewResetClickedHandler += value; }
+            remove { viewResetClickedHandler -= value; }
         }
 
         /// <summary>
@@ -53,8 +53,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
 
         public event ClashPropertiesEventhandler OnXrefLoadChanged
         {
-            add { onClashPropertiesFilteredHandler += value; }
-            remove { onClashPropertiesFilteredHandler -= value; }
+            add { xrefLoadChangedHandler += value; }
+            remove { xrefLoadChangedHandler -= value; }
         }
 
 
@@ -64,8 +64,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         /// </summary>
         public event ClashPropertiesEventhandler OnXrefRequestLoadStatus
         {
-            add { onClashPropertiesGroupedHandler += value; }
-            remove { onClashPropertiesGroupedHandler -= value; }
+            add { xrefRequestLoadStatusHandler += value; }
+            remove { xrefRequestLoadStatusHandler -= value; }
         }
         #endregion
 
@@ -135,7 +135,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         void ClashPaletteGui_OnXrefRequestLoadStatus(object sender, ClashPropertiesEventArgs e)
         {
             // added try because sometimes this is removed/re-added in the  datacontextchanged ( and other places) and could throw an error as a result
-            if (onClashPropertiesGroupedHandler != null)
+            if (xrefRequestLoadStatusHandler != null)
             {
                 // The loaded-changed relay is detached while the host answers the load request, so
                 // any load the host performs during the callback is not also reported through
@@ -147,16 +147,16 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
                 catch { }
                 // Only runs when a host has subscribed to OnXrefRequestLoadStatus; with no
                 // subscriber the relay is left attached and nothing is raised.
-                onClashPropertiesGroupedHandler(sender, e);
+                xrefRequestLoadStatusHandler(sender, e);
                 (this.DataContext as ClashTestViewModel).OnXrefLoadedChanged += ClashPaletteGui_OnXrefLoadedChanged;
             }
         }
 
         void ClashPaletteGui_OnXrefLoadedChanged(object sender, ClashPropertiesEventArgs e)
         {
-            if (onClashPropertiesFilteredHandler != null)
+            if (xrefLoadChangedHandler != null)
             {
-                onClashPropertiesFilteredHandler(sender, e);
+                xrefLoadChangedHandler(sender, e);
             }
         }
 
@@ -217,12 +217,12 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             }
             else if (e.PropertyName == "SingleViewport")
             {
-                if (onClashPropertyFocusedHandler != null)
+                if (viewToggleChangedHandler != null)
                 {
                     ClashPropertyEventArgs e2 = new ClashPropertyEventArgs();
                     e2.Value = DataContextViewModel.SingleViewport;
                     // Now call back with the ClashPropertyEventArgs check for null since not everyone may have hooked this event
-                    onClashPropertyFocusedHandler(this, e2);
+                    viewToggleChangedHandler(this, e2);
                 }
             }
             else if (e.PropertyName == "ToggleGlyphs")
@@ -450,7 +450,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             }
         }
 
-        public ClashTestObject SelectedClashTextObject
+        public ClashTestObject SelectedClashTestObject
         {
             get
             {

@@ -244,8 +244,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
 
         public string ClashReportRootLocation
         {
-            get { return lastWarningMessage; }
-            set { lastWarningMessage = value; }
+            get { return clashReportRootLocation; }
+            set { clashReportRootLocation = value; }
         }
 
         public ClashResults CurrentResults
@@ -282,20 +282,20 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
 
         public decimal ViewportHeight
         {
-            get { return toleranceValue; }
+            get { return viewportHeight; }
             set
             {
-                toleranceValue = value;
+                viewportHeight = value;
                 this.RaisePropertyChanged(this, "ViewportHeight");
             }
         }
 
         public decimal ViewportWidth
         {
-            get { return clearanceValue; }
+            get { return viewportWidth; }
             set
             {
-                clearanceValue = value;
+                viewportWidth = value;
                 this.RaisePropertyChanged(this, "ViewportWidth");
             }
         }
@@ -384,11 +384,11 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         {
             get
             {
-                return isResultsLoaded;
+                return isOpening;
             }
             set
             {
-                isResultsLoaded = value;
+                isOpening = value;
             }
         }
 

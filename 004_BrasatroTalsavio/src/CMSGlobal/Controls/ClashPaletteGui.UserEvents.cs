@@ -25,15 +25,10 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             add { controlUnLoadedHandler += value; }
             remove { controlUnLoadedHandler -= value; }
         }
-        /// <summary>
-        /// Subscribers to OnViewToggleChanged are stored in onClashPropertyFocusedHandler, so
-        /// raising view toggles must invoke that field; renaming either side separately silently
-        /// drops listeners.
-        /// </summary>
         public event ClashPropertyEventhandler OnViewToggleChanged
         {
-            add { onClashPropertyFocusedHandler += value; }
-            remove { onClashPropertyFocusedHandler -= value; }
+            add { viewToggleChangedHandler += value; }
+            remove { viewToggleChangedHandler -= value; }
         }
         public event ClashPropertyEventhandler OnIsolateClashChanged
         {
@@ -52,25 +47,19 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         }
         public event ClashPropertyEventhandler OnResolveClashesClicked
         {
-            // Resolve requests are stored in onClashPropertyCheckedHandler, not a field named
-            // after resolving; code raising this event must invoke that delegate.
-            add { onClashPropertyCheckedHandler += value; }
-            remove { onClashPropertyCheckedHandler -= value; }
+            add { resolveClashesClickedHandler += value; }
+            remove { resolveClashesClickedHandler -= value; }
         }
         public event ClashPropertyEventhandler OnSelectConfigurationClicked
         {
-            // Configuration-selection subscribers go into onClashPropertyUncheckedHandler;
-            // invoking any other field will not reach them.
-            add { onClashPropertyUncheckedHandler += value; }
-            remove { onClashPropertyUncheckedHandler -= value; }
+            add { selectConfigurationClickedHandler += value; }
+            remove { selectConfigurationClickedHandler -= value; }
         }
 
         public event ClashPropertyEventhandler OnStatusChanged
         {
-            // Status-change subscribers share onClashPropertyRefreshedHandler, so a refresh raised
-            // through that field reaches OnStatusChanged listeners.
-            add { onClashPropertyRefreshedHandler += value; }
-            remove { onClashPropertyRefreshedHandler -= value; }
+            add { statusChangedHandler += value; }
+            remove { statusChangedHandler -= value; }
         }
         /// <summary>
         /// This event uses ClashMemberEventhandler and the comment events use
@@ -99,10 +88,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         }
         public event ClashPropertyEventhandler OnOperationChanged
         {
-            // Operation-change subscribers are kept in onClashPropertyClearedHandler; keep this
-            // mapping in step with wherever that delegate is invoked.
-            add { onClashPropertyClearedHandler += value; }
-            remove { onClashPropertyClearedHandler -= value; }
+            add { operationChangedHandler += value; }
+            remove { operationChangedHandler -= value; }
         }
         public event ClashPropertyEventhandler OnClashMemberSelected
         {

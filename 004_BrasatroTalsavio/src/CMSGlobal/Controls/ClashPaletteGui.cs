@@ -67,24 +67,16 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             remove { entityHandleLoaded -= value; }
         }
 
-        /// <summary>
-        /// Height listeners are kept in onClashPropertiesCopiedHandler, so raising that field is
-        /// what notifies subscribers of this event.
-        /// </summary>
         public event ClashPropertiesEventhandler OnViewportHeightChanged
         {
-            add { onClashPropertiesCopiedHandler += value; }
-            remove { onClashPropertiesCopiedHandler -= value; }
+            add { viewportHeightChangedHandler += value; }
+            remove { viewportHeightChangedHandler -= value; }
         }
 
-        /// <summary>
-        /// Width listeners are kept in onClashPropertiesMovedHandler, so raising that field is what
-        /// notifies subscribers of this event.
-        /// </summary>
         public event ClashPropertiesEventhandler OnViewportWidthChanged
         {
-            add { onClashPropertiesMovedHandler += value; }
-            remove { onClashPropertiesMovedHandler -= value; }
+            add { viewportWidthChangedHandler += value; }
+            remove { viewportWidthChangedHandler -= value; }
         }
 
         public event ClashPropertiesEventhandler OnClashFiltered

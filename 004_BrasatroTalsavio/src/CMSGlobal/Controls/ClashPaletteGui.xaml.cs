@@ -95,8 +95,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         private bool darkThemeEnabled;
         private bool isRefreshing;
         private bool isFiltered;
-        private decimal toleranceValue;
-        private decimal clearanceValue;
+        private decimal viewportHeight;
+        private decimal viewportWidth;
         private bool isExporting;
         private bool isDirty;
         private bool isExpanded;
@@ -114,32 +114,32 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         private ClashPropertyEventhandler clashTestChangedHandler;
         private ClashPropertyEventhandler clashSelectionChangedHandler;
         private ClashPropertiesEventhandler entityHandleLoaded;
-        private ClashPropertiesEventhandler onClashPropertiesCopiedHandler;
-        private ClashPropertiesEventhandler onClashPropertiesMovedHandler;
+        private ClashPropertiesEventhandler viewportHeightChangedHandler;
+        private ClashPropertiesEventhandler viewportWidthChangedHandler;
         private ClashPropertiesEventhandler clashFiltered;
         private ClashPropertiesEventhandler clashOpenComplete;
         private ClashPropertiesEventhandler clashReloadComplete;
         private ClashPropertyEventhandler clashTestUnloaded;
         private ClashPropertiesEventhandler controlLoaded;
         private ClashPropertiesEventhandler controlUnLoadedHandler;
-        private ClashPropertyEventhandler onClashPropertyFocusedHandler;
+        private ClashPropertyEventhandler viewToggleChangedHandler;
         private ClashPropertyEventhandler isolateClashChangedHandler;
         private ClashPropertyEventhandler toggleGlyphsChangedHandler;
         private ClashPropertyEventhandler clashPurgeRequested;
-        private ClashPropertyEventhandler onClashPropertyCheckedHandler;
-        private ClashPropertyEventhandler onClashPropertyUncheckedHandler;
-        private ClashPropertyEventhandler onClashPropertyRefreshedHandler;
+        private ClashPropertyEventhandler resolveClashesClickedHandler;
+        private ClashPropertyEventhandler selectConfigurationClickedHandler;
+        private ClashPropertyEventhandler statusChangedHandler;
         private ClashMemberEventhandler customColorChangedHandler;
         private ClashCommentsEventhandler clashCommentAddedHandler;
         private ClashCommentsEventhandler clashCommentDeletedHandler;
         private ClashCommentsEventhandler clashCommentEditedHandler;
-        private ClashPropertyEventhandler onClashPropertyClearedHandler;
+        private ClashPropertyEventhandler operationChangedHandler;
         private ClashPropertyEventhandler clashMemberSelectedHandler;
         private ClashPropertyEventhandler clashMemberUnselectedHandler;
-        private ControlEventHandler onControlActivatedHandler;
-        private ClashPropertyEventhandler onClashPropertySortedHandler;
-        private ClashPropertiesEventhandler onClashPropertiesFilteredHandler;
-        private ClashPropertiesEventhandler onClashPropertiesGroupedHandler;
+        private ControlEventHandler visibilityChangedHandler;
+        private ClashPropertyEventhandler viewResetClickedHandler;
+        private ClashPropertiesEventhandler xrefLoadChangedHandler;
+        private ClashPropertiesEventhandler xrefRequestLoadStatusHandler;
         /// <summary>
         /// The value starts at -1, below any valid list index, until a clash is chosen.
         /// </summary>
@@ -153,7 +153,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         private ClashTestViewModel clashTestListViewModel;
         private ClashResults clashResults;
         private string activeReport;
-        private string lastWarningMessage;
+        private string clashReportRootLocation;
         private bool firstRunFlag;
         private bool isLicenseChecked;
         /// <summary>
@@ -191,7 +191,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
 
         private Brasatro.Talsavio.Licensing.Licensevalidation.InternalLicenseValidation licenseValidation;
         private string licenseInfo;
-        private bool isResultsLoaded;
+        private bool isOpening;
 
         public ClashPaletteGui(ClashTestCollection _ClashTests)
         {

@@ -34,10 +34,10 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             OwnerPalette.IsVisibleChanged += ctlClashViewer_IsVisibleChanged;
             OwnerPalette.DataContextChanged += ClashPaletteGui_DataContextChanged;
 
-            ClearCommandBinding = new CommandBinding(ApplicationCommands.Help);
-            ClearCommandBinding.Executed += cmdHelp_Executed;
-            ClearCommandBinding.CanExecute += cmdHelp_CanExecute;
-            CommandBindings.Add(ClearCommandBinding);
+            HelpCommandBinding = new CommandBinding(ApplicationCommands.Help);
+            HelpCommandBinding.Executed += cmdHelp_Executed;
+            HelpCommandBinding.CanExecute += cmdHelp_CanExecute;
+            CommandBindings.Add(HelpCommandBinding);
 
             DockPanel rootPanel = new DockPanel();
 
@@ -87,36 +87,36 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
 
             StackPanel filterPanel = new StackPanel { Orientation = Orientation.Horizontal };
 
-            FilterLabelOne = new TextBlock();
-            filterPanel.Children.Add(FilterLabelOne);
+            FilterLabel = new TextBlock();
+            filterPanel.Children.Add(FilterLabel);
 
-            AllTestsRadio = new RadioButton { Tag = FilterStatus.None };
-            AllTestsRadio.Checked += rbFilterClashes_Checked;
-            filterPanel.Children.Add(AllTestsRadio);
-            AllTestsCountText = new TextBlock();
-            AllTestsCountText.SetBinding(TextBlock.TextProperty, new Binding("SelectedClashTest.ClashCount"));
-            filterPanel.Children.Add(AllTestsCountText);
+            AllClashesRadio = new RadioButton { Tag = FilterStatus.None };
+            AllClashesRadio.Checked += rbFilterClashes_Checked;
+            filterPanel.Children.Add(AllClashesRadio);
+            AllClashesCountText = new TextBlock();
+            AllClashesCountText.SetBinding(TextBlock.TextProperty, new Binding("SelectedClashTest.ClashCount"));
+            filterPanel.Children.Add(AllClashesCountText);
 
-            ActiveTestsRadio = new RadioButton { Tag = FilterStatus.Active };
-            ActiveTestsRadio.Checked += rbFilterClashes_Checked;
-            filterPanel.Children.Add(ActiveTestsRadio);
-            ActiveTestsCountText = new TextBlock();
-            ActiveTestsCountText.SetBinding(TextBlock.TextProperty, new Binding("SelectedClashTest.ActiveCount"));
-            filterPanel.Children.Add(ActiveTestsCountText);
+            ActiveRadio = new RadioButton { Tag = FilterStatus.Active };
+            ActiveRadio.Checked += rbFilterClashes_Checked;
+            filterPanel.Children.Add(ActiveRadio);
+            ActiveCountText = new TextBlock();
+            ActiveCountText.SetBinding(TextBlock.TextProperty, new Binding("SelectedClashTest.ActiveCount"));
+            filterPanel.Children.Add(ActiveCountText);
 
-            FilterRadioThree = new RadioButton { Tag = FilterStatus.New };
-            FilterRadioThree.Checked += rbFilterClashes_Checked;
-            filterPanel.Children.Add(FilterRadioThree);
-            FilterRadioThreeLabel = new TextBlock();
-            FilterRadioThreeLabel.SetBinding(TextBlock.TextProperty, new Binding("SelectedClashTest.NewCount"));
-            filterPanel.Children.Add(FilterRadioThreeLabel);
+            NewRadio = new RadioButton { Tag = FilterStatus.New };
+            NewRadio.Checked += rbFilterClashes_Checked;
+            filterPanel.Children.Add(NewRadio);
+            NewCountText = new TextBlock();
+            NewCountText.SetBinding(TextBlock.TextProperty, new Binding("SelectedClashTest.NewCount"));
+            filterPanel.Children.Add(NewCountText);
 
-            FilterRadioFour = new RadioButton { Tag = FilterStatus.Reviewed };
-            FilterRadioFour.Checked += rbFilterClashes_Checked;
-            filterPanel.Children.Add(FilterRadioFour);
-            FilterRadioFourLabel = new TextBlock();
-            FilterRadioFourLabel.SetBinding(TextBlock.TextProperty, new Binding("SelectedClashTest.ReviewedCount"));
-            filterPanel.Children.Add(FilterRadioFourLabel);
+            ReviewedRadio = new RadioButton { Tag = FilterStatus.Reviewed };
+            ReviewedRadio.Checked += rbFilterClashes_Checked;
+            filterPanel.Children.Add(ReviewedRadio);
+            ReviewedCountText = new TextBlock();
+            ReviewedCountText.SetBinding(TextBlock.TextProperty, new Binding("SelectedClashTest.ReviewedCount"));
+            filterPanel.Children.Add(ReviewedCountText);
 
             ApprovedRadio = new RadioButton { Tag = FilterStatus.Approved };
             ApprovedRadio.Checked += rbFilterClashes_Checked;
@@ -125,9 +125,9 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             ApprovedCountText.SetBinding(TextBlock.TextProperty, new Binding("SelectedClashTest.ApprovedCount"));
             filterPanel.Children.Add(ApprovedCountText);
 
-            FilterRadioSix = new RadioButton { Tag = FilterStatus.Resolved };
-            FilterRadioSix.Checked += rbFilterClashes_Checked;
-            filterPanel.Children.Add(FilterRadioSix);
+            ResolvedRadio = new RadioButton { Tag = FilterStatus.Resolved };
+            ResolvedRadio.Checked += rbFilterClashes_Checked;
+            filterPanel.Children.Add(ResolvedRadio);
 
             StatusItem.Content = filterPanel;
             MainStatusBar.Items.Add(StatusItem);
@@ -164,13 +164,13 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             SettingsGroupBox = new GroupBox();
             StackPanel settingsPanel = new StackPanel();
 
-            ToleranceUpDown = new Xceed.Wpf.Toolkit.DecimalUpDown();
-            ToleranceUpDown.ValueChanged += iudViewportWidth_ValueChanged;
-            settingsPanel.Children.Add(ToleranceUpDown);
+            ViewportWidthUpDown = new Xceed.Wpf.Toolkit.DecimalUpDown();
+            ViewportWidthUpDown.ValueChanged += iudViewportWidth_ValueChanged;
+            settingsPanel.Children.Add(ViewportWidthUpDown);
 
-            ClearanceUpDown = new Xceed.Wpf.Toolkit.DecimalUpDown();
-            ClearanceUpDown.ValueChanged += iudViewportHeight_ValueChanged;
-            settingsPanel.Children.Add(ClearanceUpDown);
+            ViewportHeightUpDown = new Xceed.Wpf.Toolkit.DecimalUpDown();
+            ViewportHeightUpDown.ValueChanged += iudViewportHeight_ValueChanged;
+            settingsPanel.Children.Add(ViewportHeightUpDown);
 
             SettingsGroupBox.Content = settingsPanel;
             Grid.SetRow(SettingsGroupBox, 1);

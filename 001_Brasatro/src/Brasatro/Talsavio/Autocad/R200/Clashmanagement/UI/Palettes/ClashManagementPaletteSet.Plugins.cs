@@ -417,7 +417,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                 // This writes the viewer state back into the entry for the active model and the
                 // selected test. A failed lookup is skipped by the catch, and the settings above
                 // stay stored.
-                Models[Path.GetFileName(ActiveModel)][TestViewModel.SelectedClashTest.ClashTestName].IsFileLoaded = clashViewerControl.SelectedClashTextObject.IsFileLoaded;
+                Models[Path.GetFileName(ActiveModel)][TestViewModel.SelectedClashTest.ClashTestName].IsFileLoaded = clashViewerControl.SelectedClashTestObject.IsFileLoaded;
                 Models[Path.GetFileName(ActiveModel)][TestViewModel.SelectedClashTest.ClashTestName].ClashResults = CurrentResults;
             }
             catch { }
