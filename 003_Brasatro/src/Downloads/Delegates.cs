@@ -3,25 +3,25 @@ namespace Downloads
     /// <summary>
     /// Delegate for handling verification events
     /// </summary>
-    internal delegate void ItemEventHandler(object sender, VerificationEventArgs e);
+    internal delegate void VerificationEventHandler(object sender, VerificationEventArgs e);
 
     /// <summary>
     /// Delegate for handling failed request events
     /// </summary>
-    internal delegate void ValueEventHandler(object sender, RequestFailedEventArgs e);
+    internal delegate void RequestFailedEventHandler(object sender, RequestFailedEventArgs e);
 
     /// <summary>
     /// Delegate for handling error data events
     /// </summary>
-    internal delegate void StateEventHandler(object sender, ErrorDataEventArgs e);
+    internal delegate void ErrorDataEventHandler(object sender, ErrorDataEventArgs e);
 
     /// <summary>
     /// Delegate for handling operation completed events
     /// </summary>
-    internal delegate void ChangeEventHandler(object sender, OperationCompletedEventArgs e);
+    internal delegate void OperationCompletedEventHandler(object sender, OperationCompletedEventArgs e);
 
     /// <summary>
     /// Delegate for handling process error events
     /// </summary>
-    internal delegate void UpdateEventHandler(object sender, ProcessErrorEventArgs e);
+    internal delegate void ProcessErrorEventHandler(object sender, ProcessErrorEventArgs e);
 }

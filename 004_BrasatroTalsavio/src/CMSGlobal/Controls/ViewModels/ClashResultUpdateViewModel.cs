@@ -15,7 +15,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
     public class ClashResultUpdateViewModel : TreeViewItemViewModel
     {
         #region Variables
-        private readonly ClashResult _Property;
+        private readonly ClashResult _clashResult;
 
         [DllImport("gdi32.dll")]
         [return: MarshalAs(UnmanagedType.Bool)]
@@ -23,19 +23,19 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
         #endregion
 
         #region Constructors
-        public ClashResultUpdateViewModel(ClashResult _Property, ClashResultsUpdateViewModel _Parent)
+        public ClashResultUpdateViewModel(ClashResult _clashResult, ClashResultsUpdateViewModel _Parent)
             : base(_Parent, false)
         {
-            this._Property = _Property;
-            SelectedClashResult = _Property;
+            this._clashResult = _clashResult;
+            SelectedClashResult = _clashResult;
 
-            if (this._Property.Comments != null)
+            if (this._clashResult.Comments != null)
             {
                 try
                 {
                     // Only new comments are added at construction, while Refresh and LoadChildren
                     // add every comment.
-                    Comments Comments = this._Property.Comments.GetNewComments();
+                    Comments Comments = this._clashResult.Comments.GetNewComments();
                     for (int i = 0; i < Comments.Count; i++)
                     {
                         this.Children.Add(
@@ -57,7 +57,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
             {
                 try
                 {
-                    return _Property.Name;
+                    return _clashResult.Name;
                 }
                 catch (Exception ex)
                 {
@@ -83,7 +83,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
                     try
                     {
                         ImageSourceConverter isc = new ImageSourceConverter();
-                        bitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(ClashResultsUpdatedViewModel.ClashResultsFolder + @"\" + this._Property.Image);
+                        bitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(ClashResultsUpdatedViewModel.ClashResultsFolder + @"\" + this._clashResult.Image);
                         // Passing the bitmap's own width and height keeps the snapshot at its
                         // native size.
                         IntPtr hBitmap = bitmap.GetHbitmap();
@@ -125,7 +125,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
             {
                 try
                 {
-                    return _Property.NewComments;
+                    return _clashResult.NewComments;
                 }
                 catch (Exception ex)
                 {
@@ -149,14 +149,14 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
 
                 this.Children.Clear();
 
-                if (this._Property.Comments != null)
+                if (this._clashResult.Comments != null)
                 {
                     try
                     {
-                        for (i = 0; i < this._Property.Comments.Count; i++)
+                        for (i = 0; i < this._clashResult.Comments.Count; i++)
                         {
                             this.Children.Add(
-                                new ClashCommentUpdateViewModel(this._Property.Comments[i], this)
+                                new ClashCommentUpdateViewModel(this._clashResult.Comments[i], this)
                             );
                         }
 
@@ -183,16 +183,16 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
             int i = new int();
             try
             {
-                if (this._Property.Comments != null)
+                if (this._clashResult.Comments != null)
                 {
                     try
                     {
-                        for (i = 0; i < this._Property.Comments.Count; i++)
+                        for (i = 0; i < this._clashResult.Comments.Count; i++)
                         {
                             try
                             {
                                 this.Children.Add(
-                                    new ClashCommentUpdateViewModel(this._Property.Comments[i], this)
+                                    new ClashCommentUpdateViewModel(this._clashResult.Comments[i], this)
                                 );
                             }
                             catch { }

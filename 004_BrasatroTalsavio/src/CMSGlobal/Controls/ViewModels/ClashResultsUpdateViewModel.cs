@@ -56,8 +56,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
 
             // The review's report was read when the review was made: its rows are built now, and again
             // as the report is read again.
-            _ClashResultsReview.ClashResultsLoadingEvent += DPSreview_ClashResultsLoadingEvent;
-            _ClashResultsReview.UpdatingClashResultsEvent += DPSreview_UpdatingClashResultsEvent;
+            _ClashResultsReview.ClashResultsLoadingEvent += _ClashResultsReview_ClashResultsLoadingEvent;
+            _ClashResultsReview.UpdatingClashResultsEvent += _ClashResultsReview_UpdatingClashResultsEvent;
             _ClashResultsReview.ClashResultsLoadedEvent += _ClashResultsReview_ClashResultsLoadedEvent;
             Refresh();
 
@@ -233,8 +233,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
                                         new ClashResultUpdateViewModel(updatedClashResult, this)
                                 );
                                 // Once each: the report is saved when the row's clash result changes.
-                                updatedClashResult.PropertyChanged -= _ClashResultUpdateViewModel_Property_OnPropertyChangedEvent;
-                                updatedClashResult.PropertyChanged += _ClashResultUpdateViewModel_Property_OnPropertyChangedEvent;
+                                updatedClashResult.PropertyChanged -= UpdatedClashResult_PropertyChanged;
+                                updatedClashResult.PropertyChanged += UpdatedClashResult_PropertyChanged;
                             }
                             catch (Exception) { }
                         }
@@ -274,7 +274,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
         /// Saves the review's clash results when a child property changes and a save is pending;
         /// nothing is saved while the collection is empty.
         /// </summary>
-        void _ClashResultUpdateViewModel_Property_OnPropertyChangedEvent(object sender, PropertyChangedEventArgs e)
+        void UpdatedClashResult_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             try
             {
@@ -297,7 +297,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
             }
         }
 
-        void DPSreview_ClashResultsLoadingEvent(object sender, ClashPropertiesEventArgs args)
+        void _ClashResultsReview_ClashResultsLoadingEvent(object sender, ClashPropertiesEventArgs args)
         {
             try
             {
@@ -323,7 +323,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
         /// FractionComplete is passed through unscaled; whether the bar expects 0 to 1 or 0 to 100
         /// depends on its binding.
         /// </summary>
-        void DPSreview_UpdatingClashResultsEvent(object sender, ClashPropertiesEventArgs args)
+        void _ClashResultsReview_UpdatingClashResultsEvent(object sender, ClashPropertiesEventArgs args)
         {
             try
             {
@@ -362,8 +362,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
                                         new ClashResultUpdateViewModel(updatedClashResult, this)
                                 );
                                 // Once each: the report is saved when the row's clash result changes.
-                                updatedClashResult.PropertyChanged -= _ClashResultUpdateViewModel_Property_OnPropertyChangedEvent;
-                                updatedClashResult.PropertyChanged += _ClashResultUpdateViewModel_Property_OnPropertyChangedEvent;
+                                updatedClashResult.PropertyChanged -= UpdatedClashResult_PropertyChanged;
+                                updatedClashResult.PropertyChanged += UpdatedClashResult_PropertyChanged;
                             }
                             catch (Exception) { }
                         }

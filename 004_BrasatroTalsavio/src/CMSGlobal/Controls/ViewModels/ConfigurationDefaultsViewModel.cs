@@ -11,7 +11,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
     {
         private ObservableCollection<string> m_configurationFiles;
 
-        private string[] configurationSettings;
+        private string[] configurationFilePaths;
 
         private ConfigurationDefaultViewModel m_selectedConfiguration;
 
@@ -98,8 +98,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
                 if (this.m_configurationFiles == null)
                 {
                     this.m_configurationFiles = new ObservableCollection<string>();
-                    this.configurationSettings = Directory.GetFiles(Settings.ConfigurationLocation, "*.fm.xml");
-                    string[] array = this.configurationSettings;
+                    this.configurationFilePaths = Directory.GetFiles(Settings.ConfigurationLocation, "*.fm.xml");
+                    string[] array = this.configurationFilePaths;
                     for (int i = 0; i < array.Length; i++)
                     {
                         string path = array[i];
@@ -239,7 +239,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
                     Settings.ConfigurationLocation = value;
                     this.m_configurationName = value + @"\{0}.fm.xml";
                     this.m_configurationFiles = null;
-                    this.configurationSettings = null;
+                    this.configurationFilePaths = null;
                     this.OnPropertyChanged("ConfigurationFolder");
                     this.OnPropertyChanged("ConfigurationDefaults");
                 }
@@ -250,13 +250,13 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
         {
             try
             {
-                if (this.configurationSettings == null)
+                if (this.configurationFilePaths == null)
                 {
                     // This runs only while no file list has been read. It takes every file, with
                     // no "*.fm.xml" filter, and any exception is ignored.
                     if (!string.IsNullOrEmpty(Settings.ConfigurationLocation))
                     {
-                        this.configurationSettings = Directory.GetFiles(Settings.ConfigurationLocation);
+                        this.configurationFilePaths = Directory.GetFiles(Settings.ConfigurationLocation);
                     }
                     this.OnPropertyChanged(string.Empty);
                 }
@@ -288,8 +288,8 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
             // A new collection replaces the old one, so bound views see it only through the
             // notifications raised in Refresh.
             this.m_configurationFiles = new ObservableCollection<string>();
-            this.configurationSettings = Directory.GetFiles(Settings.ConfigurationLocation, "*.fm.xml");
-            string[] array = this.configurationSettings;
+            this.configurationFilePaths = Directory.GetFiles(Settings.ConfigurationLocation, "*.fm.xml");
+            string[] array = this.configurationFilePaths;
             for (int i = 0; i < array.Length; i++)
             {
                 string path = array[i];

@@ -9,7 +9,7 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
     public class Pos3f
     {
         private double dx;
-        private double da;
+        private double dz;
         private double dy;
         public Pos3f() { }
         [XmlAttribute(AttributeName = "x")]
@@ -18,6 +18,6 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
         [XmlAttribute(AttributeName = "y")]
         public double Y { get { return this.dy; } set { this.dy = value; } }
         [XmlAttribute(AttributeName = "z")]
-        public double Z { get { return this.da; } set { this.da = value; } }
+        public double Z { get { return this.dz; } set { this.dz = value; } }
     }
 }

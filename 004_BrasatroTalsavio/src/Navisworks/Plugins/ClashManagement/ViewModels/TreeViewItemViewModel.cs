@@ -216,7 +216,6 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.ViewModels
                     {
                         SelectedComment.CommentStatus = value;
 
-                        // Jira 290
                         // Save the comment change only if it is registered to the parent
                         // so as new comments to not end up in the file
                         if (ClashResultsBase.SaveRequired)
@@ -274,7 +273,6 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.ViewModels
                     {
                         SelectedComment.Body = value;
 
-                        // Jira 290
                         // Save the comment change only if it is registered to the parent
                         // so as new comments to not end up in the file
                         if (ClashResultsBase.SaveRequired)
@@ -316,7 +314,6 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.ViewModels
                     {
                         SelectedComment.User = value;
 
-                        // Jira 290
                         // Save the comment change only if it is registered to the parent
                         // so as new comments to not end up in the file
                         if (ClashResultsBase.SaveRequired)
@@ -413,7 +410,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.ViewModels
         {
             try
             {
-                // Jira 288: no status change on more than one clash result at a time
+                // No status change on more than one clash result at a time
 
                 // Test to see whether the event was called from this or not
                 Brasatro.Talsavio.CMSGlobal.ClashReports.ClashResult changedClashResult;
@@ -553,19 +550,19 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.ViewModels
                 // children the answer is false.
                 bool result = false;
                 int i = 0;
-                bool? Childry = null;
+                bool? childChecked = null;
                 try
                 {
                     for (i = 0; i < Children.Count; i++)
                     {
-                        Childry = Children[i].IsChecked;
-                        if (result = (Childry == true)) break;
+                        childChecked = Children[i].IsChecked;
+                        if (result = (childChecked == true)) break;
                     }
                     return result;
                 }
                 catch (Exception e)
                 {
-                    e.ProcessException(this, result, i, Childry);
+                    e.ProcessException(this, result, i, childChecked);
                     throw;
                 }
             }
@@ -830,7 +827,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.ViewModels
         {
             bool? state = null;
             int i=0;
-            bool? Childry =null;
+            bool? childChecked =null;
             bool? value=null;
             bool? value2 = null;
 
@@ -839,15 +836,15 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.ViewModels
                 state = null;
                 for (i = 0; i < this.Children.Count; ++i)
                 {
-                    Childry = Children[i].IsChecked;
+                    childChecked = Children[i].IsChecked;
                     if (i == 0)
                     {
-                        state = Childry;
+                        state = childChecked;
                         continue;
                     }
                     
                     value = state;
-                    value2 = Childry;
+                    value2 = childChecked;
                     // The same nullable comparison as in SetIsChecked, so null differs from false.
                     if (!(value.GetValueOrDefault() == value2.GetValueOrDefault() && value.HasValue == value2.HasValue))
                     {
