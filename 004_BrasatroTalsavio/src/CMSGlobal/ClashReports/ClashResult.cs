@@ -263,7 +263,7 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
             // This is the way it should be structured in the first place.
             if (_ClashResult["comments"] != null)
             {
-                this.Comments = new Comments((XmlNode)_ClashResult["comments"]);
+                this.Comments = new Comments(_ClashResult["comments"]);
             }
             else
             {

@@ -185,10 +185,7 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
                 // This reads the field, not the ClashResults property, so it skips the getter's
                 // null replacement. A null from ClashesWithNewComments is passed through to the
                 // caller.
-                ClashResults cRes = clashRes.ClashesWithNewComments();
-                if (cRes == null)
-                    return null;
-                return cRes;
+                return clashRes.ClashesWithNewComments();
             }
         }
 

@@ -323,7 +323,7 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
                 nc.User = Environment.UserName;
                 nc.OnClashCommentEdited += this.ClashComment_OnClashCommentEdited;
                 // List.Add raises OnClashCommentAdded through OnInsertComplete.
-                int iIndex = this.List.Add(nc);
+                this.List.Add(nc);
         }
 
         public Comments GetNewComments()

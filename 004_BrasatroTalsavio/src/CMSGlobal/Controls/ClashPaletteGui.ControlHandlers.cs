@@ -50,9 +50,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         {
             Decimal? values = ViewportHeightUpDown.Value;
             // A height of exactly 0 raises no event; a null value still does, with Value null.
-            var result = (values.GetValueOrDefault() == new decimal(0) && values.HasValue) ? true : false;
-
-            if (result) return;
+            if (values.GetValueOrDefault() == new decimal(0) && values.HasValue) return;
 
             if (viewportHeightChangedHandler != null)
             {
@@ -67,9 +65,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             Decimal? values = ViewportWidthUpDown.Value;
             // Same rule as the height handler: a width of exactly 0 is ignored, null is passed
             // on.
-            var result = (values.GetValueOrDefault() == new decimal(0) && values.HasValue) ? true : false;
-
-            if (result) return;
+            if (values.GetValueOrDefault() == new decimal(0) && values.HasValue) return;
 
             if (viewportWidthChangedHandler != null)
             {
@@ -168,8 +164,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
 
             try
             {
-                ClashPropertyEventArgs pChanged = null;
-                pChanged = new ClashPropertyEventArgs();
+                ClashPropertyEventArgs pChanged = new ClashPropertyEventArgs();
                 pChanged.ClashName = DataContextViewModel.SelectedClash.Name;
                 pChanged.IsLicenseValid = InitializeLicense.IsLicenseValid;
                 pChanged.LicenseStatus = this.LicenseInformation;
@@ -260,8 +255,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             {
                 // The localized text is applied on the UI thread because the open may start off
                 // it.
-                var tmp =
-                    this.Dispatcher.Invoke(new Action(ApplyLocalizedText), new object[0]);
+                this.Dispatcher.Invoke(new Action(ApplyLocalizedText), new object[0]);
             }
             catch
             {
@@ -292,8 +286,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             {
                 // Dispatcher.Invoke runs the hide on the UI thread, since this event may arrive
                 // from another thread; failures are ignored.
-                var tmp =
-                        this.Dispatcher.Invoke(new Action(HideProgressItemOne), new object[0]);
+                this.Dispatcher.Invoke(new Action(HideProgressItemOne), new object[0]);
             }
             catch
             {
@@ -309,8 +302,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             ClearDataSource();
             try
             {
-                var tmp =
-                    this.Dispatcher.Invoke(new Action(HideProgressItemTwo), new object[0]);
+                this.Dispatcher.Invoke(new Action(HideProgressItemTwo), new object[0]);
             }
             catch
             {
@@ -357,7 +349,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
         {
             if (e.ResultStatus == Status.FalsePositive)
             {
-                System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show("Set Status as FalsePositive is not working in this version\r\nPlease try it with next version.", "Talsavio CMSGlobal - Warning",
+                System.Windows.Forms.MessageBox.Show("Set Status as FalsePositive is not working in this version\r\nPlease try it with next version.", "Talsavio CMSGlobal - Warning",
                     System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information,
                     System.Windows.Forms.MessageBoxDefaultButton.Button1);
 

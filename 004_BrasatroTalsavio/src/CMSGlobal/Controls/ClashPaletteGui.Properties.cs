@@ -171,7 +171,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             {
                 // Throws InvalidCastException when the list is bound to something other than
                 // ClashResults; a null source yields null.
-                return (ClashResults)(object)this.ClashListView.ItemsSource;
+                return (ClashResults)this.ClashListView.ItemsSource;
             }
         }
         
@@ -187,7 +187,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             get { return (int)GetValue(SelectedClashTestIndexProperty); }
             set
             {
-                SetValue(SelectedClashTestIndexProperty, (object)value);
+                SetValue(SelectedClashTestIndexProperty, value);
                 // A value of -1 clears the combo selection; only a non-negative value is also used
                 // to index Items, which throws when it is past the last item.
                 this.ClashTestComboBox.SelectedIndex = value;
@@ -203,16 +203,15 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
             get { return (int)GetValue(SelectedClashIndexProperty); }
             set
             {
-                int valueCp = value;
                 // The dependency property is stored before touching the list, so it keeps the
                 // requested index even when the list selection below fails.
-                SetValue(SelectedClashIndexProperty, valueCp);
+                SetValue(SelectedClashIndexProperty, value);
                 // The line setting the selected index is the thing that causes a crash when there are no items in the clash list!!
                 //causes an Exception when no rows are in the Listview!!
                 try
                 {
-                    SetValue(SelectedClashIndexProperty, valueCp);
-                    this.ClashListView.SelectedIndex = valueCp;
+                    SetValue(SelectedClashIndexProperty, value);
+                    this.ClashListView.SelectedIndex = value;
                 }
 
                 catch
@@ -221,7 +220,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
                     {
                         // On failure an empty delegate is run through the dispatcher, which only
                         // waits for the UI thread; its result is not used.
-                        object Result = this.Dispatcher.Invoke((Delegate)(Action)delegate ()
+                        this.Dispatcher.Invoke((Action)delegate ()
                         {
                         }, new object[0]);
                     }
@@ -259,9 +258,9 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls
                         // A null SelectedClashTest throws here and the catch turns that into null,
                         // so callers get null both when nothing is selected and when there are no
                         // results.
-                        if ((ClashResults)this.DataContextViewModel.SelectedClashTest.ClashResultsList != null)
+                        if (this.DataContextViewModel.SelectedClashTest.ClashResultsList != null)
                         {
-                            return (ClashResults)this.DataContextViewModel.SelectedClashTest.ClashResultsList;
+                            return this.DataContextViewModel.SelectedClashTest.ClashResultsList;
                         }
                     }
 

@@ -286,7 +286,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
             {
                 // Failures, including a null InstalledPlugins when reading PluginFolder, are shown
                 // to the user rather than thrown.
-                System.Windows.Forms.DialogResult result7 = System.Windows.Forms.MessageBox.Show(ex.Message);
+                System.Windows.Forms.MessageBox.Show(ex.Message);
             }
         }
     }

@@ -82,7 +82,6 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
                 {
                     try
                     {
-                        ImageSourceConverter isc = new ImageSourceConverter();
                         bitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(ClashResultsUpdatedViewModel.ClashResultsFolder + @"\" + this._clashResult.Image);
                         // Passing the bitmap's own width and height keeps the snapshot at its
                         // native size.

@@ -24,7 +24,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels {
       OnPropertyChanged("NrOfActiveClashes");
     }
 
-    public ClashResultsViewModel(ClashTestObject clashResult, string sActiveModelFile, ConfigurationSettings cfgSettings, ClashTestViewModel _Parent) : base(true, _Parent) {
+    public ClashResultsViewModel(ClashTestObject clashTestObject, string sActiveModelFile, ConfigurationSettings cfgSettings, ClashTestViewModel _Parent) : base(true, _Parent) {
       // ActiveModelFile is the key passed to ClashesByDrawing and ClashesByDrawingStatusCount, so
       // a rooted path is cut to its file name. For example, C:\models\a.dwg becomes a.dwg.
       if (Path.IsPathRooted(sActiveModelFile)) { sActiveModelFile = Path.GetFileName(sActiveModelFile); }
@@ -32,7 +32,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels {
       ActiveModelFile = sActiveModelFile;
       Configuration = cfgSettings;
 
-      ClashTestObject = clashResult;
+      ClashTestObject = clashTestObject;
 
       ClashTestObject.PropertyChanged += DrawingViewModel_PropertyChanged;
 

@@ -82,7 +82,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
        }
        catch (Exception ex)
          {
-             DialogResult dr= MessageBox.Show(ex.ToString());
+             MessageBox.Show(ex.ToString());
          }
         }
         /// <summary>
@@ -123,7 +123,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
        }
        catch (Exception ex)
          {
-             DialogResult dr= MessageBox.Show(ex.ToString());
+             MessageBox.Show(ex.ToString());
          }
         }
         #endregion
@@ -409,7 +409,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
                             }
                             if (Talsavio.CMSGlobal.Properties.Settings.Default.TestNamePrefixHistory.IndexOf(value) == -1)
                             {
-                                int x = Talsavio.CMSGlobal.Properties.Settings.Default.TestNamePrefixHistory.Add(value);
+                                Talsavio.CMSGlobal.Properties.Settings.Default.TestNamePrefixHistory.Add(value);
                                 Talsavio.CMSGlobal.Properties.Settings.Default.Save();
                             }
                         }
@@ -519,7 +519,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
                             }
                             if (Talsavio.CMSGlobal.Properties.Settings.Default.AreaFormatHistory.IndexOf(value) == -1)
                             {
-                                int x = Talsavio.CMSGlobal.Properties.Settings.Default.AreaFormatHistory.Add(value);
+                                Talsavio.CMSGlobal.Properties.Settings.Default.AreaFormatHistory.Add(value);
                                 Talsavio.CMSGlobal.Properties.Settings.Default.Save();
                             }
                         }
@@ -834,7 +834,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
             {
                 _configSettings = new ConfigurationSettings();
             }
-            string file = this._configSettings.OpenSaveConfiguration(bOpenFile );
+            this._configSettings.OpenSaveConfiguration(bOpenFile );
             if(bOpenFile)
             {
                 // An empty property name tells WPF bindings that every property changed, so the

@@ -37,7 +37,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
             }
             catch (System.Exception ex)
             {
-                DialogResult dialogResult = System.Windows.Forms.MessageBox.Show(ex.ToString());
+                System.Windows.Forms.MessageBox.Show(ex.ToString());
             }
         }
 
@@ -275,7 +275,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Controls.ViewModels
             folderBrowserDialog.ShowFullPathInEditBox = true;
             folderBrowserDialog.ShowNewFolderButton = true;
             // If the dialog is cancelled, the stored location is kept, and it may still be null.
-            if (((System.Windows.Forms.CommonDialog)folderBrowserDialog).ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if (folderBrowserDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 Settings.ConfigurationLocation = folderBrowserDialog.SelectedPath;
             }

@@ -153,7 +153,7 @@ namespace Brasatro.Talsavio.CMSGlobal.Configuration
                         // A rejected name shows a modal dialog and keeps the previous name. No
                         // exception reaches the caller, so it cannot tell that the set did not
                         // happen.
-                        DialogResult dlgResult = MessageBox.Show(value + " is not a valid name.", "FIELD NAME ARE ALLOWED", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
+                        MessageBox.Show(value + " is not a valid name.", "FIELD NAME ARE ALLOWED", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                         return;
                     }
                 }

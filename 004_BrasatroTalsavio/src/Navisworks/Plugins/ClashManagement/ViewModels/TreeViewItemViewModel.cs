@@ -699,7 +699,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.ViewModels
                     {
                         try
                         {
-                            bool ok = this.Children.Remove(DummyChild);
+                            this.Children.Remove(DummyChild);
 
                         }
                         catch { }

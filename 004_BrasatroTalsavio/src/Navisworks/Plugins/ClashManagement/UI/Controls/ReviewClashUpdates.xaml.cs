@@ -185,7 +185,7 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement.UI.Controls {
         public void Refresh(ClashResultReviewObjects _ClashResults) {
             this.ClashResultsUpdatedView = new ClashResultsUpdatedViewModel(_ClashResults);
             this.ClashResultsUpdatedView.Refresh();
-            this.DataContext = (ClashResultsUpdatedViewModel)ClashResultsUpdatedView;
+            this.DataContext = ClashResultsUpdatedView;
         }
 
         private void ckApproveAll_Unchecked(object sender, System.Windows.RoutedEventArgs e) {
