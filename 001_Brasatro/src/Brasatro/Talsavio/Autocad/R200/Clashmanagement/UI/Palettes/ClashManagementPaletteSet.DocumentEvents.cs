@@ -264,10 +264,10 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                // Removed unconditionally, although it is added only when EnableUpdateProject is
                // valid.
                CurrentDrawing.Database.BeginSave -= OnDatabaseBeginSave;
-               CurrentDrawing.CommandWillStart -= OnCommandEnded;
+               CurrentDrawing.CommandWillStart -= OnCommandWillStart;
                CurrentDrawing.CloseWillStart -= OnModelCollectionChanged;
                CurrentDrawing.BeginDocumentClose -= OnDocumentBeginClose2;
-               CurrentDrawing.Database.DatabaseToBeDestroyed -= OnDocumentCreated;
+               CurrentDrawing.Database.DatabaseToBeDestroyed -= OnDatabaseToBeDestroyed;
             }
          }
          catch
@@ -346,11 +346,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                      CurrentDrawing.Database.BeginSave += OnDatabaseBeginSave;
                   }
 
-                  CurrentDrawing.CommandWillStart += OnCommandEnded;
+                  CurrentDrawing.CommandWillStart += OnCommandWillStart;
                   CurrentDrawing.CloseWillStart += OnModelCollectionChanged;
                   CurrentDrawing.BeginDocumentClose +=
                      OnDocumentBeginClose2;
-                  CurrentDrawing.Database.DatabaseToBeDestroyed += OnDocumentCreated;
+                  CurrentDrawing.Database.DatabaseToBeDestroyed += OnDatabaseToBeDestroyed;
                }
             }
             catch
@@ -465,22 +465,22 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
          }
       }
 
-      private void OnPluginLoaded(object sender, PluginEventArgs e)
+      private void OnDocMgtRibbonEnabled(object sender, PluginEventArgs e)
       {
          IClashFeature Plugin = (IClashFeature)sender;
       }
 
-      private void OnPluginUnloaded(
+      private void OnDocMgtRibbonDisabled(
          object sender, PluginEventArgs e)
       {
          IClashFeature Plugin = (IClashFeature)sender;
       }
 
-      private void OnPluginNotSupported(object sender, PluginEventArgs e)
+      private void OnFeatureRibbonEnabled(object sender, PluginEventArgs e)
       {
       }
 
-      private void OnPluginUpdated(
+      private void OnFeatureRibbonDisabled(
          object sender, PluginEventArgs e)
       {
          IClashFeature Plugin = (IClashFeature)sender;

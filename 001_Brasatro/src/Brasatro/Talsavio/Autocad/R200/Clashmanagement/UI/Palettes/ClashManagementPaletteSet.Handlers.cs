@@ -215,7 +215,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
 
         #region "Document handlers"
 
-        private void OnDocumentCreated(object sender, EventArgs e)
+        private void OnDatabaseToBeDestroyed(object sender, EventArgs e)
         {
         }
 
@@ -410,7 +410,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                     try
                     {
                         // An unchanged value returns early, so document events are not
-                        // reconfigured and clashViewerHandler16 is not raised. A failure while
+                        // reconfigured and clashViewerVisibilityChangedHandler is not raised. A failure while
                         // reading the current state is ignored and the change goes ahead.
                         if (base.Visible == value)
                         {
@@ -422,11 +422,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                     // Document events are configured before the base palette visibility changes.
                     ConfigureDocumentEvents(value);
                     base.Visible = value;
-                    if (clashViewerHandler16 != null)
+                    if (clashViewerVisibilityChangedHandler != null)
                     {
                         me = new ClashViewerEventArgs();
                         me.Visible = value;
-                        clashViewerHandler16(this, me);
+                        clashViewerVisibilityChangedHandler(this, me);
                     }
                 }
                 catch (Exception ex)

@@ -239,10 +239,10 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                                                         {
                                                             // Events do not merge repeat subscriptions, so each
                                                             // handler is detached before it is attached again.
-                                                            plObject.ClashFeaturePlugin.OnRibbonEnabled -= new PluginEventHandler(OnPluginNotSupported);
-                                                            plObject.ClashFeaturePlugin.OnRibbonEnabled += new PluginEventHandler(OnPluginNotSupported);
-                                                            plObject.ClashFeaturePlugin.OnRibbonDisabled -= new PluginEventHandler(OnPluginUpdated);
-                                                            plObject.ClashFeaturePlugin.OnRibbonDisabled += new PluginEventHandler(OnPluginUpdated);
+                                                            plObject.ClashFeaturePlugin.OnRibbonEnabled -= new PluginEventHandler(OnFeatureRibbonEnabled);
+                                                            plObject.ClashFeaturePlugin.OnRibbonEnabled += new PluginEventHandler(OnFeatureRibbonEnabled);
+                                                            plObject.ClashFeaturePlugin.OnRibbonDisabled -= new PluginEventHandler(OnFeatureRibbonDisabled);
+                                                            plObject.ClashFeaturePlugin.OnRibbonDisabled += new PluginEventHandler(OnFeatureRibbonDisabled);
                                                             plObject.ClashFeaturePlugin.OnClashReportsRequested -= new PluginEventHandler(OnFeatureReportsRequested);
                                                             plObject.ClashFeaturePlugin.OnClashReportsRequested += new PluginEventHandler(OnFeatureReportsRequested);
                                                             plObject.ClashFeaturePlugin.OnConfigurationRequested -= new PluginEventHandler(OnFeatureConfigurationRequested);
@@ -266,8 +266,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                                                     {
                                                         if (TestViewModel.DisciplineClashTests.Count > 0)
                                                         {
-                                                            plObject.ClashDocMgtPlugin.OnRibbonEnabled += new PluginEventHandler(OnPluginLoaded);
-                                                            plObject.ClashDocMgtPlugin.OnRibbonDisabled += new PluginEventHandler(OnPluginUnloaded);
+                                                            plObject.ClashDocMgtPlugin.OnRibbonEnabled += new PluginEventHandler(OnDocMgtRibbonEnabled);
+                                                            plObject.ClashDocMgtPlugin.OnRibbonDisabled += new PluginEventHandler(OnDocMgtRibbonDisabled);
                                                             plObject.ClashDocMgtPlugin.OnClashReportsRequested += new PluginEventHandler(OnDocReportsRequested);
                                                             plObject.ClashDocMgtPlugin.OnConfigurationRequested += new PluginEventHandler(OnDocConfigurationRequested);
                                                         }
@@ -297,15 +297,15 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                                                     // handlers added during Startup. The reports and
                                                     // configuration handlers stay attached while the
                                                     // ribbon tab is hidden.
-                                                    plObject.ClashFeaturePlugin.OnRibbonEnabled -= new PluginEventHandler(OnPluginNotSupported);
-                                                    plObject.ClashFeaturePlugin.OnRibbonDisabled -= new PluginEventHandler(OnPluginUpdated);
+                                                    plObject.ClashFeaturePlugin.OnRibbonEnabled -= new PluginEventHandler(OnFeatureRibbonEnabled);
+                                                    plObject.ClashFeaturePlugin.OnRibbonDisabled -= new PluginEventHandler(OnFeatureRibbonDisabled);
 
                                                     plObject.ClashFeaturePlugin.IsRibbonTabVisible = false;
                                                 }
                                                 else if (plObject.ClashPluginType == ClashPluginType.DocumentManagement)
                                                 {
-                                                    plObject.ClashDocMgtPlugin.OnRibbonEnabled -= new PluginEventHandler(OnPluginLoaded);
-                                                    plObject.ClashDocMgtPlugin.OnRibbonDisabled -= new PluginEventHandler(OnPluginUnloaded);
+                                                    plObject.ClashDocMgtPlugin.OnRibbonEnabled -= new PluginEventHandler(OnDocMgtRibbonEnabled);
+                                                    plObject.ClashDocMgtPlugin.OnRibbonDisabled -= new PluginEventHandler(OnDocMgtRibbonDisabled);
 
                                                     plObject.ClashDocMgtPlugin.IsRibbonTabVisible = false;
                                                 }
@@ -391,9 +391,9 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         }
 
         /// <summary>
-        /// The on clash event handler delegate
+        /// Handles a change of the selected clash test.
         /// </summary>
-        private void CclashEventsHandler(object sender, ClashPropertyEventArgs e)
+        private void OnClashTestSelected(object sender, ClashPropertyEventArgs e)
         {
             // A failed license check or plugin load is swallowed, so the selection settings below
             // are still stored.
@@ -427,14 +427,14 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface.View.Regen();
         }
 
-        private void CclashPropertyEventsHandler(object sender, ClashPropertiesEventArgs e)
+        private void OnReportFolderChanged(object sender, ClashPropertiesEventArgs e)
         {
             // Only the clash test index is restored here. If the record comes back null,
             // Convert.ToInt32 gives 0.
             clashViewerControl.SelectedClashTestIndex = Convert.ToInt32(NamedObjectStorage.GetRecord(ResourceStrings.RESX_GetString(14768)));
         }
 
-        private void CclashViewEventsHandler(object sender, ClashPropertiesEventArgs e)
+        private void OnClashAreaChanged(object sender, ClashPropertiesEventArgs e)
         {
         }
 
@@ -453,17 +453,17 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             isMoveInProgress = false;
         }
 
-        private void CvisibilityChangedHandler(object sender, DataObjectEventArgs e)
+        private void OnClashFilterChanged(object sender, DataObjectEventArgs e)
         {
             ClashViewerEventArgs pArgs;
 
             try
             {
                 // The handler is called only when it is attached, and it gets empty arguments.
-                if (clashViewerHandler18 != null)
+                if (filterChangedHandler != null)
                 {
                     pArgs = new ClashViewerEventArgs();
-                    clashViewerHandler18(sender, pArgs);
+                    filterChangedHandler(sender, pArgs);
                 }
 
                 // Only ClashProcessingException is handled here. Any other exception is caught by
@@ -490,7 +490,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             catch { }
         }
 
-        private void CvisibilityChangedHandler(object sender, ControlEventArgs e)
+        private void OnControlVisibilityChanged(object sender, ControlEventArgs e)
         {
             ClashViewerEventArgs pArgs;
 
@@ -501,16 +501,16 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                 CturnONCurrentModelClashView(((Autodesk.AutoCAD.Windows.Window)this).Visible);
             }
 
-            if (clashViewerHandler10 != null)
+            if (selectedTabPageChangedHandler != null)
             {
                 pArgs = new ClashViewerEventArgs();
                 // Subscribers receive the control's visibility from the event.
                 pArgs.Visible = e.IsVisible;
-                clashViewerHandler10(sender, pArgs);
+                selectedTabPageChangedHandler(sender, pArgs);
             }
         }
 
-        private void CupdateDataHandler(object sender, ClashConfigEventArgs e)
+        private void OnConfigurationChanged(object sender, ClashConfigEventArgs e)
         {
             ClashPluginHelper.OnConfigurationEditorChanged(sender, e);
         }
@@ -525,7 +525,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             ClashPluginHelper.CheckLicenseOnSelect(sender, e);
         }
 
-        private void CupdateCommentsHandler(Comments sender, ClashCommentsEventArgs e)
+        private void OnCommentEdited(Comments sender, ClashCommentsEventArgs e)
         {
             // This is a static flag, so an edit in any comment marks results for saving.
             ClashResultsBase.SaveRequired = true;
@@ -537,7 +537,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             ClashResultsBase.SaveRequired = true;
         }
 
-        private void CdeleteCommentsHandler(Comments sender, ClashCommentsEventArgs e)
+        private void OnCommentDeleted(Comments sender, ClashCommentsEventArgs e)
         {
         }
         #endregion

@@ -66,8 +66,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         {
             // Configuration changes and colour changes use separate delegates. Subscribers to one
             // are not called for the other.
-            add { this.clashConfigHandler6 += value; }
-            remove { this.clashConfigHandler6 -= value; }
+            add { this.clashConfigurationChangedHandler += value; }
+            remove { this.clashConfigurationChangedHandler -= value; }
         }
 
         /// <summary>
@@ -78,8 +78,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         /// </value>
         public event ClashConfigEventHandler OnColorChanged
         {
-            add { this.clashConfigHandler7 += value; }
-            remove { this.clashConfigHandler7 -= value; }
+            add { this.colorChangedHandler += value; }
+            remove { this.colorChangedHandler -= value; }
         }
 
         /// <summary>

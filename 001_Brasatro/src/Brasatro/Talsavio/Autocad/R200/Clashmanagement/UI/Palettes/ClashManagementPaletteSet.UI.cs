@@ -18,21 +18,21 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         public event ClashViewerEventhandler OnPaletteSetShowDockBar
         {
             // A handler added twice runs twice on each raise. Adding null changes nothing.
-            add { clashViewerHandler5 += value; }
+            add { paletteSetShowDockBarHandler += value; }
             // Removal drops only the last matching entry, and removing a handler that was never
             // added does nothing. A module that resubscribes should remove its handler first to
             // avoid duplicate calls.
-            remove { clashViewerHandler5 -= value; }
+            remove { paletteSetShowDockBarHandler -= value; }
         }
         public event ClashViewerEventhandler OnPaletteTitleBarLocationChanged
         {
-            add { clashViewerHandler6 += value; }
-            remove { clashViewerHandler6 -= value; }
+            add { paletteTitleBarLocationChangedHandler += value; }
+            remove { paletteTitleBarLocationChangedHandler -= value; }
         }
         public event ClashViewerEventhandler OnPaletteSetDestroyed
         {
-            add { clashViewerHandler7 += value; }
-            remove { clashViewerHandler7 -= value; }
+            add { paletteSetDestroyedHandler += value; }
+            remove { paletteSetDestroyedHandler -= value; }
         }
         public event ClashViewerEventhandler OnApplyClicked
         {
@@ -41,43 +41,43 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         }
         public event ClashViewerEventhandler OnSelectConfigurationClicked
         {
-            add { clashViewerHandler9 += value; }
-            remove { clashViewerHandler9 -= value; }
+            add { selectConfigurationClickedHandler += value; }
+            remove { selectConfigurationClickedHandler -= value; }
         }
         public event ClashViewerEventhandler OnSelectedTabPageChanged
         {
-            add { clashViewerHandler10 += value; }
-            remove { clashViewerHandler10 -= value; }
+            add { selectedTabPageChangedHandler += value; }
+            remove { selectedTabPageChangedHandler -= value; }
         }
         public event ClashViewerEventhandler OnCommentsEdited
         {
-            add { clashViewerHandler11 += value; }
-            remove { clashViewerHandler11 -= value; }
+            add { commentsEditedHandler += value; }
+            remove { commentsEditedHandler -= value; }
         }
         public event ClashViewerEventhandler OnStatusChanged
         {
-            add { clashViewerHandler12 += value; }
-            remove { clashViewerHandler12 -= value; }
+            add { statusChangedHandler += value; }
+            remove { statusChangedHandler -= value; }
         }
         public event ClashViewerEventhandler OnPurgeClashesClicked
         {
-            add { clashViewerHandler13 += value; }
-            remove { clashViewerHandler13 -= value; }
+            add { purgeClashesClickedHandler += value; }
+            remove { purgeClashesClickedHandler -= value; }
         }
         public event ClashViewerEventhandler OnResolveClashClicked
         {
-            add { clashViewerHandler14 += value; }
-            remove { clashViewerHandler14 -= value; }
+            add { resolveClashClickedHandler += value; }
+            remove { resolveClashClickedHandler -= value; }
         }
         public event ClashViewerEventhandler OnClashViewerUnloaded
         {
-            add { clashViewerHandler15 += value; }
-            remove { clashViewerHandler15 -= value; }
+            add { clashViewerUnloadedHandler += value; }
+            remove { clashViewerUnloadedHandler -= value; }
         }
         public event ClashViewerEventhandler OnClashViewerVisibilityChanged
         {
-            add { clashViewerHandler16 += value; }
-            remove { clashViewerHandler16 -= value; }
+            add { clashViewerVisibilityChangedHandler += value; }
+            remove { clashViewerVisibilityChangedHandler -= value; }
         }
         public event ClashViewerEventhandler OnClashOpenComplete
         {
@@ -86,8 +86,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         }
         public event ClashViewerEventhandler OnFilterChanged
         {
-            add { clashViewerHandler18 += value; }
-            remove { clashViewerHandler18 -= value; }
+            add { filterChangedHandler += value; }
+            remove { filterChangedHandler -= value; }
         }
 
     }

@@ -23,10 +23,10 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         {
             // Subscribers attach directly to the backing delegate, so adding the same handler
             // twice makes it run twice, and adding null leaves the list unchanged.
-            add { clashPropertyHandler1 += value; }
+            add { viewResetClickedHandler += value; }
             // Removal drops only the last matching occurrence of the handler; removing one that
             // was never added changes nothing and throws nothing.
-            remove { clashPropertyHandler1 -= value; }
+            remove { viewResetClickedHandler -= value; }
         }
         #endregion
 
@@ -97,11 +97,10 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         /// </summary>
         public event ClashConfigEventHandler OnClashReportRootFolderChanged
         {
-            // The numbered config delegates map one to one onto events: 1 is root folder, 2 load
-            // configuration, 3 test prefix, 4 model format. All share one delegate type, so
-            // swapping a number here compiles and silently sends a handler the wrong notification.
-            add { clashConfigHandler1 += value; }
-            remove { clashConfigHandler1 -= value; }
+            // Each config event has its own backing delegate. All share one delegate type, so
+            // swapping a field here compiles and silently sends a handler the wrong notification.
+            add { clashReportRootFolderChangedHandler += value; }
+            remove { clashReportRootFolderChangedHandler -= value; }
         }
         #endregion
 
@@ -111,8 +110,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         /// </summary>
         public event ClashConfigEventHandler OnLoadConfigurationClicked
         {
-            add { clashConfigHandler2 += value; }
-            remove { clashConfigHandler2 -= value; }
+            add { loadConfigurationClickedHandler += value; }
+            remove { loadConfigurationClickedHandler -= value; }
         }
         #endregion
 
@@ -122,8 +121,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         /// </summary>
         public event ClashConfigEventHandler OnClashTestPrefixChanged
         {
-            add { clashConfigHandler3 += value; }
-            remove { clashConfigHandler3 -= value; }
+            add { clashTestPrefixChangedHandler += value; }
+            remove { clashTestPrefixChangedHandler -= value; }
         }
         #endregion
 
@@ -133,8 +132,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         /// </summary>
         public event ClashConfigEventHandler OnModelFormatChanged
         {
-            add { clashConfigHandler4 += value; }
-            remove { clashConfigHandler4 -= value; }
+            add { modelFormatChangedHandler += value; }
+            remove { modelFormatChangedHandler -= value; }
         }
         #endregion
 
@@ -144,8 +143,6 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         /// </summary>
         public event ClashConfigEventHandler OnAreaLengthChanged
         {
-            // Area length uses the config delegate type but a named delegate outside the numbered
-            // set.
             add { areaLengthChangedHandler += value; }
             remove { areaLengthChangedHandler -= value; }
         }
@@ -157,10 +154,10 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         /// </summary>
         public event ClashViewerEventhandler OnViewportHeightChanged
         {
-            // The numbered viewer delegates map as 1 height, 2 width, 3 moved, 4 resized; the same
-            // type sharing means a swapped number here also compiles.
-            add { clashViewerHandler1 += value; }
-            remove { clashViewerHandler1 -= value; }
+            // The viewer events share one delegate type too, so a swapped backing field here also
+            // compiles.
+            add { viewportHeightChangedHandler += value; }
+            remove { viewportHeightChangedHandler -= value; }
         }
         #endregion
 
@@ -170,8 +167,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         /// </summary>
         public event ClashViewerEventhandler OnViewportWidthChanged
         {
-            add { clashViewerHandler2 += value; }
-            remove { clashViewerHandler2 -= value; }
+            add { viewportWidthChangedHandler += value; }
+            remove { viewportWidthChangedHandler -= value; }
         }
         #endregion
 
@@ -181,8 +178,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         /// </summary>
         public event ClashViewerEventhandler OnPaletteMoved
         {
-            add { clashViewerHandler3 += value; }
-            remove { clashViewerHandler3 -= value; }
+            add { paletteMovedHandler += value; }
+            remove { paletteMovedHandler -= value; }
         }
         #endregion
 
@@ -192,8 +189,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         /// </summary>
         public event ClashViewerEventhandler OnPaletteResized
         {
-            add { clashViewerHandler4 += value; }
-            remove { clashViewerHandler4 -= value; }
+            add { paletteResizedHandler += value; }
+            remove { paletteResizedHandler -= value; }
         }
         #endregion
 

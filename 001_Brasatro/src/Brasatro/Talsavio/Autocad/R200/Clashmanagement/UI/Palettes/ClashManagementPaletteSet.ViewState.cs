@@ -594,60 +594,60 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                         clashViewerControl.DataContextChanged -= new System.Windows.DependencyPropertyChangedEventHandler(OnClashViewerDataContextChanged);
 
                         // Unhook event handlers
-                        clashViewerControl.OnVisibilityChanged -= new Brasatro.Talsavio.CMSGlobal.Events.ControlEventHandler(CvisibilityChangedHandler);
+                        clashViewerControl.OnVisibilityChanged -= new Brasatro.Talsavio.CMSGlobal.Events.ControlEventHandler(OnControlVisibilityChanged);
                         // Unhook event handlers
-                        clashViewerControl.OnControlLoaded -= new ClashPropertiesEventhandler(OnClashesUnused);
+                        clashViewerControl.OnControlLoaded -= new ClashPropertiesEventhandler(OnViewerControlLoaded);
                         // Unhook event handlers
-                        clashViewerControl.OnControlUnLoaded -= new ClashPropertiesEventhandler(RaiseClashViewerRequest);
+                        clashViewerControl.OnControlUnLoaded -= new ClashPropertiesEventhandler(OnViewerControlUnloaded);
                         // Unhook event handlers
                         clashViewerControl.OnClashOpenComplete -=
                             new ClashPropertiesEventhandler(OnClashDataLoaded);
                         // Unhook event handlers
-                        clashViewerControl.OnClashTestUnloaded -= new ClashPropertyEventhandler(OnClashSelectionIgnored);
+                        clashViewerControl.OnClashTestUnloaded -= new ClashPropertyEventhandler(OnControlClashTestUnloaded);
                         // Unhook event handlers
                         clashViewerControl.OnSelectedClashResultChanged -= new ClashPropertyEventhandler(OnSelectedResultChanged);
                         // Unhook event handlers
                         clashViewerControl.OnIsolateClashChanged -= new ClashPropertyEventhandler(OnClashHighlightChanged);
                         // Unhook event handlers
-                        clashViewerControl.OnViewToggleChanged -= new ClashPropertyEventhandler(OnClashIsolationChanged);
+                        clashViewerControl.OnViewToggleChanged -= new ClashPropertyEventhandler(OnSingleViewportToggled);
                         // Unhook event handlers
-                        clashViewerControl.OnToggleGlyphsChanged -= new ClashPropertyEventhandler(OnTemporaryIsolationChanged);
+                        clashViewerControl.OnToggleGlyphsChanged -= new ClashPropertyEventhandler(OnGlyphsToggled);
                         // Unhook event handlers
-                        clashViewerControl.OnPurgeClashesClicked -= new ClashPropertyEventhandler(OnPaletteHidden);
+                        clashViewerControl.OnPurgeClashesClicked -= new ClashPropertyEventhandler(OnPurgeRequested);
                         // Unhook event handlers
                         clashViewerControl.OnResolveClashesClicked -= new ClashPropertyEventhandler(OnSaveClashResults);
                         // Unhook event handlers
-                        clashViewerControl.OnSelectConfigurationClicked -= new ClashPropertyEventhandler(OnPaletteShown);
+                        clashViewerControl.OnSelectConfigurationClicked -= new ClashPropertyEventhandler(OnSelectConfigurationRequested);
                         // Unhook event handlers
                         clashViewerControl.OnViewResetClicked -= new ClashPropertyEventhandler(OnZoomToClash);
                         // Unhook event handlers
                         clashViewerControl.OnStatusChanged -= new ClashPropertyEventhandler(OnClashResultsChanged);
                         // Unhook event handlers
-                        clashViewerControl.OnClashCommentDeleted -= new ClashCommentsEventhandler(CdeleteCommentsHandler);
+                        clashViewerControl.OnClashCommentDeleted -= new ClashCommentsEventhandler(OnCommentDeleted);
                         // Unhook event handlers
-                        clashViewerControl.OnClashCommentEdited -= new ClashCommentsEventhandler(CupdateCommentsHandler);
+                        clashViewerControl.OnClashCommentEdited -= new ClashCommentsEventhandler(OnCommentEdited);
                         // Unhook event handlers
                         clashViewerControl.OnClashMemberSelected -= new ClashPropertyEventhandler(CnewCoordinateHandler);
                         // Unhook event handlers
                         clashViewerControl.OnClashMemberUnselected -= new ClashPropertyEventhandler(CcurrentCoordinateHandler);
                         // Unhook event handlers
                         clashViewerControl.OnClashReportFolderChanged -=
-                            new ClashPropertiesEventhandler(CclashPropertyEventsHandler);
+                            new ClashPropertiesEventhandler(OnReportFolderChanged);
                         // Unhook event handlers
-                        clashViewerControl.OnMouseOverClashTest -= new ClashPropertyEventhandler(OnClashResultSelected);
+                        clashViewerControl.OnMouseOverClashTest -= new ClashPropertyEventhandler(OnClashTestMouseOver);
                         // Unhook event handlers
-                        clashViewerControl.OnMouseLeaveClashTest -= new ClashPropertyEventhandler(OnClashResultActivated);
+                        clashViewerControl.OnMouseLeaveClashTest -= new ClashPropertyEventhandler(OnClashTestMouseLeave);
                         // Unhook event handlers
-                        clashViewerControl.OnClashConfigurationChanged -= new ClashConfigEventHandler(CupdateDataHandler);
+                        clashViewerControl.OnClashConfigurationChanged -= new ClashConfigEventHandler(OnConfigurationChanged);
                         // Unhook event handlers
-                        clashViewerControl.OnAreaChanged -= new ClashPropertiesEventhandler(CclashViewEventsHandler);
+                        clashViewerControl.OnAreaChanged -= new ClashPropertiesEventhandler(OnClashAreaChanged);
                         // Unhook event handlers
                         clashViewerControl.OnSelectedClashTestChanged -=
-                            new ClashPropertyEventhandler(CclashEventsHandler);
+                            new ClashPropertyEventhandler(OnClashTestSelected);
                         // Unhook event handlers
-                        configurationEditor.OnClashConfigurationChanged -= new ClashConfigEventHandler(CupdateDataHandler);
+                        configurationEditor.OnClashConfigurationChanged -= new ClashConfigEventHandler(OnConfigurationChanged);
                         // Unhook event handlers
-                        configurationEditor.OnVisibilityChanged -= new Brasatro.Talsavio.CMSGlobal.Events.ControlEventHandler(CvisibilityChangedHandler);
+                        configurationEditor.OnVisibilityChanged -= new Brasatro.Talsavio.CMSGlobal.Events.ControlEventHandler(OnControlVisibilityChanged);
                     }
                     catch
                     {
@@ -869,13 +869,13 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                     e.Document.Database.BeginSave += OnDatabaseBeginSave;
                 }
 
-                e.Document.CommandWillStart += OnCommandEnded;
+                e.Document.CommandWillStart += OnCommandWillStart;
                 e.Document.CloseWillStart += OnModelCollectionChanged;
                 // BeginDocumentClose gets a second handler here in addition to
                 // OnDocumentBeginClose, so both are called on close.
                 e.Document.BeginDocumentClose += OnDocumentBeginClose2;
 
-                e.Document.Database.DatabaseToBeDestroyed += OnDocumentCreated;
+                e.Document.Database.DatabaseToBeDestroyed += OnDatabaseToBeDestroyed;
             }
             catch (Exception ex)
             {

@@ -101,30 +101,30 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                             Console.WriteLine(e.Message);
                         }
                         clashViewerControl.DataContextChanged += OnClashViewerDataContextChanged;
-                        clashViewerControl.OnVisibilityChanged += CvisibilityChangedHandler;
-                        clashViewerControl.OnControlLoaded += OnClashesUnused;
-                        clashViewerControl.OnControlUnLoaded += RaiseClashViewerRequest;
+                        clashViewerControl.OnVisibilityChanged += OnControlVisibilityChanged;
+                        clashViewerControl.OnControlLoaded += OnViewerControlLoaded;
+                        clashViewerControl.OnControlUnLoaded += OnViewerControlUnloaded;
                         clashViewerControl.OnClashOpenComplete += OnClashDataLoaded;
-                        clashViewerControl.OnClashTestUnloaded += OnClashSelectionIgnored;
+                        clashViewerControl.OnClashTestUnloaded += OnControlClashTestUnloaded;
                         clashViewerControl.OnSelectedClashResultChanged += OnSelectedResultChanged;
                         clashViewerControl.OnIsolateClashChanged += OnClashHighlightChanged;
-                        clashViewerControl.OnViewToggleChanged += OnClashIsolationChanged;
-                        clashViewerControl.OnToggleGlyphsChanged += OnTemporaryIsolationChanged;
-                        clashViewerControl.OnPurgeClashesClicked += OnPaletteHidden;
+                        clashViewerControl.OnViewToggleChanged += OnSingleViewportToggled;
+                        clashViewerControl.OnToggleGlyphsChanged += OnGlyphsToggled;
+                        clashViewerControl.OnPurgeClashesClicked += OnPurgeRequested;
                         clashViewerControl.OnResolveClashesClicked += OnSaveClashResults;
-                        clashViewerControl.OnSelectConfigurationClicked += OnPaletteShown;
+                        clashViewerControl.OnSelectConfigurationClicked += OnSelectConfigurationRequested;
                         clashViewerControl.OnViewResetClicked += OnZoomToClash;
                         clashViewerControl.OnStatusChanged += OnClashResultsChanged;
-                        clashViewerControl.OnClashCommentDeleted += CdeleteCommentsHandler;
-                        clashViewerControl.OnClashCommentEdited += CupdateCommentsHandler;
+                        clashViewerControl.OnClashCommentDeleted += OnCommentDeleted;
+                        clashViewerControl.OnClashCommentEdited += OnCommentEdited;
                         clashViewerControl.OnClashMemberSelected += CnewCoordinateHandler;
                         clashViewerControl.OnClashMemberUnselected += CcurrentCoordinateHandler;
-                        clashViewerControl.OnClashReportFolderChanged += CclashPropertyEventsHandler;
-                        clashViewerControl.OnMouseOverClashTest += OnClashResultSelected;
-                        clashViewerControl.OnMouseLeaveClashTest += OnClashResultActivated;
-                        clashViewerControl.OnClashConfigurationChanged += CupdateDataHandler;
-                        clashViewerControl.OnAreaChanged += CclashViewEventsHandler;
-                        clashViewerControl.OnSelectedClashTestChanged += CclashEventsHandler;
+                        clashViewerControl.OnClashReportFolderChanged += OnReportFolderChanged;
+                        clashViewerControl.OnMouseOverClashTest += OnClashTestMouseOver;
+                        clashViewerControl.OnMouseLeaveClashTest += OnClashTestMouseLeave;
+                        clashViewerControl.OnClashConfigurationChanged += OnConfigurationChanged;
+                        clashViewerControl.OnAreaChanged += OnClashAreaChanged;
+                        clashViewerControl.OnSelectedClashTestChanged += OnClashTestSelected;
                         clashViewerControl.OnXrefLoadChanged += OnXrefLoadChanged;
                         clashViewerControl.OnXrefRequestLoadStatus += OnXrefRequestLoadStatus;
                         // The viewport sizes set in the viewer are kept in the drawing and the user settings.
@@ -139,8 +139,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                         configurationEditor = (ConfigurationEditor)activeViewerState;
                         configurationEditor.VerticalAlignment = VerticalAlignment.Stretch;
                         configurationEditor.HorizontalAlignment = HorizontalAlignment.Stretch;
-                        configurationEditor.OnClashConfigurationChanged += CupdateDataHandler;
-                        configurationEditor.OnVisibilityChanged += CvisibilityChangedHandler;
+                        configurationEditor.OnClashConfigurationChanged += OnConfigurationChanged;
+                        configurationEditor.OnVisibilityChanged += OnControlVisibilityChanged;
                         _ClashViewerHost.Child = configurationEditor;
                     }
                     // If Add throws, the error goes only to the console, but the control is still

@@ -42,7 +42,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
 
         private ClashPropertyEventhandler isolateClashUncheckedHandler;
 
-        private ClashPropertyEventhandler clashPropertyHandler1;
+        private ClashPropertyEventhandler viewResetClickedHandler;
 
         private ClashCommentsEventhandler clashCommentAddedHandler;
 
@@ -54,59 +54,59 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
 
         private ClashPropertyEventhandler clashMemberUnselectedHandler;
 
-        private ClashConfigEventHandler clashConfigHandler1;
+        private ClashConfigEventHandler clashReportRootFolderChangedHandler;
 
-        private ClashConfigEventHandler clashConfigHandler2;
+        private ClashConfigEventHandler loadConfigurationClickedHandler;
 
-        private ClashConfigEventHandler clashConfigHandler3;
+        private ClashConfigEventHandler clashTestPrefixChangedHandler;
 
-        private ClashConfigEventHandler clashConfigHandler4;
+        private ClashConfigEventHandler modelFormatChangedHandler;
 
         private ClashConfigEventHandler areaLengthChangedHandler;
 
-        private ClashViewerEventhandler clashViewerHandler1;
+        private ClashViewerEventhandler viewportHeightChangedHandler;
 
-        private ClashViewerEventhandler clashViewerHandler2;
+        private ClashViewerEventhandler viewportWidthChangedHandler;
 
-        private ClashViewerEventhandler clashViewerHandler3;
+        private ClashViewerEventhandler paletteMovedHandler;
 
-        private ClashViewerEventhandler clashViewerHandler4;
+        private ClashViewerEventhandler paletteResizedHandler;
 
-        private ClashViewerEventhandler clashViewerHandler5;
+        private ClashViewerEventhandler paletteSetShowDockBarHandler;
 
-        private ClashViewerEventhandler clashViewerHandler6;
+        private ClashViewerEventhandler paletteTitleBarLocationChangedHandler;
 
-        private ClashViewerEventhandler clashViewerHandler7;
+        private ClashViewerEventhandler paletteSetDestroyedHandler;
 
         private ClashViewerEventhandler applyClickedHandler;
 
-        private ClashViewerEventhandler clashViewerHandler9;
+        private ClashViewerEventhandler selectConfigurationClickedHandler;
 
-        private ClashViewerEventhandler clashViewerHandler10;
+        private ClashViewerEventhandler selectedTabPageChangedHandler;
 
-        private ClashViewerEventhandler clashViewerHandler11;
+        private ClashViewerEventhandler commentsEditedHandler;
 
-        private ClashViewerEventhandler clashViewerHandler12;
+        private ClashViewerEventhandler statusChangedHandler;
 
-        private ClashViewerEventhandler clashViewerHandler13;
+        private ClashViewerEventhandler purgeClashesClickedHandler;
 
-        private ClashViewerEventhandler clashViewerHandler14;
+        private ClashViewerEventhandler resolveClashClickedHandler;
 
-        private ClashViewerEventhandler clashViewerHandler15;
+        private ClashViewerEventhandler clashViewerUnloadedHandler;
 
-        private ClashViewerEventhandler clashViewerHandler16;
+        private ClashViewerEventhandler clashViewerVisibilityChangedHandler;
 
         private ClashViewerEventhandler clashOpenCompleteHandler;
 
-        private ClashViewerEventhandler clashViewerHandler18;
+        private ClashViewerEventhandler filterChangedHandler;
 
         private ClashViewerEventhandler clashTestUnloadedHandler;
 
         private ClashViewerEventhandler areaChangedHandler;
 
-        private ClashConfigEventHandler clashConfigHandler6;
+        private ClashConfigEventHandler clashConfigurationChangedHandler;
 
-        private ClashConfigEventHandler clashConfigHandler7;
+        private ClashConfigEventHandler colorChangedHandler;
 
         //Váriáveis usadas no Clash Management.
 

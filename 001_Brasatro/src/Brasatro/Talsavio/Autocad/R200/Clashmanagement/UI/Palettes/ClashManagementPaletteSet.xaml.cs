@@ -79,7 +79,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             }
         }
 
-        private void OnPaletteShown(object sender, ClashPropertyEventArgs e)
+        private void OnSelectConfigurationRequested(object sender, ClashPropertyEventArgs e)
         {
             try
             {
@@ -95,7 +95,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             }
         }
 
-        private void OnPaletteHidden(object sender, ClashPropertyEventArgs e)
+        private void OnPurgeRequested(object sender, ClashPropertyEventArgs e)
         {
             try
             {
@@ -113,13 +113,13 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         {
             try
             {
-                // Subscribers to clashViewerHandler14 are notified only after Save returns without
+                // Subscribers to resolveClashClickedHandler are notified only after Save returns without
                 // throwing.
                 TestViewModel.SelectedClashTest.ClashResultsList.Save(true, false);
 
-                if (clashViewerHandler14 != null)
+                if (resolveClashClickedHandler != null)
                 {
-                    clashViewerHandler14(sender, new ClashViewerEventArgs());
+                    resolveClashClickedHandler(sender, new ClashViewerEventArgs());
                 }
             }
             catch (Exception ex)
@@ -158,7 +158,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                 throw;
             }
         }
-        private void OnClashIsolationChanged(object sender, ClashPropertyEventArgs e)
+        private void OnSingleViewportToggled(object sender, ClashPropertyEventArgs e)
         {
             try
             {
@@ -183,7 +183,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             }
         }
 
-        private void OnTemporaryIsolationChanged(object sender, ClashPropertyEventArgs e)
+        private void OnGlyphsToggled(object sender, ClashPropertyEventArgs e)
         {
             try
             {
@@ -245,7 +245,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             }
         }
 
-        private void OnClashSelectionIgnored(object sender, ClashPropertyEventArgs e)
+        private void OnControlClashTestUnloaded(object sender, ClashPropertyEventArgs e)
         {
             try
             {
@@ -258,7 +258,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             }
         }
 
-        private void RaiseClashViewerRequest(object sender, ClashPropertiesEventArgs e)
+        private void OnViewerControlUnloaded(object sender, ClashPropertiesEventArgs e)
         {
             ClashViewerEventArgs oEventArgs = null;
 
@@ -266,11 +266,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             {
                 // Event args are created only when there are subscribers, so the log call may
                 // receive a null oEventArgs.
-                if (clashViewerHandler15 != null)
+                if (clashViewerUnloadedHandler != null)
                 {
                     oEventArgs = new ClashViewerEventArgs();
 
-                    clashViewerHandler15(sender, oEventArgs);
+                    clashViewerUnloadedHandler(sender, oEventArgs);
                 }
             }
             catch (Exception ex)
@@ -281,7 +281,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             }
         }
 
-        private void OnClashesUnused(object sender, ClashPropertiesEventArgs e)
+        private void OnViewerControlLoaded(object sender, ClashPropertiesEventArgs e)
         {
             try
             {
@@ -367,7 +367,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                 try
                 {
 					// Each load that has data adds one more subscription with +=.
-					clashViewerControl.OnFilterChanged += new DataObjectCollectionEventhandler(CvisibilityChangedHandler);
+					clashViewerControl.OnFilterChanged += new DataObjectCollectionEventhandler(OnClashFilterChanged);
 
 					if (SelectedClashTestIndex >= -1)
 					{
@@ -422,7 +422,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             }
         }
 
-        private void OnClashResultActivated(object sender, ClashPropertyEventArgs e)
+        private void OnClashTestMouseLeave(object sender, ClashPropertyEventArgs e)
         {
             ClashResult oSelectedClashResult = null;
 
@@ -447,7 +447,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             }
         }
 
-		private void OnClashResultSelected(object sender, ClashPropertyEventArgs e)
+		private void OnClashTestMouseOver(object sender, ClashPropertyEventArgs e)
 		{
 			ClashResult oSelectedClashResult = null;
 
@@ -624,7 +624,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         #endregion
 
         #region Level 0 Events
-        private void OnCommandEnded(object sender, Autodesk.AutoCAD.ApplicationServices.CommandEventArgs e)
+        private void OnCommandWillStart(object sender, Autodesk.AutoCAD.ApplicationServices.CommandEventArgs e)
         {
             try
             {
