@@ -13,7 +13,7 @@ namespace ClashEditor
     /// </summary>
     static class ClashMenuSetup
     {
-        internal static event ViewEventHandler StateChanged;
+        internal static event MenuFolderEventHandler StateChanged;
 
         /// <summary>
         /// Stays null until LoadIcons runs for the first time.

@@ -264,14 +264,14 @@ namespace ClashEditor
             }
         }
 
-        internal static void SetClashIsolation(bool V, bool SuspendUpdate = false)
+        internal static void SetClashIsolation(bool isolate, bool SuspendUpdate = false)
         {
             bool IsIsolated = default(bool);
             try
             {
                 try
                 {
-                    if (V)
+                    if (isolate)
                     {
                         if (SavedSystemVariable == -1)
                         {
@@ -297,10 +297,10 @@ namespace ClashEditor
                     // The drawing record and the user settings are written only when the state
                     // really changes, and never with SuspendUpdate. Callers use SuspendUpdate to
                     // change the display without touching what the drawing remembers.
-                    if (!SuspendUpdate && IsIsolated != V)
+                    if (!SuspendUpdate && IsIsolated != isolate)
                     {
-                        NamedObjectStorage.SetRecord("IsolateClash", Convert.ToInt32(V), 90);
-                        Settings.Default.IsolateClash = V;
+                        NamedObjectStorage.SetRecord("IsolateClash", Convert.ToInt32(isolate), 90);
+                        Settings.Default.IsolateClash = isolate;
                         Settings.Default.Save();
                     }
                 }
@@ -311,33 +311,33 @@ namespace ClashEditor
             }
             catch (Exception ex)
             {
-                ExceptionLogger.LogError(ex, V, SuspendUpdate, IsIsolated);
+                ExceptionLogger.LogError(ex, isolate, SuspendUpdate, IsIsolated);
                 throw;
             }
         }
 
-        internal static void SetViewportMode(bool V, bool SuspendUpdate)
+        internal static void SetViewportMode(bool singleViewport, bool SuspendUpdate)
         {
-            bool IsIsolated = default(bool);
+            bool isSingleViewport = default(bool);
             try
             {
                 try
                 {
                     if (!new FileInfo(Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Name).Name.ToLower().StartsWith("cms_act_"))
                     {
-                        // V true means a single viewport, so SetVports receives the inverse.
+                        // SetVports receives the inverse of singleViewport.
                         // "cms_act_" drawings keep their viewports, but the setting is still
                         // recorded.
-                        Interface.View.SetVports(!V, true);
+                        Interface.View.SetVports(!singleViewport, true);
                     }
 
-                    IsIsolated = NamedObjectStorage.GetRecord("SingleViewport") != null ? Convert.ToBoolean(NamedObjectStorage.GetRecord("SingleViewport")) : false;
+                    isSingleViewport = NamedObjectStorage.GetRecord("SingleViewport") != null ? Convert.ToBoolean(NamedObjectStorage.GetRecord("SingleViewport")) : false;
                     if (!SuspendUpdate)
                     {
-                        if (IsIsolated != V)
+                        if (isSingleViewport != singleViewport)
                         {
-                            NamedObjectStorage.SetRecord("SingleViewport", Convert.ToInt32(V), 90);
-                            Settings.Default.SingleViewport = V;
+                            NamedObjectStorage.SetRecord("SingleViewport", Convert.ToInt32(singleViewport), 90);
+                            Settings.Default.SingleViewport = singleViewport;
                             Settings.Default.Save();
                         }
                     }
@@ -348,7 +348,7 @@ namespace ClashEditor
             }
             catch (Exception ex)
             {
-                ExceptionLogger.LogError(ex, V, SuspendUpdate, IsIsolated);
+                ExceptionLogger.LogError(ex, singleViewport, SuspendUpdate, isSingleViewport);
                 throw;
             }
         }
@@ -778,9 +778,9 @@ namespace ClashEditor
 
         internal static void OnClashSelectionChanged(object sender, ClashPropertyEventArgs e)
         {
-            ObjectId invalidId = default(ObjectId), attachedId = default(ObjectId), idObject1 = default(ObjectId), idObject2 = default(ObjectId);
-            List<ObjectId> objectIds = default(List<ObjectId>), attachedIds1 = default(List<ObjectId>), attached2D = default(List<ObjectId>);
-            bool Drag = default(bool), temp = default(bool);
+            ObjectId attachedId2 = default(ObjectId), attachedId = default(ObjectId), idObject1 = default(ObjectId), idObject2 = default(ObjectId);
+            List<ObjectId> objectIds = default(List<ObjectId>), attachedIds1 = default(List<ObjectId>), attachedIds2 = default(List<ObjectId>);
+            bool xrefIsLoaded = default(bool), xrefIsNotFound = default(bool);
             Point3d targetLocation = default(Point3d);
             Point3D P = default(Point3D);
             try
@@ -794,30 +794,30 @@ namespace ClashEditor
                 {
                     solteFen_plugin.ClashPalette.OnClashMemberSelected += CheckLicenseOnSelect;
                     solteFen_plugin.ClashPalette.OnClashMemberUnselected += CheckLicenseOnUnselect;
-                    invalidId = ObjectId.Null;
+                    attachedId2 = ObjectId.Null;
                     attachedId = ObjectId.Null;
                     idObject1 = ObjectId.Null;
                     idObject2 = ObjectId.Null;
                     objectIds = new List<ObjectId>();
                     attachedIds1 = new List<ObjectId>();
-                    attached2D = new List<ObjectId>();
-                    Drag = false;
-                    temp = false;
+                    attachedIds2 = new List<ObjectId>();
+                    xrefIsLoaded = false;
+                    xrefIsNotFound = false;
 
                     // ClashObjects must hold at least two entries. Any failure while resolving
                     // members is swallowed below, and the finally block still moves the view.
                     if (solteFen_plugin.ClashPalette.SelectedClash.ClashObjects[0].IsXref)
                     {
-                        Interface.Xrefs.CheckXrefExists(solteFen_plugin.ClashPalette.SelectedClash.Name, solteFen_plugin.ClashPalette.SelectedClash.ClashObjects[0].Name, Interface.Entities.GetObjectHandle(solteFen_plugin.ClashPalette.SelectedClash.ClashObjects[0].EntityHandle), out attachedId, out idObject1, out Drag, out temp);
+                        Interface.Xrefs.CheckXrefExists(solteFen_plugin.ClashPalette.SelectedClash.Name, solteFen_plugin.ClashPalette.SelectedClash.ClashObjects[0].Name, Interface.Entities.GetObjectHandle(solteFen_plugin.ClashPalette.SelectedClash.ClashObjects[0].EntityHandle), out attachedId, out idObject1, out xrefIsLoaded, out xrefIsNotFound);
                         attachedIds1.Add(attachedId);
                     }
 
                     if (solteFen_plugin.ClashPalette.SelectedClash.ClashObjects[1].IsXref)
                     {
-                        // Drag and temp are overwritten by this second call, so after both checks
-                        // they hold the result for the second object.
-                        Interface.Xrefs.CheckXrefExists(solteFen_plugin.ClashPalette.SelectedClash.Name, solteFen_plugin.ClashPalette.SelectedClash.ClashObjects[1].Name, Interface.Entities.GetObjectHandle(solteFen_plugin.ClashPalette.SelectedClash.ClashObjects[1].EntityHandle), out invalidId, out idObject2, out Drag, out temp);
-                        attached2D.Add(invalidId);
+                        // xrefIsLoaded and xrefIsNotFound are overwritten by this second call, so
+                        // after both checks they hold the result for the second object.
+                        Interface.Xrefs.CheckXrefExists(solteFen_plugin.ClashPalette.SelectedClash.Name, solteFen_plugin.ClashPalette.SelectedClash.ClashObjects[1].Name, Interface.Entities.GetObjectHandle(solteFen_plugin.ClashPalette.SelectedClash.ClashObjects[1].EntityHandle), out attachedId2, out idObject2, out xrefIsLoaded, out xrefIsNotFound);
+                        attachedIds2.Add(attachedId2);
                     }
 
                     // When no object was resolved inside an xref, the handle is looked up in the
@@ -840,7 +840,7 @@ namespace ClashEditor
                         objectIds.Add(idObject2);
                     }
 
-                    SetMemberObjectIds(objectIds, attachedIds1, attached2D);
+                    SetMemberObjectIds(objectIds, attachedIds1, attachedIds2);
                 }
                 catch
                 {
@@ -893,7 +893,7 @@ namespace ClashEditor
             }
             catch (Exception ex)
             {
-                ExceptionLogger.LogError(ex, sender, e, idObject1, attachedId, idObject2, invalidId, objectIds, attachedIds1, attached2D, Drag, temp, targetLocation, P);
+                ExceptionLogger.LogError(ex, sender, e, idObject1, attachedId, idObject2, attachedId2, objectIds, attachedIds1, attachedIds2, xrefIsLoaded, xrefIsNotFound, targetLocation, P);
                 throw;
             }
         }
@@ -1073,7 +1073,7 @@ namespace ClashEditor
         {
             StreamWriter LogFile = default(StreamWriter);
             ObjectId attachedId = default(ObjectId);
-            bool Drag = default(bool), temp = default(bool);
+            bool xrefIsLoaded = default(bool), xrefIsNotFound = default(bool);
             string LogName = default(string), Xref = default(string);
             Autodesk.AutoCAD.Runtime.Exception AutoCadEx = default(Autodesk.AutoCAD.Runtime.Exception);
             System.Exception NormalEx = default(System.Exception);
@@ -1090,8 +1090,8 @@ namespace ClashEditor
                         try
                         {
                             attachedId = ObjectId.Null;
-                            Drag = false;
-                            temp = false;
+                            xrefIsLoaded = false;
+                            xrefIsNotFound = false;
                             if (Interface.Xrefs.AutoLoadXrefs)
                             {
                                 foreach (string Xref_loopVariable in e.XrefList)
@@ -1102,7 +1102,7 @@ namespace ClashEditor
                                         // Only references not already present are attached. A
                                         // failure on one reference is written to the log, and the
                                         // loop moves on to the next.
-                                        if (!Interface.Xrefs.CheckXrefExists(Xref, out attachedId, out Drag, out temp))
+                                        if (!Interface.Xrefs.CheckXrefExists(Xref, out attachedId, out xrefIsLoaded, out xrefIsNotFound))
                                         {
                                             // The collection is created just before the first
                                             // attach and is tied to the current xref document.
@@ -1113,7 +1113,7 @@ namespace ClashEditor
                                                 AttachedXrefs = new Interface.Objects.XrefCollection(Interface.Xrefs.Document.Name);
                                             }
 
-                                            Interface.Xrefs.AttachXref(Xref, Drag, attachedId);
+                                            Interface.Xrefs.AttachXref(Xref, xrefIsLoaded, attachedId);
                                         }
                                     }
                                     catch (Autodesk.AutoCAD.Runtime.Exception ex)
@@ -1149,7 +1149,7 @@ namespace ClashEditor
             }
             catch (Exception ex)
             {
-                ExceptionLogger.LogError(ex, sender, e, LogFile, attachedId, Drag, temp, Xref, AutoCadEx, NormalEx);
+                ExceptionLogger.LogError(ex, sender, e, LogFile, attachedId, xrefIsLoaded, xrefIsNotFound, Xref, AutoCadEx, NormalEx);
                 throw;
             }
         }

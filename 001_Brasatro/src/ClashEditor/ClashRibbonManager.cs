@@ -86,17 +86,17 @@ namespace ClashEditor
             get
             {
                 RibbonPanel panel = null;
-                int num = 0;
-                RibbonPanel panel2 = null;
-                while (num < ClashTab.Panels.Count)
+                int index = 0;
+                RibbonPanel candidate = null;
+                while (index < ClashTab.Panels.Count)
                 {
-                    panel2 = ClashTab.Panels[num];
-                    if (panel2.UID == ResourceStrings.GetString(0x3398))
+                    candidate = ClashTab.Panels[index];
+                    if (candidate.UID == ResourceStrings.GetString(0x3398))
                     {
-                        panel = panel2;
+                        panel = candidate;
                         break;
                     }
-                    num++;
+                    index++;
                 }
                 if (panel == null)
                 {
@@ -231,37 +231,37 @@ namespace ClashEditor
                     // added again.
                     return;
                 }
-                RibbonRowPanel panel2 = null;
+                RibbonRowPanel commandRowPanel = null;
                 if (PanelSource.FindItem(ResourceStrings.GetString(0x33bd)) == null)
                 {
-                    panel2 = new RibbonRowPanel {
+                    commandRowPanel = new RibbonRowPanel {
                         Id = ResourceStrings.GetString(0x33bd),
                         IsTopJustified = true
                     };
                 }
                 else
                 {
-                    panel2 = (RibbonRowPanel) PanelSource.FindItem(ResourceStrings.GetString(0x33bd));
+                    commandRowPanel = (RibbonRowPanel) PanelSource.FindItem(ResourceStrings.GetString(0x33bd));
                     // A row panel that is already present is taken out so that the Add calls at
                     // the end put it back in layout order without a duplicate.
-                    PanelSource.Items.Remove(panel2);
+                    PanelSource.Items.Remove(commandRowPanel);
                 }
-                RibbonRowPanel panel = null;
+                RibbonRowPanel toggleRowPanel = null;
                 if (PanelSource.FindItem(ResourceStrings.GetString(0x33e8)) == null)
                 {
-                    panel = new RibbonRowPanel {
+                    toggleRowPanel = new RibbonRowPanel {
                         Id = ResourceStrings.GetString(0x33e8),
                         IsTopJustified = true
                     };
                 }
                 else
                 {
-                    panel = (RibbonRowPanel) PanelSource.FindItem(ResourceStrings.GetString(0x33e8));
-                    bool flag = PanelSource.Items.Remove(panel);
+                    toggleRowPanel = (RibbonRowPanel) PanelSource.FindItem(ResourceStrings.GetString(0x33e8));
+                    bool flag = PanelSource.Items.Remove(toggleRowPanel);
                 }
                 if (PanelSource.FindItem(ResourceStrings.GetString(0x194c)) == null)
                 {
-                    RibbonToolTip tip = new RibbonToolTip {
+                    RibbonToolTip showPaletteTip = new RibbonToolTip {
                         Title = ResourceStrings.GetString(0x341d),
                         Content = ResourceStrings.GetString(0x3448)
                     };
@@ -269,18 +269,18 @@ namespace ClashEditor
                     // local help file, and each button has its own topic for each case.
                     if (HelpProvider.OnlineHelpAvailable)
                     {
-                        tip.HelpSource = new Uri(HelpProvider.HelpFileURL);
-                        tip.HelpTopic = ResourceStrings.GetString(0x3489);
+                        showPaletteTip.HelpSource = new Uri(HelpProvider.HelpFileURL);
+                        showPaletteTip.HelpTopic = ResourceStrings.GetString(0x3489);
                     }
                     else
                     {
-                        tip.HelpSource = new Uri(HelpProvider.HelpFilePath);
-                        tip.HelpTopic = ResourceStrings.GetString(0x34b6);
+                        showPaletteTip.HelpSource = new Uri(HelpProvider.HelpFilePath);
+                        showPaletteTip.HelpTopic = ResourceStrings.GetString(0x34b6);
                     }
                     showPaletteButton.CommandHandler = handler;
                     showPaletteButton.Id = ResourceStrings.GetString(0x194c);
                     showPaletteButton.Text = ResourceStrings.GetString(0x34db);
-                    showPaletteButton.ToolTip = tip;
+                    showPaletteButton.ToolTip = showPaletteTip;
                     // The show-palette button is the only large, vertical, labelled button. The
                     // other buttons are standard size and show only their icon.
                     showPaletteButton.Size = RibbonItemSize.Large;
@@ -291,8 +291,8 @@ namespace ClashEditor
                     showPaletteButton.LargeImage = ImageHelper.ToImageSource(Resources.CMSA_TLCL_32_SHOW);
                     // The button's own help settings are copied from its tooltip, so both lead to
                     // the same topic.
-                    showPaletteButton.HelpSource = tip.HelpSource;
-                    showPaletteButton.HelpTopic = tip.HelpTopic;
+                    showPaletteButton.HelpSource = showPaletteTip.HelpSource;
+                    showPaletteButton.HelpTopic = showPaletteTip.HelpTopic;
                     showPaletteButton.IsEnabled = true;
                     try
                     {
@@ -307,32 +307,32 @@ namespace ClashEditor
                 }
                 if (PanelSource.FindItem(ResourceStrings.GetString(0x196f)) == null)
                 {
-                    RibbonToolTip tip2 = new RibbonToolTip {
+                    RibbonToolTip isolateTip = new RibbonToolTip {
                         Title = ResourceStrings.GetString(0x34ea),
                         Content = ResourceStrings.GetString(0x3527)
                     };
                     if (HelpProvider.OnlineHelpAvailable)
                     {
-                        tip2.HelpSource = new Uri(HelpProvider.HelpFileURL);
-                        tip2.HelpTopic = ResourceStrings.GetString(0x35a0);
+                        isolateTip.HelpSource = new Uri(HelpProvider.HelpFileURL);
+                        isolateTip.HelpTopic = ResourceStrings.GetString(0x35a0);
                     }
                     else
                     {
-                        tip2.HelpSource = new Uri(HelpProvider.HelpFilePath);
-                        tip2.HelpTopic = ResourceStrings.GetString(0x35cb);
+                        isolateTip.HelpSource = new Uri(HelpProvider.HelpFilePath);
+                        isolateTip.HelpTopic = ResourceStrings.GetString(0x35cb);
                     }
                     isolateClashButton.CommandHandler = handler;
                     isolateClashButton.Id = ResourceStrings.GetString(0x196f);
                     isolateClashButton.Text = ResourceStrings.GetString(0x35ee);
-                    isolateClashButton.ToolTip = tip2;
+                    isolateClashButton.ToolTip = isolateTip;
                     isolateClashButton.Size = RibbonItemSize.Standard;
                     isolateClashButton.ShowImage = true;
                     isolateClashButton.ShowText = false;
                     isolateClashButton.Orientation = Orientation.Horizontal;
                     isolateClashButton.Image = ImageHelper.ToImageSource(Resources.CMSA_TLCL_16_ISOLATECLASH);
                     isolateClashButton.LargeImage = ImageHelper.ToImageSource(Resources.CMSA_TLCL_32_ISOLATECLASH);
-                    isolateClashButton.HelpSource = tip2.HelpSource;
-                    isolateClashButton.HelpTopic = tip2.HelpTopic;
+                    isolateClashButton.HelpSource = isolateTip.HelpSource;
+                    isolateClashButton.HelpTopic = isolateTip.HelpTopic;
                     isolateClashButton.IsEnabled = true;
                     try
                     {
@@ -342,39 +342,39 @@ namespace ClashEditor
                     {
                         isolateClashButton.IsChecked = false;
                     }
-                    panel.Items.Add(isolateClashButton);
+                    toggleRowPanel.Items.Add(isolateClashButton);
                     // The row break puts the load-xrefs button on the next row under the isolate
                     // button.
-                    panel.Items.Add(new RibbonRowBreak());
+                    toggleRowPanel.Items.Add(new RibbonRowBreak());
                 }
                 if (PanelSource.FindItem(ResourceStrings.GetString(0x19a8)) == null)
                 {
-                    RibbonToolTip tip3 = new RibbonToolTip {
+                    RibbonToolTip loadXrefsTip = new RibbonToolTip {
                         Title = ResourceStrings.GetString(0x3611),
                         Content = ResourceStrings.GetString(0x3642)
                     };
                     if (HelpProvider.OnlineHelpAvailable)
                     {
-                        tip3.HelpSource = new Uri(HelpProvider.HelpFileURL);
-                        tip3.HelpTopic = ResourceStrings.GetString(0x3685);
+                        loadXrefsTip.HelpSource = new Uri(HelpProvider.HelpFileURL);
+                        loadXrefsTip.HelpTopic = ResourceStrings.GetString(0x3685);
                     }
                     else
                     {
-                        tip3.HelpSource = new Uri(HelpProvider.HelpFilePath);
-                        tip3.HelpTopic = ResourceStrings.GetString(0x36aa);
+                        loadXrefsTip.HelpSource = new Uri(HelpProvider.HelpFilePath);
+                        loadXrefsTip.HelpTopic = ResourceStrings.GetString(0x36aa);
                     }
                     loadXrefsButton.CommandHandler = handler;
                     loadXrefsButton.Id = ResourceStrings.GetString(0x19a8);
                     loadXrefsButton.Text = ResourceStrings.GetString(0x36c7);
-                    loadXrefsButton.ToolTip = tip3;
+                    loadXrefsButton.ToolTip = loadXrefsTip;
                     loadXrefsButton.Size = RibbonItemSize.Standard;
                     loadXrefsButton.ShowImage = true;
                     loadXrefsButton.ShowText = false;
                     loadXrefsButton.Orientation = Orientation.Horizontal;
                     loadXrefsButton.Image = ImageHelper.ToImageSource(Resources.CMSA_16_LOADXREFS);
                     loadXrefsButton.LargeImage = ImageHelper.ToImageSource(Resources.CMSA_32_LOADXREFS);
-                    loadXrefsButton.HelpSource = tip3.HelpSource;
-                    loadXrefsButton.HelpTopic = tip3.HelpTopic;
+                    loadXrefsButton.HelpSource = loadXrefsTip.HelpSource;
+                    loadXrefsButton.HelpTopic = loadXrefsTip.HelpTopic;
                     loadXrefsButton.IsEnabled = true;
                     try
                     {
@@ -386,107 +386,107 @@ namespace ClashEditor
                     {
                         loadXrefsButton.IsChecked = false;
                     }
-                    panel.Items.Add(loadXrefsButton);
+                    toggleRowPanel.Items.Add(loadXrefsButton);
                 }
                 // Load-config, reset-view and purge are plain buttons rather than toggles, so no
                 // check state is set for them.
                 if (PanelSource.FindItem(ResourceStrings.GetString(0x1a02)) == null)
                 {
-                    RibbonToolTip tip4 = new RibbonToolTip {
+                    RibbonToolTip loadConfigTip = new RibbonToolTip {
                         Title = ResourceStrings.GetString(0x7e1),
                         Content = ResourceStrings.GetString(0x36e4)
                     };
                     if (HelpProvider.OnlineHelpAvailable)
                     {
-                        tip4.HelpSource = new Uri(HelpProvider.HelpFileURL);
-                        tip4.HelpTopic = ResourceStrings.GetString(0x3725);
+                        loadConfigTip.HelpSource = new Uri(HelpProvider.HelpFileURL);
+                        loadConfigTip.HelpTopic = ResourceStrings.GetString(0x3725);
                     }
                     else
                     {
-                        tip4.HelpSource = new Uri(HelpProvider.HelpFilePath);
-                        tip4.HelpTopic = ResourceStrings.GetString(0x3738);
+                        loadConfigTip.HelpSource = new Uri(HelpProvider.HelpFilePath);
+                        loadConfigTip.HelpTopic = ResourceStrings.GetString(0x3738);
                     }
                     loadConfigButton.CommandHandler = handler;
                     loadConfigButton.Id = ResourceStrings.GetString(0x1a02);
                     loadConfigButton.Text = ResourceStrings.GetString(0x7e1);
-                    loadConfigButton.ToolTip = tip4;
+                    loadConfigButton.ToolTip = loadConfigTip;
                     loadConfigButton.Size = RibbonItemSize.Standard;
                     loadConfigButton.ShowImage = true;
                     loadConfigButton.ShowText = false;
                     loadConfigButton.Orientation = Orientation.Horizontal;
                     loadConfigButton.Image = ImageHelper.ToImageSource(Resources.CMSA_TLCL_16_LOADCONFIG);
                     loadConfigButton.LargeImage = ImageHelper.ToImageSource(Resources.CMSA_TLCL_32_LOADCONFIG);
-                    loadConfigButton.HelpSource = tip4.HelpSource;
-                    loadConfigButton.HelpTopic = tip4.HelpTopic;
+                    loadConfigButton.HelpSource = loadConfigTip.HelpSource;
+                    loadConfigButton.HelpTopic = loadConfigTip.HelpTopic;
                     loadConfigButton.IsEnabled = true;
                     // Each of these buttons is followed by a row break, so the second row panel
                     // stacks its three buttons one per row.
-                    panel2.Items.Add(loadConfigButton);
-                    panel2.Items.Add(new RibbonRowBreak());
+                    commandRowPanel.Items.Add(loadConfigButton);
+                    commandRowPanel.Items.Add(new RibbonRowBreak());
                 }
                 if (PanelSource.FindItem(ResourceStrings.GetString(0x1a6c)) == null)
                 {
-                    RibbonToolTip tip5 = new RibbonToolTip {
+                    RibbonToolTip resetViewTip = new RibbonToolTip {
                         Title = ResourceStrings.GetString(0x16cb),
                         Content = ResourceStrings.GetString(0x3743)
                     };
                     if (HelpProvider.OnlineHelpAvailable)
                     {
-                        tip5.HelpSource = new Uri(HelpProvider.HelpFileURL);
-                        tip5.HelpTopic = ResourceStrings.GetString(0x3792);
+                        resetViewTip.HelpSource = new Uri(HelpProvider.HelpFileURL);
+                        resetViewTip.HelpTopic = ResourceStrings.GetString(0x3792);
                     }
                     else
                     {
-                        tip5.HelpSource = new Uri(HelpProvider.HelpFilePath);
-                        tip5.HelpTopic = ResourceStrings.GetString(0x37b3);
+                        resetViewTip.HelpSource = new Uri(HelpProvider.HelpFilePath);
+                        resetViewTip.HelpTopic = ResourceStrings.GetString(0x37b3);
                     }
                     resetViewButton.CommandHandler = handler;
                     resetViewButton.Id = ResourceStrings.GetString(0x1a6c);
                     resetViewButton.Text = ResourceStrings.GetString(0x16cb);
-                    resetViewButton.ToolTip = tip5;
+                    resetViewButton.ToolTip = resetViewTip;
                     resetViewButton.Size = RibbonItemSize.Standard;
                     resetViewButton.ShowImage = true;
                     resetViewButton.ShowText = false;
                     resetViewButton.Orientation = Orientation.Horizontal;
                     resetViewButton.Image = ImageHelper.ToImageSource(Resources.CMSA_TLCL_16_RESETVIEW);
                     resetViewButton.LargeImage = ImageHelper.ToImageSource(Resources.CMSA_TLCL_32_RESETVIEW);
-                    resetViewButton.HelpSource = tip5.HelpSource;
-                    resetViewButton.HelpTopic = tip5.HelpTopic;
+                    resetViewButton.HelpSource = resetViewTip.HelpSource;
+                    resetViewButton.HelpTopic = resetViewTip.HelpTopic;
                     resetViewButton.IsEnabled = true;
-                    panel2.Items.Add(resetViewButton);
-                    panel2.Items.Add(new RibbonRowBreak());
+                    commandRowPanel.Items.Add(resetViewButton);
+                    commandRowPanel.Items.Add(new RibbonRowBreak());
                 }
                 if (PanelSource.FindItem(ResourceStrings.GetString(0x19dd)) == null)
                 {
-                    RibbonToolTip tip6 = new RibbonToolTip {
+                    RibbonToolTip purgeTip = new RibbonToolTip {
                         Title = ResourceStrings.GetString(0x37cc),
                         Content = ResourceStrings.GetString(0x37e7)
                     };
                     if (HelpProvider.OnlineHelpAvailable)
                     {
-                        tip6.HelpSource = new Uri(HelpProvider.HelpFileURL);
-                        tip6.HelpTopic = ResourceStrings.GetString(0x3828);
+                        purgeTip.HelpSource = new Uri(HelpProvider.HelpFileURL);
+                        purgeTip.HelpTopic = ResourceStrings.GetString(0x3828);
                     }
                     else
                     {
-                        tip6.HelpSource = new Uri(HelpProvider.HelpFilePath);
-                        tip6.HelpTopic = ResourceStrings.GetString(0x384b);
+                        purgeTip.HelpSource = new Uri(HelpProvider.HelpFilePath);
+                        purgeTip.HelpTopic = ResourceStrings.GetString(0x384b);
                     }
                     purgeButton.CommandHandler = handler;
                     purgeButton.Id = ResourceStrings.GetString(0x19dd);
                     purgeButton.Text = ResourceStrings.GetString(0x37cc);
-                    purgeButton.ToolTip = tip6;
+                    purgeButton.ToolTip = purgeTip;
                     purgeButton.Size = RibbonItemSize.Standard;
                     purgeButton.ShowImage = true;
                     purgeButton.ShowText = false;
                     purgeButton.Orientation = Orientation.Horizontal;
                     purgeButton.Image = ImageHelper.ToImageSource(Resources.CMSA_TLCL_16_PURGE);
                     purgeButton.LargeImage = ImageHelper.ToImageSource(Resources.CMSA_TLCL_32_PURGE);
-                    purgeButton.HelpSource = tip6.HelpSource;
-                    purgeButton.HelpTopic = tip6.HelpTopic;
+                    purgeButton.HelpSource = purgeTip.HelpSource;
+                    purgeButton.HelpTopic = purgeTip.HelpTopic;
                     purgeButton.IsEnabled = true;
-                    panel2.Items.Add(purgeButton);
-                    panel2.Items.Add(new RibbonRowBreak());
+                    commandRowPanel.Items.Add(purgeButton);
+                    commandRowPanel.Items.Add(new RibbonRowBreak());
                 }
                 // The show-palette button goes straight onto the source rather than into a row
                 // panel. It is added even if its setup block was skipped.
@@ -494,9 +494,9 @@ namespace ClashEditor
                 PanelSource.Items.Add(new RibbonSeparator());
                 // The row panels are added only after they are filled, so their contents are
                 // complete when they join the source.
-                PanelSource.Items.Add(panel);
+                PanelSource.Items.Add(toggleRowPanel);
                 PanelSource.Items.Add(new RibbonSeparator());
-                PanelSource.Items.Add(panel2);
+                PanelSource.Items.Add(commandRowPanel);
             }
             catch (Autodesk.AutoCAD.Runtime.Exception)
             {

@@ -2,16 +2,16 @@ using Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Events;
 
 namespace ClashEditor {
     /// <summary>
-    /// Each handler follows the (sender, args) pattern. The argument types come from the UI.Events
-    /// namespace.
+    /// Each handler follows the (sender, args) pattern. The argument types are declared in this
+    /// ClashEditor namespace, in solteFen.cs.
     /// </summary>
-    internal delegate void ClashEventHandler(object sender, ResultEventArgs e);
+    internal delegate void ResultEventHandler(object sender, ResultEventArgs e);
 
-    internal delegate void XrefEventHandler(object sender, RequestFailedEventArgs e);
+    internal delegate void RequestFailedEventHandler(object sender, RequestFailedEventArgs e);
 
-    internal delegate void ModelEventHandler(object sender, StatusEventArgs e);
+    internal delegate void StatusEventHandler(object sender, StatusEventArgs e);
 
-    internal delegate void ViewEventHandler(object sender, MenuFolderEventArgs e);
+    internal delegate void MenuFolderEventHandler(object sender, MenuFolderEventArgs e);
 }
 
 namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Events {

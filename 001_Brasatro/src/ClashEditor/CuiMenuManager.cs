@@ -330,7 +330,7 @@ namespace ClashEditor
 					ClashMenuSetup.ResetState();
 					// From here on, every state change saves the partial file through
 					// OnStateChanged.
-					ClashMenuSetup.StateChanged += new ViewEventHandler(OnStateChanged);
+					ClashMenuSetup.StateChanged += new MenuFolderEventHandler(OnStateChanged);
 					if (clashSection.MenuGroup.PopMenus.FindPopWithAlias(ResourceStrings.GetString(5415)) == null)
 					{
 						AddClashPopMenu();
@@ -591,7 +591,7 @@ namespace ClashEditor
 				}
 			}
 		}
-		internal static bool ActivateMenuMacros()
+		internal static bool RemoveMenuMacros()
 		{
 			bool result = false;
 			try

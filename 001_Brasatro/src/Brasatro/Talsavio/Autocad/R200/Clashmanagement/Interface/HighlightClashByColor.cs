@@ -108,9 +108,9 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
         public static ObjectId EntityExists(String sEntityHandle, Point3d _Point, out bool bExists)
         {
             Database acCurDb = null;
-            long functionReturnValue = 0;
+            long handleValue = 0;
             Autodesk.AutoCAD.DatabaseServices.Handle _Handle = default;
-            ObjectId functionReturnValue01 = default;
+            ObjectId objectId = default;
 
             bExists = false;
 
@@ -123,19 +123,19 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                 // Parsed as base 16, so "1A3F" becomes 6719. Text that is not hex throws
                 // FormatException, and more than 16 hex digits throws OverflowException. Both fall
                 // to the logging catch below, not the AutoCAD one.
-                functionReturnValue = Convert.ToInt64(sEntityHandle, 16);
-                _Handle = new Autodesk.AutoCAD.DatabaseServices.Handle(functionReturnValue);
-                bExists = acCurDb.TryGetObjectId(_Handle, out functionReturnValue01);
+                handleValue = Convert.ToInt64(sEntityHandle, 16);
+                _Handle = new Autodesk.AutoCAD.DatabaseServices.Handle(handleValue);
+                bExists = acCurDb.TryGetObjectId(_Handle, out objectId);
                 // A resolved handle still counts as absent when the point check fails. Its
                 // ObjectId is returned anyway.
                 if (bExists)
                 {
 
-                    bExists = Entities.EntExists(_Point, functionReturnValue01);
+                    bExists = Entities.EntExists(_Point, objectId);
                 }
 
                 // Return the value of the function
-                return functionReturnValue01;
+                return objectId;
             }
             catch (Autodesk.AutoCAD.Runtime.Exception exc)
             {
@@ -145,7 +145,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
             }
             catch (System.Exception e)
             {
-                ExceptionLogger.Log(e, sEntityHandle, _Point, bExists, acCurDb, functionReturnValue, _Handle, functionReturnValue01, functionReturnValue01);
+                ExceptionLogger.Log(e, sEntityHandle, _Point, bExists, acCurDb, handleValue, _Handle, objectId, objectId);
                 throw;
             }
         }

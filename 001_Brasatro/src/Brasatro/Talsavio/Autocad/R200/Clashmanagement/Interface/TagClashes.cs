@@ -1240,8 +1240,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                         }
                         else
                         {
-                            ObjectId _clone = tmpEnt.ObjectId;
-                            if (!_clone.Equals(_selectedId))
+                            ObjectId entityId = tmpEnt.ObjectId;
+                            if (!entityId.Equals(_selectedId))
                             {
                                 // Each clone is transformed and disposed at once. None is added to
                                 // a database, and the source entity is only read.

@@ -455,14 +455,14 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
         /// </summary>
         public bool ColorizeNested(Entity ent, Matrix3d transform, WorldDraw wd)
         {
-            bool _IsNested = false;
+            bool drawn = false;
             BlockReference _blockReference = null;
             Transaction _transaction = null;
             BlockTableRecordEnumerator _blockTableRecordEnumerator = null;
             ObjectId _objectId = ObjectId.Null;
-            Entity _entity = null; Entity entity_1 = null; Entity _entity1 = null;
+            Entity _entity = null; Entity dimmedClone = null; Entity memberClone = null;
 
-            _IsNested = false;
+            drawn = false;
 
             _blockReference = (ent as BlockReference);
             // Each level combines its own block transform into the matrix passed down, so a clone
@@ -489,7 +489,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 
                             if (_entity is BlockReference)
                             {
-                                _IsNested = ColorizeNested(_entity, transform, wd);
+                                drawn = ColorizeNested(_entity, transform, wd);
                             }
                             else
                             {
@@ -498,11 +498,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                                     // The clone takes the transform and colour, so the entity
                                     // stored in the definition stays untouched. It is disposed as
                                     // soon as it is drawn.
-                                    _entity1 = _entity.Clone() as Entity;
+                                    memberClone = _entity.Clone() as Entity;
 
-                                    using (_entity1)
+                                    using (memberClone)
                                     {
-                                        _entity1.TransformBy(transform);
+                                        memberClone.TransformBy(transform);
 
                                         if (_memberIds.IndexOf(_entity.Id) == 0)
                                         {
@@ -514,22 +514,22 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                                         }
 
                                         wd.SubEntityTraits.FillType = FillType.FillAlways;
-                                        _entity1.ColorIndex = currentColor.ColorIndex;
+                                        memberClone.ColorIndex = currentColor.ColorIndex;
 
-                                        _IsNested = wd.Geometry.Draw(_entity1);
+                                        drawn = wd.Geometry.Draw(memberClone);
                                     }
                                 }
                                 else
                                 {
-                                    entity_1 = _entity.Clone() as Entity;
+                                    dimmedClone = _entity.Clone() as Entity;
 
-                                    using (entity_1)
+                                    using (dimmedClone)
                                     {
-                                        entity_1.TransformBy(transform);
+                                        dimmedClone.TransformBy(transform);
                                         wd.SubEntityTraits.FillType = FillType.FillNever;
-                                        entity_1.Transparency = new Transparency(transparencyLevel);
+                                        dimmedClone.Transparency = new Transparency(transparencyLevel);
 
-                                        _IsNested = wd.Geometry.Draw(entity_1);
+                                        drawn = wd.Geometry.Draw(dimmedClone);
                                     }
                                 }
                             }
@@ -540,7 +540,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                 }
             }
 
-            return _IsNested;
+            return drawn;
         }
 
         /// <summary>
@@ -549,14 +549,14 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
         /// </summary>
         public bool ColorizeNested(Entity ent, Matrix3d transform, ViewportDraw vd)
         {
-            bool _IsNested = false;
+            bool drawn = false;
             BlockReference _blockReference = null;
             Transaction _transaction = null;
             BlockTableRecordEnumerator _blockTableRecordEnumerator = null;
             ObjectId _objectId = ObjectId.Null;
-            Entity _entity = null; Entity entity_1 = null; Entity _entity1 = null;
+            Entity _entity = null; Entity dimmedClone = null; Entity memberClone = null;
 
-            _IsNested = false;
+            drawn = false;
 
             _blockReference = (ent as BlockReference);
             transform = transform.PreMultiplyBy(_blockReference.BlockTransform);
@@ -579,17 +579,17 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 
                             if (_entity is BlockReference)
                             {
-                                _IsNested = ColorizeNested(_entity, transform, vd);
+                                drawn = ColorizeNested(_entity, transform, vd);
                             }
                             else
                             {
                                 if (_memberIds.Contains(_entity.Id))
                                 {
-                                    _entity1 = (_entity.Clone() as Entity);
+                                    memberClone = (_entity.Clone() as Entity);
 
-                                    using (_entity1)
+                                    using (memberClone)
                                     {
-                                        _entity1.TransformBy(transform);
+                                        memberClone.TransformBy(transform);
 
                                         if (_memberIds.IndexOf(_entity.Id) == 0)
                                         {
@@ -601,24 +601,24 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                                         }
 
                                         vd.SubEntityTraits.FillType = FillType.FillAlways;
-                                        _entity1.ColorIndex = currentColor.ColorIndex;
-                                        _entity1.Transparency = new Transparency(TransparencyMethod.ByLayer);
+                                        memberClone.ColorIndex = currentColor.ColorIndex;
+                                        memberClone.Transparency = new Transparency(TransparencyMethod.ByLayer);
 
-                                        _IsNested = vd.Geometry.Draw(_entity1);
+                                        drawn = vd.Geometry.Draw(memberClone);
                                     }
                                 }
                                 else
                                 {
-                                    entity_1 = (_entity.Clone() as Entity);
+                                    dimmedClone = (_entity.Clone() as Entity);
 
-                                    using (entity_1)
+                                    using (dimmedClone)
                                     {
                                         vd.SubEntityTraits.FillType = FillType.FillNever;
 
-                                        entity_1.TransformBy(transform);
-                                        entity_1.Transparency = new Transparency(transparencyLevel);
+                                        dimmedClone.TransformBy(transform);
+                                        dimmedClone.Transparency = new Transparency(transparencyLevel);
 
-                                        _IsNested = vd.Geometry.Draw(entity_1);
+                                        drawn = vd.Geometry.Draw(dimmedClone);
                                     }
                                 }
                             }
@@ -628,7 +628,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                 }
             }
 
-            return _IsNested;
+            return drawn;
         }
 
         /// <summary>

@@ -932,7 +932,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
             ObjectIdCollection _idCollection;
             DocumentLock doclock;
             Transaction t;
-            Database databse;
+            Database database;
             BlockTable tb;
             Entity ent;
             Entity parentEnt;
@@ -950,8 +950,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                     try
                     {
                         //asigns the current space as the parent
-                        databse = ((DBObject)((BlockTableRecord)(t.GetObject(_Parent, OpenMode.ForRead)))).Database;
-                        tb = (BlockTable)t.GetObject(databse.BlockTableId, OpenMode.ForRead);
+                        database = ((DBObject)((BlockTableRecord)(t.GetObject(_Parent, OpenMode.ForRead)))).Database;
+                        tb = (BlockTable)t.GetObject(database.BlockTableId, OpenMode.ForRead);
 
                         using (it = tb.GetEnumerator())
                         {
@@ -980,7 +980,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                         {
                             // Overwrites the id from the scans above when the handle resolves
                             // directly. If the call throws, the earlier value stands.
-                            _ChildID = databse.GetObjectId(false, Entities.GetObjectHandle(sEntityHandle), 0);
+                            _ChildID = database.GetObjectId(false, Entities.GetObjectHandle(sEntityHandle), 0);
                         }
                         catch
                         {

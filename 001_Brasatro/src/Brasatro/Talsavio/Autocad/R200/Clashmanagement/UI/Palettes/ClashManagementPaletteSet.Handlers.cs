@@ -161,9 +161,9 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                     string _XrefLog = Environment.GetEnvironmentVariable(Constants.TEMP) + @"\Xrefs.Log";
                     using (StreamWriter _XrefLogFile = new StreamWriter(_XrefLog))
                     {
-                        ObjectId database = ObjectId.Null;
-                        bool IsOverlay = false;
-                        bool IsPartial = false;
+                        ObjectId xrefId = ObjectId.Null;
+                        bool isXrefLoaded = false;
+                        bool isXrefNotFound = false;
                         int i = 0;
                         string sFullPath = "";
                         try
@@ -176,9 +176,9 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                                 {
                                     sFullPath = clashViewerControl.DataContextViewModel.SelectedClashTest.ClashResultsList.XrefList[i];
                                     // Only paths that CheckXrefExists reports as missing are
-                                    // attached. The overlay flag and database it returns are
+                                    // attached. The loaded flag and xref id it returns are
                                     // passed straight to AttachXref.
-                                    if (Xrefs.CheckXrefExists(sFullPath, out database, out IsOverlay, out IsPartial) == false)
+                                    if (Xrefs.CheckXrefExists(sFullPath, out xrefId, out isXrefLoaded, out isXrefNotFound) == false)
                                     {
                                         // The shared collection is created lazily for the current
                                         // document before the first attach.
@@ -187,7 +187,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                                             ClashPluginHelper.AttachedXrefs =
                                                 new XrefCollection(Xrefs.Document.Name);
                                         }
-                                        Xrefs.AttachXref(sFullPath, IsOverlay, database);
+                                        Xrefs.AttachXref(sFullPath, isXrefLoaded, xrefId);
                                     }
                                 }
                                 catch (Autodesk.AutoCAD.Runtime.Exception exe)

@@ -500,9 +500,9 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
         /// </value>
         public bool IsLoaded
         {
-            // Reads and writes the isCommandRunning field; no other state is consulted.
-            get { return this.isCommandRunning; }
-          set { this.isCommandRunning = value;  }
+            // Reads and writes the isLoaded field; no other state is consulted.
+            get { return this.isLoaded; }
+          set { this.isLoaded = value;  }
         }
         #endregion Properties
     }

@@ -27,25 +27,25 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             // when none is visible or the collection is empty.
             get
             {
-                int functionReturnValue = default;
-                int I = default;
+                int selectedIndex = default;
+                int index = default;
                 try
                 {
-                    functionReturnValue = -1;
-                    for (I = 0; I <= Count - 1; I++)
+                    selectedIndex = -1;
+                    for (index = 0; index <= Count - 1; index++)
                     {
-                        if (base[I].PaletteSet.Visible)
+                        if (base[index].PaletteSet.Visible)
                         {
-                            functionReturnValue = I;
-                            return functionReturnValue;
+                            selectedIndex = index;
+                            return selectedIndex;
                         }
                     }
 
-                    return functionReturnValue;
+                    return selectedIndex;
                 }
                 catch (Exception ex)
                 {
-                    ex.ErrorTracker(this, functionReturnValue, I);
+                    ex.ErrorTracker(this, selectedIndex, index);
                     throw;
                 }
             }
@@ -572,7 +572,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
 
         public void Clear()
         {
-            int I = default;
+            int index = default;
             try
             {
                 try
@@ -654,11 +654,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                     }
                     ;
 
-                    for (I = 0; I < paletteSets.Count; I++)
+                    for (index = 0; index < paletteSets.Count; index++)
                     {
                         try
                         {
-                            paletteSets[I] = null;
+                            paletteSets[index] = null;
                         }
                         catch
                         {
@@ -679,7 +679,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             }
             catch (Exception ex)
             {
-                ex.ErrorTracker(this, I);
+                ex.ErrorTracker(this, index);
                 throw;
             }
         }

@@ -72,28 +72,28 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                                 };
                             clashViewerControl.SetBinding(ClashPaletteGui.ActiveModelNameProperty, activeModelNameBinding);
                             clashViewerControl.ActiveModelName = Application.DocumentManager.MdiActiveDocument.Name;
-                            clashCountBinding = new Binding("Configuration(cs)")
+                            configurationBinding = new Binding("Configuration(cs)")
                                 {
                                     Source = Configuration
                                 };
-                            clashViewerControl.SetBinding(ClashPaletteGui.ConfigurationProperty, clashCountBinding);
-                            clashStatusBinding = new Binding("ConfigurationFile(cs)")
+                            clashViewerControl.SetBinding(ClashPaletteGui.ConfigurationProperty, configurationBinding);
+                            configurationFileBinding = new Binding("ConfigurationFile(cs)")
                                 {
                                     Source = ConfigurationFile
                                 };
-                            clashViewerControl.SetBinding(ClashPaletteGui.ConfigurationFileProperty, clashStatusBinding);
+                            clashViewerControl.SetBinding(ClashPaletteGui.ConfigurationFileProperty, configurationFileBinding);
                             clashViewerControl.ConfigurationFile = ConfigurationFile;
-                            clashNameBinding = new Binding("SelectedClashTestIndex(cs)")
+                            selectedClashTestIndexBinding = new Binding("SelectedClashTestIndex(cs)")
                                 {
                                     Source = (int)SelectedClashTestIndex
                                 };
-                            clashViewerControl.SetBinding(ClashPaletteGui.SelectedClashTestIndexProperty, clashNameBinding);
+                            clashViewerControl.SetBinding(ClashPaletteGui.SelectedClashTestIndexProperty, selectedClashTestIndexBinding);
                             clashViewerControl.SelectedClashTestIndex = SelectedClashTestIndex;
-                            clashDetailBinding = new Binding("SelectedClashIndex(cs)")
+                            selectedClashIndexBinding = new Binding("SelectedClashIndex(cs)")
                                 {
                                     Source = (int)SelectedClashResultIndex
                                 };
-                            clashViewerControl.SetBinding(ClashPaletteGui.SelectedClashIndexProperty, clashDetailBinding);
+                            clashViewerControl.SetBinding(ClashPaletteGui.SelectedClashIndexProperty, selectedClashIndexBinding);
                             clashViewerControl.SelectedClashResultIndex = SelectedClashResultIndex;
                         }
                         catch(System.Exception e)
@@ -212,9 +212,9 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             // folder named by the "tmp" environment variable.
             using (var slog = new StreamWriter(Environment.GetEnvironmentVariable("tmp")+@"\xrefLog.txt"))
             {
-                var loadState = ObjectId.Null;
+                var xrefId = ObjectId.Null;
                 var xrefWasLoaded = false;
-                var xrefWasUnLoaded = false;
+                var xrefIsNotFound = false;
                 var allIsWell = false;
 
                 try
@@ -226,14 +226,14 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                             var fileName = e.XrefList[i];
                             // Each listed file is toggled: attached when the check reports it
                             // absent, detached otherwise.
-                            if (!Interface.Xrefs.CheckXrefExists(fileName, out loadState, out xrefWasLoaded, out xrefWasUnLoaded))
+                            if (!Interface.Xrefs.CheckXrefExists(fileName, out xrefId, out xrefWasLoaded, out xrefIsNotFound))
                             {
                                 // The collection is created on first use, keyed to the name of the
                                 // document that holds the references.
                                 if (ClashPluginHelper.AttachedXrefs == null)
                                     ClashPluginHelper.AttachedXrefs =
                                         new Interface.Objects.XrefCollection(Interface.Xrefs.Document.Name);
-                                Interface.Xrefs.AttachXref(fileName, xrefWasLoaded, loadState);
+                                Interface.Xrefs.AttachXref(fileName, xrefWasLoaded, xrefId);
                                 allIsWell = true;
                             }
                             else

@@ -141,13 +141,13 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
 
         private Binding activeModelNameBinding;
 
-        private Binding clashStatusBinding;
+        private Binding configurationFileBinding;
 
-        private Binding clashCountBinding;
+        private Binding configurationBinding;
 
-        private Binding clashNameBinding;
+        private Binding selectedClashTestIndexBinding;
 
-        private Binding clashDetailBinding;
+        private Binding selectedClashIndexBinding;
 
         private bool isHostedOnLoad;
 
@@ -188,7 +188,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
 
         private Autodesk.AutoCAD.Windows.Palette activeTabPalette;
 
-        private bool isCommandRunning;
+        private bool isLoaded;
 
         private bool clashTypeIndexInvalid;
 
