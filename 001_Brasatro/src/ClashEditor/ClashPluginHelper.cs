@@ -462,7 +462,7 @@ namespace ClashEditor
 
                 // The listed keys are removed from the drawing so InitializeDefaultSettings can
                 // write fresh defaults for them.
-                bool q = NamedObjectStorage.RemoveRecords(ConfigSettings);
+                NamedObjectStorage.RemoveRecords(ConfigSettings);
             }
             catch (Exception ex)
             {
@@ -850,7 +850,7 @@ namespace ClashEditor
                     try
                     {
                         P = e.Point;
-                        targetLocation = new Point3d((double)P.X, (double)P.Y, (double)P.Z);
+                        targetLocation = new Point3d(P.X, P.Y, P.Z);
                         // The selection's centre, which View.ZoomToLocation() zooms to.
                         NamedObjectStorage.SetRecord("vSelCentroid", string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2}", targetLocation.X, targetLocation.Y, targetLocation.Z), 1);
                         try
@@ -950,7 +950,7 @@ namespace ClashEditor
             try
             {
                 P = e.Point;
-                var ViewLocation = new Point3d((double)P.X, (double)P.Y, (double)P.Z);
+                var ViewLocation = new Point3d(P.X, P.Y, P.Z);
             }
             catch (Exception ex)
             {
@@ -1133,7 +1133,7 @@ namespace ClashEditor
                         {
                             if (LogFile != null)
                             {
-                                ((IDisposable)LogFile).Dispose();
+                                LogFile.Dispose();
                             }
                         }
                     }
@@ -1332,7 +1332,7 @@ namespace ClashEditor
                 // and clash "C12" clear the view "Hard_C12".
                 Interface.View.ClearView($"{e.ClashType}_{e.ClashName}");
                 p = e.Point;
-                targetLocation = new Point3d((double)p.X, (double)p.Y, (double)p.Z);
+                targetLocation = new Point3d(p.X, p.Y, p.Z);
                 // If zooming on the first member throws, the second member is tried. A failure
                 // there is logged and rethrown.
                 try

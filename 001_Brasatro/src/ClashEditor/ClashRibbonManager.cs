@@ -257,7 +257,7 @@ namespace ClashEditor
                 else
                 {
                     toggleRowPanel = (RibbonRowPanel) PanelSource.FindItem(ResourceStrings.GetString(0x33e8));
-                    bool flag = PanelSource.Items.Remove(toggleRowPanel);
+                    PanelSource.Items.Remove(toggleRowPanel);
                 }
                 if (PanelSource.FindItem(ResourceStrings.GetString(0x194c)) == null)
                 {

@@ -63,7 +63,7 @@ namespace ClashEditor
         {
             // ViewportGeometry derives from Geometry, so the viewport geometry can go to the
             // shared caption overload.
-            DrawCaption((Geometry)vd.Geometry, vd);
+            DrawCaption(vd.Geometry, vd);
         }
 
         /// <summary>
@@ -77,7 +77,6 @@ namespace ClashEditor
             {
                 // Set the color by the FontColor of Function
 
-                Boolean ifTurn = false;
                 // FontColor is used as an AutoCAD colour index, so it must fit in a short.
                 wd.SubEntityTraits.Color = (short)FontColor;
 
@@ -85,7 +84,7 @@ namespace ClashEditor
                 wd.Geometry.WorldLine(ClashPointBox, TagPoint);
 
                 // Draws the text about the conflict
-                ifTurn = wd.Geometry.Text(TagPoint, CurrentEditor.GetCurrentView().ViewDirection, CurrentEditor.GetCurrentView().ViewDirection.GetPerpendicularVector(), CaptionText, true, textstyle);
+                wd.Geometry.Text(TagPoint, CurrentEditor.GetCurrentView().ViewDirection, CurrentEditor.GetCurrentView().ViewDirection.GetPerpendicularVector(), CaptionText, true, textstyle);
                 return true;
             }
             catch
@@ -125,7 +124,7 @@ namespace ClashEditor
                 geometry.PushPositionTransform(PositionBehavior.Screen, new Autodesk.AutoCAD.Geometry.Point2d(200, 200));
 
                 // This function draws the tag with the starting point and the ending point 
-                bool iftrue = geometry.WorldLine(ClashPointBox, TagPoint);
+                geometry.WorldLine(ClashPointBox, TagPoint);
 
                 // This pops the position and orientation transforms pushed above, in reverse
                 // order.
@@ -167,7 +166,7 @@ namespace ClashEditor
                     // This path uses a zero screen offset, while the WorldDraw overload uses 200,
                     // 200.
                     Autodesk.AutoCAD.Geometry.Matrix3d PositionTransform = geometry.PushPositionTransform(PositionBehavior.Screen, new Autodesk.AutoCAD.Geometry.Point2d(0, 0));
-                    bool iftrue = geometry.Text(TagPoint, new Autodesk.AutoCAD.Geometry.Vector3d(0, 0, 1), new Autodesk.AutoCAD.Geometry.Vector3d(1, 0, 0), CaptionText, true, textstyle);
+                    geometry.Text(TagPoint, new Autodesk.AutoCAD.Geometry.Vector3d(0, 0, 1), new Autodesk.AutoCAD.Geometry.Vector3d(1, 0, 0), CaptionText, true, textstyle);
                     
                     // This pops both transforms pushed above so the viewport geometry stack is
                     // balanced on return.

@@ -430,7 +430,7 @@ namespace ClashEditor
 							ResourceStrings.GetString(5082)
 							,
 							clashSection.MenuGroup);
-						((Autodesk.AutoCAD.Customization.CustomizationElement)subMenu).ElementID = ResourceStrings.GetString(5082);
+						subMenu.ElementID = ResourceStrings.GetString(5082);
 						// Each item is appended at position -1 in constructor order, and
 						// PopMenuItem(subMenu) alone adds a separator. This order is the order
 						// shown on the menu.
@@ -460,7 +460,7 @@ namespace ClashEditor
 								subMenu, -1);
 						}
 						subMenuRef = new PopMenuRef(subMenu, mainMenu, -1);
-						((Autodesk.AutoCAD.Customization.CustomizationElement)subMenuRef).ElementID = ResourceStrings.GetString(5082);
+						subMenuRef.ElementID = ResourceStrings.GetString(5082);
 						if (!HasClashMenuEntry)
 						{
 							mainMenu.PopMenuItems.Add(subMenuRef);
@@ -679,7 +679,7 @@ namespace ClashEditor
 						while (index < mainPopMenu.PopMenuItems.Count)
 						{
 							item = mainPopMenu.PopMenuItems[index];
-							if (((Autodesk.AutoCAD.Customization.CustomizationElement)item).ElementID == ResourceStrings.GetString(6382))
+							if (item.ElementID == ResourceStrings.GetString(6382))
 							{
 								break;
 							}

@@ -67,7 +67,7 @@ namespace ClashEditor
 					{
 						if (transaction != null)
 						{
-							((IDisposable)transaction).Dispose();
+							transaction.Dispose();
 						}
 					}
 				}
@@ -75,7 +75,7 @@ namespace ClashEditor
 				{
 					if (documentLock != null)
 					{
-						((IDisposable)documentLock).Dispose();
+						documentLock.Dispose();
 					}
 				}
 			}
@@ -145,7 +145,7 @@ namespace ClashEditor
 					{
 						if (transaction != null)
 						{
-							((IDisposable)transaction).Dispose();
+							transaction.Dispose();
 						}
 					}
 				}
@@ -153,7 +153,7 @@ namespace ClashEditor
 				{
 					if (documentLock != null)
 					{
-						((IDisposable)documentLock).Dispose();
+						documentLock.Dispose();
 					}
 				}
 			}
@@ -225,7 +225,7 @@ namespace ClashEditor
 					{
 						if (transaction != null)
 						{
-							((IDisposable)transaction).Dispose();
+							transaction.Dispose();
 						}
 					}
 				}
@@ -233,7 +233,7 @@ namespace ClashEditor
 				{
 					if (documentLock != null)
 					{
-						((IDisposable)documentLock).Dispose();
+						documentLock.Dispose();
 					}
 				}
 			}

@@ -477,7 +477,7 @@ namespace ClashEditor
                     registryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(RegistryRoot + AcadProductVersion + "\\" + AdnProductLocalizationKey, false);
 
                     // Goes through Int32, so any non-zero DWORD reads as enabled.
-                    bResponse = Convert.ToBoolean(Convert.ToBoolean(Convert.ToInt32(registryKey.GetValue("LoadOnAutocadStartup"))));
+                    bResponse = Convert.ToBoolean(Convert.ToInt32(registryKey.GetValue("LoadOnAutocadStartup")));
                     registryKey.Close();
                 }
 
@@ -497,7 +497,7 @@ namespace ClashEditor
                     // CreateSubKey creates the key path if it is missing. The bool is written as a
                     // DWORD, 1 or 0, and any failure is ignored.
                     registryKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(RegistryRoot + AcadProductVersion + "\\" + AdnProductLocalizationKey);
-                    registryKey.SetValue("LoadOnAutocadStartup", (object)value, RegistryValueKind.DWord);
+                    registryKey.SetValue("LoadOnAutocadStartup", value, RegistryValueKind.DWord);
                     registryKey.Flush();
                     registryKey.Close();
                 }

@@ -81,8 +81,8 @@ namespace ClashReporting
                     // Under screen orientation, a Z normal with an X direction keeps the text
                     // horizontal on screen.
                     geometry.Text(this.endPoint, new Vector3d(0.0, 0.0, 1.0), new Vector3d(1.0, 0.0, 0.0), this.labelText, true, this.textStyle);
-                    bool flag = geometry.PopModelTransform();
-                    bool flag2 = geometry.PopModelTransform();
+                    geometry.PopModelTransform();
+                    geometry.PopModelTransform();
                 }
             }
             catch
@@ -124,7 +124,7 @@ namespace ClashReporting
 
         internal void AddDrawable(ClashLabelDrawable drawable)
         {
-            int num = List.Add(drawable);
+            List.Add(drawable);
         }
     }
 
@@ -136,7 +136,7 @@ namespace ClashReporting
 
         internal void AddTag(Entity entity, ClashResult clash)
         {
-            int index = List.Add(new ClashTag(entity, clash));
+            List.Add(new ClashTag(entity, clash));
         }
 
         internal void AddTag(ClashTag tag)

@@ -583,7 +583,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement
                             // The menu is loaded from the file the install writes, by its full path
                             // under MenuFileDirectory, but unloaded by its file name alone. MenuFile
                             // must therefore be the name AutoCAD registered the partial menu under.
-                            var eventThrown = App.LoadPartialMenu(CuiMenuManager.MenuFileDirectory + ResourceStrings.GetString(5174) + CuiMenuManager.MenuFile);
+                            App.LoadPartialMenu(CuiMenuManager.MenuFileDirectory + ResourceStrings.GetString(5174) + CuiMenuManager.MenuFile);
                         }
                         else
                         {
@@ -598,7 +598,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement
 
                             // After the menu is unloaded the panel is refreshed, so the ribbon
                             // follows the disabled state.
-                            var enableIfValid = ClashRibbonManager.RefreshPanel(true);
+                            ClashRibbonManager.RefreshPanel(true);
                         }
                     }
                     catch (Exception)

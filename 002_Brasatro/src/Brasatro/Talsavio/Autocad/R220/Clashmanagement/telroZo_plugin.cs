@@ -425,12 +425,12 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                 {
                     if (Convert.ToInt32(Application.GetSystemVariable(CMSConstants.PlatformDetect)) == 1)
                     {
-                        bool validLicense = ClashRibbonManager.RefreshPanel(true);
+                        ClashRibbonManager.RefreshPanel(true);
                     }
                 }
                 else if (e.Name.ToUpper() == "FILEDIA")
                 {
-                    bool validLicense = ClashRibbonManager.RefreshPanel(true);
+                    ClashRibbonManager.RefreshPanel(true);
 
                 }
                 if (e.Name.ToUpper() == "TILEMODE")
@@ -463,7 +463,7 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                             {
                                 
                             }
-                            bool validLicense = ClashRibbonManager.RefreshPanel(true);
+                            ClashRibbonManager.RefreshPanel(true);
                             
                         }
                     }
@@ -699,7 +699,7 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                         {
 
                             PaletteSet.ModelSpaceActive = (Convert.ToInt32(Application.GetSystemVariable(CMSConstants.VIEWTWIST)) == 1);
-                            if (((Autodesk.AutoCAD.Windows.Window)PaletteSet).Visible && PaletteSet.ModelSpaceActive)
+                            if (PaletteSet.Visible && PaletteSet.ModelSpaceActive)
                             {
                                 PaletteSet.ActiveModel = Path.GetFileName(MyCommands.ActiveDocument.Name);
                             }
@@ -800,7 +800,7 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                         {
                             MyCommands.ClashTagger.Dispose();
                         }
-                        bool isvisible = ((Autodesk.AutoCAD.Windows.Window)PaletteSet).Visible;
+                        bool isvisible = PaletteSet.Visible;
                     }
                 }
                 catch (Autodesk.AutoCAD.Runtime.Exception)
@@ -833,7 +833,7 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                     if (MyCommands.ActiveDocument.IsNamedDrawing)
                     {
                         PaletteSet.ModelSpaceActive = (Convert.ToInt32(Application.GetSystemVariable(CMSConstants.VIEWTWIST)) == 1);
-                        if (((Autodesk.AutoCAD.Windows.Window)PaletteSet).Visible)
+                        if (PaletteSet.Visible)
                         {
                             if (PaletteSet.ModelSpaceActive)
                             {
@@ -1012,7 +1012,7 @@ namespace Brasatro.Talsavio.Autocad.R220.Clashmanagement
                     if (MyCommands.ActiveDocument.IsNamedDrawing)
                     {
                         PaletteSet.ModelSpaceActive = (Convert.ToInt32(Application.GetSystemVariable(CMSConstants.VIEWTWIST)) == 1);
-                        if (((Autodesk.AutoCAD.Windows.Window)PaletteSet).Visible && PaletteSet.ModelSpaceActive)
+                        if (PaletteSet.Visible && PaletteSet.ModelSpaceActive)
                         {
                             PaletteSet.ActiveModel = Path.GetFileName(MyCommands.ActiveDocument.Name);
                         }

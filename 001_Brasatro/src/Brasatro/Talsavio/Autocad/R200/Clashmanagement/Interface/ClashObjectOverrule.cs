@@ -287,11 +287,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                 }
                 else if (Xrefs.XrefHasObject(((BlockReference)ent).BlockTableRecord, _memberIds[0]))
                 {
-                    bool bColorizeNestedResult = ColorizeNested(ent, Matrix3d.Identity, vd);
+                    ColorizeNested(ent, Matrix3d.Identity, vd);
                 }
                 else if (Xrefs.XrefHasObject(((BlockReference)ent).BlockTableRecord, _memberIds[1]))
                 {
-                    bool bColorizeNestedResult = ColorizeNested(ent, Matrix3d.Identity, vd);
+                    ColorizeNested(ent, Matrix3d.Identity, vd);
                 }
             }
             else
@@ -331,11 +331,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                 {
                     if (Xrefs.XrefHasObject(((BlockReference)ent).BlockTableRecord, _memberIds[0]))
                     {
-                        bool bColorizeNestedResult = ColorizeNested(ent, Matrix3d.Identity, wd);
+                        ColorizeNested(ent, Matrix3d.Identity, wd);
                     }
                     else if (Xrefs.XrefHasObject(((BlockReference)ent).BlockTableRecord, _memberIds[1]))
                     {
-                        bool bColorizeNestedResult = ColorizeNested(ent, Matrix3d.Identity, wd);
+                        ColorizeNested(ent, Matrix3d.Identity, wd);
                     }
                 }
             }
@@ -358,7 +358,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                         _DedColor = Colors.Color.FromRgb(HighlightColor02.R, HighlightColor02.G, HighlightColor02.B);
                     }                     
                     wd.SubEntityTraits.FillType = FillType.FillAlways;
-                    wd.SubEntityTraits.Color = (Int16) _DedColor.ColorIndex;
+                    wd.SubEntityTraits.Color = _DedColor.ColorIndex;
                     wd.SubEntityTraits.TrueColor = _DedColor.EntityColor;
                 }
             }

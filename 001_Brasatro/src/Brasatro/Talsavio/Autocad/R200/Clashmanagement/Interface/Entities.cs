@@ -414,7 +414,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                         if (enPrevEntityID01 != null)
                         using (tr = Document.TransactionManager.StartTransaction())
                         {
-                            (tr.GetObject(((DBObject)enPrevEntityID01).ObjectId, OpenMode.ForWrite) as Entity).Transparency = new Transparency(TransparencyMethod.ByLayer);
+                            (tr.GetObject(enPrevEntityID01.ObjectId, OpenMode.ForWrite) as Entity).Transparency = new Transparency(TransparencyMethod.ByLayer);
                             try
                             {
                                 tr.Commit();
@@ -436,7 +436,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                         {
                             using (tr2 = Document.TransactionManager.StartTransaction())
                             {
-                                (tr2.GetObject(((DBObject)enPrevEntityID02).ObjectId, OpenMode.ForWrite) as Entity).Transparency = new Transparency(TransparencyMethod.ByLayer);
+                                (tr2.GetObject(enPrevEntityID02.ObjectId, OpenMode.ForWrite) as Entity).Transparency = new Transparency(TransparencyMethod.ByLayer);
                                 try
                                 {
                                     tr2.Commit();

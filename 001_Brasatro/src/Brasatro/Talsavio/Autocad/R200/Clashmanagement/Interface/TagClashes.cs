@@ -752,7 +752,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                     // The pick window follows the zoom. With iSize 100 and 4 pixels per unit on X,
                     // dScale is 25, so the window reaches 12.5 units either side of the cursor in
                     // X and Y.
-                    dScale = (double)iSize / dPt2d.X;
+                    dScale = iSize / dPt2d.X;
                     dVector = new Autodesk.AutoCAD.Geometry.Vector3d(dScale / 2, dScale / 2, 0);
 
                     // Figure out where there are clashes nearby (or exactly located on the cam object)...
@@ -790,7 +790,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                                     if (blkTableRec.IsFromExternalReference == true)
                                     {
                                         //Get the path of the xref file
-                                        int findIndex = xrefedFiles.Add(Path.GetFileName(blkTableRec.PathName));
+                                        xrefedFiles.Add(Path.GetFileName(blkTableRec.PathName));
                                     }
                                     else
                                     {

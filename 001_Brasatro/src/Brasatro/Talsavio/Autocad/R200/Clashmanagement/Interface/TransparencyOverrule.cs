@@ -138,9 +138,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                 {
                     if (value)
                     {
-                        TransparencyOverrule _transparencyOverrule = this;
-                        bool _bRegen = ClashManagementPaletteSet.isCrossDocumentEnabled;
-                        _transparencyOverrule.Highlight(_bRegen);
+                        Highlight(ClashManagementPaletteSet.isCrossDocumentEnabled);
                     }
                     else
                     {
@@ -709,7 +707,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                 // back to true turns it on again through Highlight.
                 IsActive = false;
                 PerformanceConfirmation _performanceConfirmation = new PerformanceConfirmation();
-                bool? nullable = _performanceConfirmation.ShowDialog();
+                _performanceConfirmation.ShowDialog();
                 IsActive = true;
                 performanceTimer.Start();
             }

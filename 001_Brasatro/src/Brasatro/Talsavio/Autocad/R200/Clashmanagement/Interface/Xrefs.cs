@@ -950,7 +950,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                     try
                     {
                         //asigns the current space as the parent
-                        database = ((DBObject)((BlockTableRecord)(t.GetObject(_Parent, OpenMode.ForRead)))).Database;
+                        database = ((BlockTableRecord)(t.GetObject(_Parent, OpenMode.ForRead))).Database;
                         tb = (BlockTable)t.GetObject(database.BlockTableId, OpenMode.ForRead);
 
                         using (it = tb.GetEnumerator())

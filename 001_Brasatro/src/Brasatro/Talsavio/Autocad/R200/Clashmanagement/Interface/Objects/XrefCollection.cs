@@ -26,7 +26,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface.Objects
                                     UnloadedXrefCollection = new ObjectIdCollection()
                                 };
 
-            int index = List.Add(xrefInfo);
+            List.Add(xrefInfo);
         }
 
         /// <summary>
@@ -46,12 +46,12 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface.Objects
                                     UnloadedXrefCollection = unloadedXrefs
                                 };
 
-            int index = List.Add(xrefInfo);
+            List.Add(xrefInfo);
         }
 
         internal XrefCollection(XrefInfo xrefInfo)
         {
-            int index = List.Add(xrefInfo);
+            List.Add(xrefInfo);
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface.Objects
                                 UnloadedXrefCollection = unloadedXrefs
                             };
 
-            int index = List.Add(xrefInfo);
+            List.Add(xrefInfo);
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface.Objects
                                 UnloadedXrefCollection = new ObjectIdCollection()
                             };
 
-            int index = List.Add(xrefInfo);
+            List.Add(xrefInfo);
         }
 
         /// <summary>

@@ -170,7 +170,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                                                 if (TestViewModel.DisciplineClashTests.Count > 0)
                                                 {
                                                     plObject.ClashFeaturePlugin.ClashTestPath = TestViewModel.ClashTestFileName;
-                                                    plObject.ClashFeaturePlugin.ClashesInModel = (object)CurrentResults;
+                                                    plObject.ClashFeaturePlugin.ClashesInModel = CurrentResults;
                                                 }
                                             }
 
@@ -179,7 +179,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                                                 if (TestViewModel.DisciplineClashTests.Count > 0)
                                                 {
                                                     plObject.ClashDocMgtPlugin.ClashTestPath = TestViewModel.ClashTestFileName;
-                                                    plObject.ClashDocMgtPlugin.ClashResults = (object)CurrentResults;
+                                                    plObject.ClashDocMgtPlugin.ClashResults = CurrentResults;
                                                 }
                                             }
                                         }
@@ -498,7 +498,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             {
                 // The palette's own visibility is passed here, not the control visibility carried
                 // by the event.
-                CturnONCurrentModelClashView(((Autodesk.AutoCAD.Windows.Window)this).Visible);
+                CturnONCurrentModelClashView(Visible);
             }
 
             if (selectedTabPageChangedHandler != null)

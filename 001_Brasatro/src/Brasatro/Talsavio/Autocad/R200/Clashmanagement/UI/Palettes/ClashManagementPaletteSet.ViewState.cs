@@ -433,16 +433,16 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
             {
                 try
                 {
-                    // IsolationEnabled is the inverse of the stored EnableClickAndDrag record, and
-                    // IsolationSnapshot keeps a copy of it. Both are read from storage on every
+                    // ClashViewerEnabled is the inverse of the stored EnableClickAndDrag record, and
+                    // PointMonitorEnabled keeps a copy of it. Both are read from storage on every
                     // call, so earlier in-memory values are overwritten.
                     MyCommands.ClashTagger.ClashViewerEnabled = !Convert.ToBoolean(NamedObjectStorage.GetRecord(SettingsKeys.EnableClickAndDrag));
                     MyCommands.ClashTagger.PointMonitorEnabled = MyCommands.ClashTagger.ClashViewerEnabled;
                     // HighlightOnly only refreshes the in-memory flags and never writes storage.
                     // Otherwise the record is rewritten only when it differs from ForceChange, and
                     // the written value then equals ForceChange. For example, stored true and
-                    // ForceChange false gives IsolationEnabled false, and false is written back.
-                    // IsolationEnabled itself still reflects the value read before the write.
+                    // ForceChange false gives ClashViewerEnabled false, and false is written back.
+                    // ClashViewerEnabled itself still reflects the value read before the write.
                     if (HighlightOnly == false)
                         if (Convert.ToBoolean(NamedObjectStorage.GetRecord(SettingsKeys.EnableClickAndDrag)) != ForceChange)
                         {

@@ -85,13 +85,13 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
                             clashViewerControl.ConfigurationFile = ConfigurationFile;
                             selectedClashTestIndexBinding = new Binding("SelectedClashTestIndex(cs)")
                                 {
-                                    Source = (int)SelectedClashTestIndex
+                                    Source = SelectedClashTestIndex
                                 };
                             clashViewerControl.SetBinding(ClashPaletteGui.SelectedClashTestIndexProperty, selectedClashTestIndexBinding);
                             clashViewerControl.SelectedClashTestIndex = SelectedClashTestIndex;
                             selectedClashIndexBinding = new Binding("SelectedClashIndex(cs)")
                                 {
-                                    Source = (int)SelectedClashResultIndex
+                                    Source = SelectedClashResultIndex
                                 };
                             clashViewerControl.SetBinding(ClashPaletteGui.SelectedClashIndexProperty, selectedClashIndexBinding);
                             clashViewerControl.SelectedClashResultIndex = SelectedClashResultIndex;

@@ -300,9 +300,9 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
 
             try
             {
-                // With no data, isolation is switched off and its snapshot matches it. Viewports
-                // are reset, and the method returns before any xrefs or stored selection are
-                // loaded.
+                // With no data, ClashViewerEnabled is switched off and PointMonitorEnabled
+                // matches it. Viewports are reset, and the method returns before any xrefs or
+                // stored selection are loaded.
                 if (!e.HasData)
                 {
                     try
@@ -330,8 +330,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
 
                 try
                 {
-                    // A missing record means isolation is off. The snapshot copies the value that
-                    // was just loaded.
+                    // A missing record means ClashViewerEnabled is off. PointMonitorEnabled copies
+                    // the value that was just loaded.
                     MyCommands.ClashTagger.ClashViewerEnabled = NamedObjectStorage.GetRecord(ResourceStrings.GetString(10977)) != null ? Convert.ToBoolean(NamedObjectStorage.GetRecord(ResourceStrings.GetString(10977))) : false;
 
                     MyCommands.ClashTagger.PointMonitorEnabled = MyCommands.ClashTagger.ClashViewerEnabled;
