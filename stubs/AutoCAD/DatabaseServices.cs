@@ -291,8 +291,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId Id => ObjectId;
         public ObjectId OwnerId { get; internal set; }
         internal bool IsErased { get; private set; }
-        internal bool IsWriteEnabled { get; set; }
-        public void UpgradeOpen() { IsWriteEnabled = true; }
+        public bool IsWriteEnabled { get; internal set; }
+        public void UpgradeOpen() { if (IsWriteEnabled) throw new Runtime.Exception("eWasOpenForWrite"); IsWriteEnabled = true; }
         public void DowngradeOpen() { IsWriteEnabled = false; }
         public void Erase() { IsErased = true; }
         // A copy that belongs to no database.

@@ -208,6 +208,28 @@ namespace Brasatro.Tests.AutoCAD
             var table = (ViewTable)doc.Database.ViewTableId.GetObject(OpenMode.ForRead);
             Assert.False(table.Has("C1_VIEW_NAME_TAG"));
             Assert.True(table.Has("Plan"));
+
+            // A named view keeps the view it was saved from, and ClearView erases tagged views.
+            doc.Editor.SetCurrentView(new ViewTableRecord { Width = 40, Height = 20 });
+            Assert.True(View.SaveView("C2_VIEW_NAME_TAG"));
+            doc.Editor.SetCurrentView(new ViewTableRecord());
+            Assert.True(View.RestoreView("C2_VIEW_NAME_TAG"));
+            Assert.Equal(40, doc.Editor.GetCurrentView().Width);
+            Assert.True(View.ClearView("Plan"));
+            Assert.False(table.Has("C2_VIEW_NAME_TAG"));
+
+            // In a layout's paper space (CVPORT 1), zooming to the extents takes the paper's extents.
+            using (var tr = doc.Database.TransactionManager.StartTransaction())
+            {
+                var blocks = (BlockTable)tr.GetObject(doc.Database.BlockTableId, OpenMode.ForRead);
+                ((BlockTableRecord)tr.GetObject(blocks["*Paper_Space"], OpenMode.ForWrite)).AppendEntity(new Line(Point3d.Origin, new Point3d(400, 300, 0)));
+                tr.Commit();
+            }
+            Application.SetSystemVariable("TILEMODE", (short)0);
+            Application.SetSystemVariable("CVPORT", (short)1);
+            View.ScaleView(new Point3d(), new Point3d(), new Point3d(), 1);
+            Application.SetSystemVariable("TILEMODE", (short)1);
+            Assert.Equal(new Point2d(200, 150), doc.Editor.GetCurrentView().CenterPoint);
             Assert.Equal("> _.ZOOM C 4,2.5,6 1.5 ", doc.Editor.History.Last());
         }
 

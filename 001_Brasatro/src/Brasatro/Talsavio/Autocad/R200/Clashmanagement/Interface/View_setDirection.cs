@@ -393,11 +393,10 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 					try
 					{
 						ViewTable viewTable = trans.GetObject(db.ViewTableId, OpenMode.ForRead) as ViewTable;
-						if (!viewTable.Has(sViewName))
+						if (viewTable.Has(sViewName))
 						{
 							viewTable.UpgradeOpen();
-							ViewTableRecord viewRecord = new ViewTableRecord();
-							viewRecord.Name = sViewName;
+							ViewTableRecord viewRecord = trans.GetObject(viewTable[sViewName], OpenMode.ForRead) as ViewTableRecord;
 							Document.Editor.SetCurrentView(viewRecord);
 						}
 						bRestored = true;
@@ -430,7 +429,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 						if (!viewTable.Has(sViewName))
 						{
 							viewTable.UpgradeOpen();
-							ViewTableRecord viewRecord = new ViewTableRecord();
+							ViewTableRecord viewRecord = Document.Editor.GetCurrentView();
 							viewRecord.Name = sViewName;
 							viewTable.Add(viewRecord);
 							// Registering the new record with the transaction makes the commit
@@ -497,7 +496,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 							ViewTableRecord viewRecord = trans.GetObject(viewTable[sViewName], OpenMode.ForWrite) as ViewTableRecord;
 							if (viewTable.Has(sViewName))
 							{
-								viewTable.UpgradeOpen();
+								if (!viewTable.IsWriteEnabled) viewTable.UpgradeOpen();
 								viewRecord.Erase();
 							}
 						}
@@ -538,7 +537,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 							ViewTableRecord viewRecord = trans.GetObject(viewTable[sViewName], OpenMode.ForWrite) as ViewTableRecord;
 							if (viewTable.Has(sDeleteViewName))
 							{
-								viewTable.UpgradeOpen();
+								if (!viewTable.IsWriteEnabled) viewTable.UpgradeOpen();
 								viewRecord.Erase();
 							}
 						}

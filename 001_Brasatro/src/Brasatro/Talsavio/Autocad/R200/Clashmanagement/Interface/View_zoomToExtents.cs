@@ -57,11 +57,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 			Point3d pMin, Point3d pMax, Point3d pCenter, double dFactor)
 		{
 			// All-zero pMin and pMax mean "use the drawing extents". Model extents are used in
-			// tile mode, paper extents in a layout when UCSFOLLOW is 1, and model extents
-			// otherwise. A non-zero pCenter overrides both points with a box the size of the
+			// tile mode, paper extents in a layout when CVPORT is 1 (paper space), and model
+			// extents otherwise. A non-zero pCenter overrides both points with a box the size of the
 			// current view.
 			Database db;
-			int iIsUcsOrtho;
+			int iCurrentViewport;
 			ViewTableRecord view;
 			Extents3d ext;
 			Matrix3d matWCS2DCS, matDCS2WCS;
@@ -70,8 +70,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 
 			db = Document.Database;
 			Editor ed = Document.Editor;
-			iIsUcsOrtho = Convert.ToInt32(
-				Application.GetSystemVariable("UCSFOLLOW"));
+			iCurrentViewport = Convert.ToInt32(
+				Application.GetSystemVariable("CVPORT"));
 			// 30/11/2016 - ed dictates current doc
 			view = ed.GetCurrentView();
 
@@ -85,7 +85,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 			}
 			else
 			{
-				if (iIsUcsOrtho == 1)
+				if (iCurrentViewport == 1)
 				{
 					if (pMin.Equals(new Point3d()) && pMax.Equals(new Point3d()))
 					{
@@ -185,7 +185,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 			// Same steps as ScaleView, except that the current view is read inside the lock and
 			// transaction.
 			Database db;
-			int iIsUcsOrtho;
+			int iCurrentViewport;
 			ViewTableRecord view;
 			Extents3d ext;
 			Matrix3d matWCS2DCS, matDCS2WCS;
@@ -194,8 +194,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 
 			db = Document.Database;
 			// 30/11/2016 - use document.editor which the view is linked to
-			iIsUcsOrtho = Convert.ToInt32(
-				Application.GetSystemVariable("UCSFOLLOW"));
+			iCurrentViewport = Convert.ToInt32(
+				Application.GetSystemVariable("CVPORT"));
 
 			if (db.TileMode)
 			{
@@ -207,7 +207,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 			}
 			else
 			{
-				if (iIsUcsOrtho == 1)
+				if (iCurrentViewport == 1)
 				{
 					if (pMin.Equals(new Point3d()) && pMax.Equals(new Point3d()))
 					{
