@@ -163,11 +163,15 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
         /// <returns></returns>
         protected override bool IsSelfEnabled()
         {
-            // These handlers are registered whenever the host asks whether the command is enabled.
-            // The method always reports enabled.
+            // These handlers are registered whenever the host asks whether the command is enabled,
+            // each detached first so that it stays subscribed once. The method always reports enabled.
+            Autodesk.Navisworks.Api.Application.Idle -= new EventHandler<EventArgs>(cmsNWRibbon_Idle);
             Autodesk.Navisworks.Api.Application.Idle += new EventHandler<EventArgs>(cmsNWRibbon_Idle);
+            Autodesk.Navisworks.Api.Application.Idle -= new EventHandler<EventArgs>(cmsChkUpd_Idle);
             Autodesk.Navisworks.Api.Application.Idle += new EventHandler<EventArgs>(cmsChkUpd_Idle);
+            Autodesk.Navisworks.Api.Application.ActiveDocumentChanged -= new EventHandler<EventArgs>(cmsNWRibbon_ActiveDocumentChanged);
             Autodesk.Navisworks.Api.Application.ActiveDocumentChanged += new EventHandler<EventArgs>(cmsNWRibbon_ActiveDocumentChanged);
+            Autodesk.Navisworks.Api.Application.ProgressBeginning -= new EventHandler<ProgressBeginningEventArgs>(cmsNWRibbon_ProgressBeginning);
             Autodesk.Navisworks.Api.Application.ProgressBeginning += new EventHandler<ProgressBeginningEventArgs>(cmsNWRibbon_ProgressBeginning);
             try
             {

@@ -105,6 +105,7 @@ namespace Autodesk.AutoCAD.Geometry
         }
 
         public Matrix3d PreMultiplyBy(Matrix3d left) => left * this;
+        public Matrix3d PostMultiplyBy(Matrix3d right) => this * right;
 
         // Gauss-Jordan inversion; a singular matrix throws.
         public Matrix3d Inverse()

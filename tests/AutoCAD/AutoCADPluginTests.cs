@@ -249,6 +249,11 @@ namespace Brasatro.Tests.AutoCAD
             Assert.Equal(line.Handle, Entities.GetObjectHandle(hex));
             Assert.Equal(line, Entities.GetObjectID(hex));
             Assert.True(Entities.GetObjectID("FFFF").IsNull);
+
+            // A model-space entity's containers are the space itself; a missing handle gives none.
+            Assert.Equal(new[] { doc.Database.CurrentSpaceId, ObjectId.Null }, Xrefs.GetContainers(doc.Database.CurrentSpaceId, hex, out ObjectId child));
+            Assert.Equal(line, child);
+            Assert.True(System.Threading.Tasks.Task.Run(() => Xrefs.GetContainers(doc.Database.CurrentSpaceId, "FFFF", out _)).Wait(5000));
         }
     }
 }

@@ -42,6 +42,9 @@ namespace Brasatro.Tests.SharedLibrary
             Assert.Equal("alice", clash.Comments.Single().User);
             Assert.Equal(new[] { "2A", "3B" }, clash.ClashObjects.Select(o => o.EntityHandle));
             Assert.Equal("P1-ST-A1.dwg", clash.Member02.Name);
+            var second = new Brasatro.Talsavio.CMSGlobal.ClashReports.Converters.ClashMemberDescriptor(clash.ClashObjects, 1);
+            Assert.Equal("#1", second.Name);
+            Assert.Same(clash.ClashObjects[1], second.GetValue(clash));
             Assert.Equal(1.5, clash.Location.ClashPointLocation.X);
             Assert.Equal(2, results.ClashesByDrawingStatusCount("P1-ME-A1.dwg", FilterStatus.None));
             Assert.Equal(1, results.ClashesByDrawingStatusCount("P1-ME-A1.dwg", FilterStatus.Approved));

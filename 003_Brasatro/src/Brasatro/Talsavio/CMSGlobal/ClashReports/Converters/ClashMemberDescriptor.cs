@@ -75,8 +75,8 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports.Converters
             _ParentDescriptor = parent;
         }
         /// <summary>
-        /// Named by position, so idx 2 gives "#2". No parent descriptor is assigned, and
-        /// browsability keeps its default of true.
+        /// Named by position, so idx 2 gives "#2". No parent descriptor is assigned: the value is
+        /// the collection's item at idx, and browsability keeps its default of true.
         /// </summary>
         public ClashMemberDescriptor(ClashObjects coll, int idx) : base("#" + idx.ToString(), null)
         {
@@ -147,7 +147,7 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports.Converters
         public override bool ShouldSerializeValue(object component)
         {
 
-            return _ParentDescriptor.ShouldSerializeValue(component);
+            return _ParentDescriptor != null && _ParentDescriptor.ShouldSerializeValue(component);
         }
 
         /// <summary>
@@ -155,46 +155,49 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports.Converters
         /// </summary>
         public override void SetValue(object component, object value)
         {
-            _ParentDescriptor.SetValue(component, value);
+            if (ClashPoints != null) ClashPoints[ClashPointIndex] = (ClashObject)value;
+            else _ParentDescriptor.SetValue(component, value);
 
         }
 
         public override object GetValue(object component)
         {
 
-            return _ParentDescriptor.GetValue(component);
+            return ClashPoints != null ? ClashPoints[ClashPointIndex] : _ParentDescriptor.GetValue(component);
         }
 
         public override void ResetValue(object component)
         {
-            _ParentDescriptor.ResetValue(component);
+            _ParentDescriptor?.ResetValue(component);
 
         }
 
         public override bool CanResetValue(object component)
         {
-            return _ParentDescriptor.CanResetValue(component);
+            return _ParentDescriptor != null && _ParentDescriptor.CanResetValue(component);
         }
 
         public override void AddValueChanged(object component, System.EventHandler handler)
         {
-            _ParentDescriptor.AddValueChanged(component, handler);
+            if (_ParentDescriptor == null) base.AddValueChanged(component, handler);
+            else _ParentDescriptor.AddValueChanged(component, handler);
 
         }
 
         public override void RemoveValueChanged(object component, System.EventHandler handler)
         {
-            _ParentDescriptor.RemoveValueChanged(component, handler);
+            if (_ParentDescriptor == null) base.RemoveValueChanged(component, handler);
+            else _ParentDescriptor.RemoveValueChanged(component, handler);
         }
 
         public override bool SupportsChangeEvents
         {
-            get { return _ParentDescriptor.SupportsChangeEvents; }
+            get { return _ParentDescriptor != null && _ParentDescriptor.SupportsChangeEvents; }
         }
 
         public override Type PropertyType
         {
-            get { return _ParentDescriptor.PropertyType; }
+            get { return ClashPoints != null ? typeof(ClashObject) : _ParentDescriptor.PropertyType; }
         }
 
         /// <summary>
@@ -205,7 +208,7 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports.Converters
         {
             get
             {
-                return _ParentDescriptor.Converter;
+                return _ParentDescriptor?.Converter ?? base.Converter;
             }
         }
 
@@ -213,20 +216,20 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports.Converters
         {
             get
             {
-                return _ParentDescriptor.ComponentType;
+                return ClashPoints != null ? ClashPoints.GetType() : _ParentDescriptor.ComponentType;
             }
         }
 
         public override PropertyDescriptorCollection GetChildProperties(object instance, System.Attribute[] filter)
         {
-            return _ParentDescriptor.GetChildProperties(instance, filter);
+            return _ParentDescriptor?.GetChildProperties(instance, filter) ?? base.GetChildProperties(instance, filter);
         }
 
         public override string Name
         {
             get
             {
-                return _ParentDescriptor.Name;
+                return _ParentDescriptor?.Name ?? base.Name;
             }
         }
 		#endregion

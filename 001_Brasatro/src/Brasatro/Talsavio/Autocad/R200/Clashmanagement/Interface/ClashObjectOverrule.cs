@@ -101,6 +101,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                     else
                     {
                         Overrule.RemoveOverrule(RXObject.GetClass(typeof(Entity)), this);
+                        _bIsEnabled = false;
                     }
 
                     Overrule.Overruling = value;
@@ -384,7 +385,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
             // Accumulates this reference's BlockTransform onto the transform passed down. Without
             // it, clones would appear at block-definition coordinates instead of where the
             // reference is placed.
-            transform = transform.PreMultiplyBy(br.BlockTransform);
+            transform = transform.PostMultiplyBy(br.BlockTransform);
             if (br.Database != null)
             {
                 // An open-close transaction reads objects without joining the document's
@@ -455,7 +456,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
         {
             bool bWorldDraw = false;
             BlockReference br = ent as BlockReference;
-            transform = transform.PreMultiplyBy(br.BlockTransform);
+            transform = transform.PostMultiplyBy(br.BlockTransform);
             if (br.Database != null)
             {
                 Transaction t = br.Database.TransactionManager.StartOpenCloseTransaction();

@@ -274,7 +274,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
             // The transform builds up down the nesting. The top call passes Matrix3d.Identity, and
             // each level multiplies in its block's transform so nested geometry lands in
             // host-drawing coordinates.
-            transform = transform.PreMultiplyBy(br.BlockTransform);
+            transform = transform.PostMultiplyBy(br.BlockTransform);
             
             if (br.Database != null)
             {

@@ -1219,7 +1219,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 
                 // The block's transform is combined with the transform handed down, so recursion
                 // carries the combined placement into nested blocks.
-                transform = transform.PreMultiplyBy(blkRef.BlockTransform);
+                transform = transform.PostMultiplyBy(blkRef.BlockTransform);
                 // Without a database nothing can be read, and new bool() returns false.
                 if (blkRef.Database == null)
                     return new bool();

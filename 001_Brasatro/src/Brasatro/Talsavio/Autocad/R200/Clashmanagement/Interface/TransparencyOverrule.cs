@@ -143,6 +143,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                     else
                     {
                         Overrule.RemoveOverrule(RXObject.GetClass(typeof(Entity)), this);
+                        isOverruleAdded = false;
                     }
                     Overrule.Overruling = value;
                 }
@@ -465,7 +466,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
             _blockReference = (ent as BlockReference);
             // Each level combines its own block transform into the matrix passed down, so a clone
             // drawn at depth is moved by every enclosing reference.
-            transform = transform.PreMultiplyBy(_blockReference.BlockTransform);
+            transform = transform.PostMultiplyBy(_blockReference.BlockTransform);
 
             if (_blockReference.Database != null)
             {
@@ -557,7 +558,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
             drawn = false;
 
             _blockReference = (ent as BlockReference);
-            transform = transform.PreMultiplyBy(_blockReference.BlockTransform);
+            transform = transform.PostMultiplyBy(_blockReference.BlockTransform);
 
             if (_blockReference.Database != null)
             {

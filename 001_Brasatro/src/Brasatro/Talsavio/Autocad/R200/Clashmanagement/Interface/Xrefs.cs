@@ -629,7 +629,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 
         /// <summary>
         /// Runs after DoWork ends, whether it returned or threw. It kills the most recent launcher
-        /// process; Kill on a process that has already exited throws, and that is swallowed here.
+        /// process if it still runs; Kill on a process that has already exited throws, and that is
+        /// swallowed here.
         /// </summary>
         private static void bwXrefGetter_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -661,6 +662,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                 // directly, so RunWorkerCompleted can kill the launcher that was started, or finds
                 // null when none was started.
                 _XrezfPathFrom = CopyXrefFromProjectwise(_XrezfPathFrom, _XrefName, out pProcessXrefGetter);
+                // The launcher copies the file, so the worker waits for it to finish before looking.
+                if (pProcessXrefGetter != null) pProcessXrefGetter.WaitForExit();
 
 
                 // The folder is published only when the file is already present, because the
@@ -935,7 +938,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
             Database database;
             BlockTable tb;
             Entity ent;
-            Entity parentEnt;
+            DBObject parentEnt;
             SymbolTableEnumerator it;
 
             try
@@ -966,15 +969,10 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                             }
                         }
 
-                        while (true)
-                        {
-                            tb = (BlockTable)t.GetObject(tb.Database.BlockTableId, OpenMode.ForRead);
-
-                            if (tb.Database.TryGetObjectId(Entities.GetObjectHandle(sEntityHandle), out _ChildID))
-                            {
-                                break;
-                            }
-                        }
+                        // The handle is looked up once in the parent's database; a handle that
+                        // is not there leaves _ChildID null.
+                        tb = (BlockTable)t.GetObject(tb.Database.BlockTableId, OpenMode.ForRead);
+                        tb.Database.TryGetObjectId(Entities.GetObjectHandle(sEntityHandle), out _ChildID);
 
                         try
                         {
@@ -987,7 +985,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                         }
 
                         ent = (Entity)t.GetObject(_ChildID, OpenMode.ForRead);
-                        parentEnt = (Entity)t.GetObject(ent.OwnerId, OpenMode.ForRead);
+                        parentEnt = t.GetObject(ent.OwnerId, OpenMode.ForRead);
 
 
                         // Walks owners outward from the entity, adding each one until _Parent is
@@ -995,7 +993,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                         while ((parentEnt.ObjectId.Equals(_Parent) == false))
                         {
                             _idCollection.Add(parentEnt.ObjectId);
-                            parentEnt = (Entity)t.GetObject(parentEnt.OwnerId, OpenMode.ForRead);
+                            parentEnt = t.GetObject(parentEnt.OwnerId, OpenMode.ForRead);
                         }
                         _idCollection.Add(_Parent);
 

@@ -366,7 +366,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.UI.Palettes
 
                 try
                 {
-					// Each load that has data adds one more subscription with +=.
+					// Removed first, so repeated loads keep one subscription.
+					clashViewerControl.OnFilterChanged -= new DataObjectCollectionEventhandler(OnClashFilterChanged);
 					clashViewerControl.OnFilterChanged += new DataObjectCollectionEventhandler(OnClashFilterChanged);
 
 					if (SelectedClashTestIndex >= -1)
