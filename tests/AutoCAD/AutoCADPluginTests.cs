@@ -228,8 +228,10 @@ namespace Brasatro.Tests.AutoCAD
             Application.SetSystemVariable("TILEMODE", (short)0);
             Application.SetSystemVariable("CVPORT", (short)1);
             View.ScaleView(new Point3d(), new Point3d(), new Point3d(), 1);
-            Application.SetSystemVariable("TILEMODE", (short)1);
             Assert.Equal(new Point2d(200, 150), doc.Editor.GetCurrentView().CenterPoint);
+            View.SetViewDirection(ViewDirection.Top, new Point3d(), new Point3d());
+            Application.SetSystemVariable("TILEMODE", (short)1);
+            Assert.Equal(500, doc.Editor.GetCurrentView().Width);
             Assert.Equal("> _.ZOOM C 4,2.5,6 1.5 ", doc.Editor.History.Last());
         }
 

@@ -246,11 +246,11 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 				}
 
 				// Only model space uses the min and max arguments. In a layout, the stored paper
-				// or model extents are used instead, chosen by UCSFOLLOW.
+				// or model extents are used instead, chosen by CVPORT (1 is paper space).
 				Extents3d ext;
 				if (db.TileMode)
 					ext = new Extents3d(min, max);
-				else if (Convert.ToInt32(a.GetSystemVariable("UCSFOLLOW")) == 1)
+				else if (Convert.ToInt32(a.GetSystemVariable("CVPORT")) == 1)
 					ext = new Extents3d(db.Pextmin, db.Pextmax);
 				else
 					ext = new Extents3d(db.Extmin, db.Extmax);
@@ -340,7 +340,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 				Extents3d ext;
 				if (db.TileMode)
 					ext = new Extents3d(min, max);
-				else if (Convert.ToInt32(a.GetSystemVariable("UCSFOLLOW")) == 1)
+				else if (Convert.ToInt32(a.GetSystemVariable("CVPORT")) == 1)
 					ext = new Extents3d(db.Pextmin, db.Pextmax);
 				else
 					ext = new Extents3d(db.Extmin, db.Extmax);
