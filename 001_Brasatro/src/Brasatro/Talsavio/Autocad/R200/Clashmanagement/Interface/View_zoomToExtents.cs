@@ -58,8 +58,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 		{
 			// All-zero pMin and pMax mean "use the drawing extents". Model extents are used in
 			// tile mode, paper extents in a layout when CVPORT is 1 (paper space), and model
-			// extents otherwise. A non-zero pCenter overrides both points with a box the size of the
-			// current view.
+			// extents otherwise. A non-zero pCenter overrides both points with a box the size of
+			// the current view.
 			Database db;
 			int iCurrentViewport;
 			ViewTableRecord view;

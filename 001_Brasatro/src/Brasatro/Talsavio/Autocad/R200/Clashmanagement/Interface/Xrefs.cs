@@ -971,8 +971,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 
                         // The handle is looked up once in the parent's database; a handle that
                         // is not there leaves _ChildID null.
-                        tb = (BlockTable)t.GetObject(tb.Database.BlockTableId, OpenMode.ForRead);
-                        tb.Database.TryGetObjectId(Entities.GetObjectHandle(sEntityHandle), out _ChildID);
+                        database.TryGetObjectId(Entities.GetObjectHandle(sEntityHandle), out _ChildID);
 
                         try
                         {
