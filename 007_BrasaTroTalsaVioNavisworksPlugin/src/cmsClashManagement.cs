@@ -286,7 +286,8 @@ namespace Brasatro.Talsavio.Navisworks.Plugins.ClashManagement
                 }
                 catch
                 {
-                    //Ignore this
+                    //Ignore this, but do not check again on every idle tick.
+                    CheckForUpdateComplete = true;
                 }
             }
             #endregion

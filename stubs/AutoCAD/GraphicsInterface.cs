@@ -50,7 +50,9 @@ namespace Autodesk.AutoCAD.GraphicsInterface
         protected internal abstract override void SubViewportDraw(ViewportDraw vd);
         protected virtual void OnDeviceInput(DeviceInputEventArgs e) { }
         protected virtual void OnPointInput(PointInputEventArgs e) { }
-        public override void Dispose() { TransientManager.CurrentTransientManager.Erase(this); if (CapturedDrawable == this) CapturedDrawable = null; }
+        // Disposing a transient does not erase it: the manager keeps drawing it and can no longer erase it.
+        internal bool IsDisposed { get; private set; }
+        public override void Dispose() { IsDisposed = true; }
     }
 
     // Keeps the transients added; a regen draws them after the entities.
@@ -64,7 +66,11 @@ namespace Autodesk.AutoCAD.GraphicsInterface
             transients.Add(drawable);
             return true;
         }
-        public bool EraseTransient(Drawable drawable, IntegerCollection viewportNumbers) => Erase(drawable);
+        public bool EraseTransient(Drawable drawable, IntegerCollection viewportNumbers)
+        {
+            if (drawable is Transient t && t.IsDisposed) throw new ObjectDisposedException(drawable.GetType().Name);
+            return Erase(drawable);
+        }
         public void UpdateTransient(Drawable drawable, IntegerCollection viewportNumbers) { }
         internal bool Erase(Drawable drawable) => transients.Remove(drawable);
         internal IEnumerable<Drawable> Drawables => transients.ToList();

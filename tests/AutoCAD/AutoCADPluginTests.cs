@@ -3,6 +3,7 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Xml.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -12,6 +13,8 @@ using Autodesk.Internal.InfoCenter;
 using Brasatro.Talsavio.Autocad.R200.Clashmanagement;
 using Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface;
 using Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface.Objects;
+using Brasatro.Talsavio.CMSGlobal.ClashReports;
+using Brasatro.Tests.SharedLibrary;
 using ClashEditor;
 using Xunit;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
@@ -125,6 +128,8 @@ namespace Brasatro.Tests.AutoCAD
             Assert.Contains("CMSA_TLCL_ABOUT", macros);
             Assert.Single(menu.Elements("PopMenu"), p => p.Elements("Alias").Any(a => a.Value == ResourceStrings.GetString(5053)));
             Assert.Equal(2, menu.Elements("Toolbar").Count());
+            // The workspace shows both toolbars, saved in the main customization file.
+            Assert.Equal(2, XElement.Load(cui + ResourceStrings.GetString(5132)).Descendants("WorkspaceToolbar").Count());
             Assert.True(CuiMenuManager.IsClashMenuReady);
         }
 
@@ -233,6 +238,43 @@ namespace Brasatro.Tests.AutoCAD
             Application.SetSystemVariable("TILEMODE", (short)1);
             Assert.Equal(500, doc.Editor.GetCurrentView().Width);
             Assert.Equal("> _.ZOOM C 4,2.5,6 1.5 ", doc.Editor.History.Last());
+        }
+
+        [Fact]
+        public void Tagger_ShowsAndClearsMarkersAndHighlightsAClashsMembers()
+        {
+            Document doc = Open("P1-ME-A1.dwg");
+            string folder = Path.GetDirectoryName(doc.Name), file = Path.Combine(folder, "ME-ST.xml");
+            ObjectId pipe, beam;
+            using (var tr = doc.Database.TransactionManager.StartTransaction())
+            {
+                var space = (BlockTableRecord)tr.GetObject(doc.Database.CurrentSpaceId, OpenMode.ForWrite);
+                pipe = space.AppendEntity(new Line(Point3d.Origin, new Point3d(10, 0, 0)));
+                beam = space.AppendEntity(new Line(Point3d.Origin, new Point3d(0, 10, 0)));
+                tr.Commit();
+            }
+            File.WriteAllText(file, File.ReadAllText(ClashReportTests.Data("Clashes.xml")).Replace(">4C<", ">" + pipe.Handle + "<").Replace(">5D<", ">" + beam.Handle + "<"));
+            File.WriteAllText(Path.Combine(folder, "P1-ST-A1.dwg"), "");
+            doc.Database.OverlayXref(Path.Combine(folder, "P1-ST-A1.dwg"), "P1-ST-A1");
+            var clashes = new ClashResults { ClashName = "ME-ST" };
+            clashes.Open(file);
+            // The tagger's constructor sets up its overrules (WPF colours, not loadable here), so it is built without it.
+            var tagger = (TagClashes)FormatterServices.GetUninitializedObject(typeof(TagClashes));
+            tagger.CurrentDatabase = doc.Database;
+            tagger.IsClashViewerOn = true;
+
+            tagger.ShowClashes(clashes);
+            doc.Editor.Regen();
+            Assert.NotEqual("REGEN 2", doc.Editor.History.Last());
+            tagger.ClearMarkers();
+            doc.Editor.Regen();
+            Assert.Equal("REGEN 2", doc.Editor.History.Last());
+
+            // After a clash whose second member is in the attached xref, both members of a host clash are highlighted.
+            clashes["Clash1"].Member02.IsXref = true;
+            tagger.HighlightClash(clashes["Clash1"]);
+            tagger.HighlightClash(clashes["Clash2"]);
+            Assert.Equal(HighlightStyle.Standard, ((Entity)beam.GetObject(OpenMode.ForRead)).HighlightState(FullSubentityPath.Null));
         }
 
         [Fact]

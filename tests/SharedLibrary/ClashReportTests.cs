@@ -46,6 +46,12 @@ namespace Brasatro.Tests.SharedLibrary
             Assert.Equal("#1", second.Name);
             Assert.Same(clash.ClashObjects[1], second.GetValue(clash));
             Assert.Equal(1.5, clash.Location.ClashPointLocation.X);
+            // The clash matches its node however the status text is cased (the setter writes FalsePositive as "Falsepositive").
+            XmlNode node = ClashResultsBase.XmlClashDocument.SelectSingleNode(string.Format(ClashResultsBase.S_SCLASHRESULT, "Clash1"));
+            node["status"].InnerText = "active";
+            Assert.True(clash.Equals(node));
+            Assert.Null(new Comments().LastModifiedBy);
+            Assert.Equal(DateTime.MinValue, new Comments().LastModifiedDate);
             Assert.Equal(2, results.ClashesByDrawingStatusCount("P1-ME-A1.dwg", FilterStatus.None));
             Assert.Equal(1, results.ClashesByDrawingStatusCount("P1-ME-A1.dwg", FilterStatus.Approved));
             Assert.Equal(0, results.ClashesByDrawingStatusCount("P1-EL-A1.dwg", FilterStatus.None));

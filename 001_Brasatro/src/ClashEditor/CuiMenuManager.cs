@@ -370,6 +370,8 @@ namespace ClashEditor
 						ClashConfigWSToolbar = new WorkspaceToolbar(CurWorkSpace, ClashEditorToolbars.taldarenClashEditorAddinToolbar);
 						CurWorkSpace.WorkspaceToolbars.Add(ClashConfigWSToolbar);
 					}
+					// The workspace lives in the main customization file, so it is saved too.
+					saved = mainSection.Save();
 					bool unloaded = Application.UnloadPartialMenu(clashSection.CUIFileName);
 					ActiveDocument.Editor.WriteMessage(ResourceStrings.GetString(5612)
 					+ Environment.NewLine);

@@ -819,9 +819,11 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
                     // Compare this object to an xmlnode.
                     XmlNode _node = (XmlNode)obj;
 
-                    // check the clash name and status...
+                    // check the clash name and status... The status setter writes the name with
+                    // only its first letter upper case (FalsePositive as "Falsepositive"), so
+                    // case is ignored, as when the status is read.
                     retValue = (this.Name == _node.Attributes["name"].Value
-                                && this.ResultStatus.ToString() == _node["status"].InnerText
+                                && string.Equals(this.ResultStatus.ToString(), _node["status"].InnerText, StringComparison.OrdinalIgnoreCase)
                                 && this.Comments.Equals(_node.SelectSingleNode("comments")));
                 }
                 else

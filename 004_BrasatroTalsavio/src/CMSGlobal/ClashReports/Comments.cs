@@ -95,9 +95,8 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
         {
             get
             {
-                // On an empty list the indexer returns null, so this throws
-                // NullReferenceException.
-                return this[base.List.Count - 1].CreatedDate.Date.SystemDateTime;
+                // On an empty list the indexer returns null, and the date is DateTime.MinValue.
+                return this[base.List.Count - 1]?.CreatedDate.Date.SystemDateTime ?? DateTime.MinValue;
             }
         }
 
@@ -113,8 +112,8 @@ namespace Brasatro.Talsavio.CMSGlobal.ClashReports
         {
             get
             {
-                // Same empty-list rule as LastModifiedDate.
-                return this[base.List.Count - 1].User;
+                // On an empty list the indexer returns null, and so does this.
+                return this[base.List.Count - 1]?.User;
             }
         }
 

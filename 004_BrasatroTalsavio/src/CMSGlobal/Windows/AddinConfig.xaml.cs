@@ -47,6 +47,9 @@ namespace Brasatro.Talsavio.CMSGlobal.Windows
                 ((TabItem)clashConfigTabs.Items[0]).Visibility = Visibility.Collapsed;
             }
 
+            // No plugin folder is given, so the plugin view gets an empty list.
+            InstalledPlugins = new ClashPluginObjects();
+
             // set the data context
             clashPluginConfigView.DataContext = new Controls.ViewModels.ClashPluginViewModel(
                                                InstalledPlugins);

@@ -420,7 +420,7 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                     CurrentMarker = new ClashLabelGraphic(Location, LocationNudge, cClashResult.Name, dblRedness, ActiveDocument.Editor);
                     MarkerList.Add(CurrentMarker);
 
-                    // Only the latest marker is captured. ClearMarkers disposes it first and
+                    // Only the latest marker is captured. ClearMarkers releases the capture and
                     // returns early when none is captured.
                     Autodesk.AutoCAD.GraphicsInterface.Transient.CapturedDrawable = CurrentMarker;
                     // DirectTopmost draws the marker over the drawing's own geometry.
@@ -461,8 +461,9 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                     // and MarkerList is left unchanged.
                     if (Autodesk.AutoCAD.GraphicsInterface.Transient.CapturedDrawable != null)
                     {
-                        // Dispose of the unmanaged/managed object
-                        Autodesk.AutoCAD.GraphicsInterface.Transient.CapturedDrawable.Dispose();
+                        // The capture is released. The drawable is the latest marker, which the
+                        // loop below erases and disposes with the others.
+                        Autodesk.AutoCAD.GraphicsInterface.Transient.CapturedDrawable = null;
                     }
                     else
                     {
@@ -594,6 +595,9 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
 
                 StartHandle = new Handle(Handle01);
                 EndHandle = new Handle(Handle02);
+                // EndXrefPath is set below only for an xref member, so a host member is looked up
+                // in the host by HighlightClash and UnhighlightClash.
+                EndXrefPath = null;
                 using (DocumentLock cDocLock = ActiveDocument.LockDocument())
                 {
                     using (Transaction acTrans = ActiveDocument.TransactionManager.StartTransaction())
@@ -606,8 +610,6 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                             try
                             {
                                 ObjectId entityId01 = Entities.GetObjectID(cClashResult.Member01.EntityHandle);
-                                // Nothing in this method resets the xref path fields, so they keep
-                                // their values when a later clash has no xref member.
                                 StartXrefPath = cClashResult.Member01.FullPath;
                                 Xrefs.CheckXrefExists(cClashResult.Member01.Name, cClashResult.Member01.FullPath, StartHandle, out xrefObjId01, out nestedObjId01, out bXref1Exists, out bXref2Exists);
                                 LastFullPath = cClashResult.Member01.FullPath;

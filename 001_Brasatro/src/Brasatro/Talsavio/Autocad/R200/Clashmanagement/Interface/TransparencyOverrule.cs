@@ -231,6 +231,10 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                 catch {}
                 // Reset even when removal threw, so a later enable registers the overrule again.
                 isOverruleAdded = bIsEnabled;
+                // The performance timer goes with it; IsApplicable starts a new one when the
+                // overrule draws again.
+                performanceTimer?.Dispose();
+                performanceTimer = null;
             }
             // No regen while disposing, since the view may already be going away.
             if (!bIsDisposing)
@@ -287,6 +291,8 @@ namespace Brasatro.Talsavio.Autocad.R200.Clashmanagement.Interface
                 }
                 catch {}
                 isOverruleAdded = bIsEnabled;
+                performanceTimer?.Dispose();
+                performanceTimer = null;
             }
         }
 
